@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using MagnuM.Controls.AnimatedSvgImage.ImageStates;
+using Xamarin.Forms;
+
+namespace MagnuM.Controls.AnimatedSvgImage
+{
+	public class AnimatedImage : Image
+	{
+		/// <summary>
+		/// The timer starts here and, since the tick returns true, keeps firing every 50 ms while
+		/// the app runs.
+		/// </summary>
+		public AnimatedImage()
+		{
+			PingUpdates();
+		}
+
+		public event Action NeedUpdate;
+		public bool IsUpdate { get; set; }
+
+		private IList<IImageState> _Images;
+
+		public IList<IImageState> Images
+		{
+			get
+			{
+				return _Images;
+			}
+			set
+			{
+				_Images = value;
+			}
+		}
+
+		private void PingUpdates()
+		{
+			Device.StartTimer(TimeSpan.FromMilliseconds(50), OnTimerTick);
+		}
+
+		bool OnTimerTick()
+		{
+			CheckUpdate(50);
+
+			return true;
+		}
+
+		protected void CheckUpdate(int milsec)
+		{
+			// Images must be set before the first tick, and a null list throws here.
+			foreach (var imageState in Images)
+			{
+				// Update is called before the OR, so every state advances on each tick even when
+				// an earlier one already asked for a redraw.
+				IsUpdate = imageState.Update(milsec) || IsUpdate;
+			};
+
+			if (IsUpdate)
+			{
+				// Subscribers to NeedUpdate are notified at most once per tick.
+				Update();
+				IsUpdate = false;
+			}
+		}
+
+		public void Update()
+		{
+			NeedUpdate?.Invoke();
+		}
+	}
+	public class ExtendedButton
+	{
+		public ExtendedButton()
+		{
+		}
+	}
+}

@@ -1,0 +1,56 @@
+namespace MagnuM.Enums
+{
+    /// <summary>
+    /// Explicit values 0 to 44 with no gaps. Several names also appear in EMenuItems,
+    /// EAvailableSysFunction and ECarExecuteCommand with different numbers, so never cast between
+    /// these enums.
+    /// </summary>
+    public enum EModelFeature
+    {
+        SystemApiV2 = 0,
+        LastUpdateSystemData = 1,
+        AHJ = 2,
+        BlockEngine = 3,
+        AdditionalChannel_1 = 4,
+        AdditionalChannel_2 = 5,
+        AdditionalChannel_3 = 6,
+        OpenTrunk = 7,
+        Alarm = 8,
+        ServiceMode = 9,
+        GSM = 10,
+        GPS = 11,
+        EngineTemperature = 12,
+        CarBattery = 13,
+        PassengerCompartmentTemperature = 14,
+        FuelLevel = 15,
+        EngineState = 16,
+        PreheatingState = 17,
+        AdditionalChannel_1_State = 18,
+        AdditionalChannel_2_State = 19,
+        AdditionalChannel_3_State = 20,
+        AHJState = 21,
+        AlarmState = 22,
+        ServiceModeState = 23,
+        Force = 24,
+        IsEngineTurnedOn = 25,
+        IsTrunkOpen = 26,
+        AlarmOn = 27,
+        OpenCZ = 28,
+        ServiceModeOn = 29,
+        Phones = 30,
+        Sensors = 31,
+        AppSettings = 32,
+        ContactUs = 33,
+        Logout = 34,
+        HasMessageTypes = 35,
+        OnlyPercentSensors = 36,
+        GeofenceRadius = 37,
+        AddedChanel = 38,
+        NeedNotification = 39,
+        AutoRunEngine = 40,
+        Map = 41,
+        TrackBuilding = 42,
+        CommandHack = 43,
+        AvailableSysFunction = 44,
+    }
+}

@@ -1,0 +1,10 @@
+namespace MagnuM.Services.ContactUs
+{
+    public interface IContactUsService
+    {
+        /// <summary>
+        /// Synchronous; the bool result reports the outcome.
+        /// </summary>
+        bool SendMessage(string email, string title, string message);
+    }
+}
