@@ -1,0 +1,47 @@
+// The stand-in servers' data: the cars the car server knows and the track points the tracking
+// service serves, read from the JSON file given on the command line. Nothing here is made up.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+
+namespace MagnuM.Servers
+{
+    public class CarsFile
+    {
+        public List<Car> Cars { get; set; } = new List<Car>();
+
+        public static CarsFile Load(string path) => JsonConvert.DeserializeObject<CarsFile>(File.ReadAllText(path));
+    }
+
+    public class Car
+    {
+        public string Imei { get; set; }
+        public string SecretKey { get; set; }
+        public string Pin { get; set; }
+        /// <summary>The model name as the unit reports it (MODEL=), e.g. "iS80-2.1" or "MH880".</summary>
+        public string Model { get; set; }
+        public string Phone { get; set; }
+        public double Balance { get; set; }
+        public string Currency { get; set; }
+        public double Latitude { get; set; }
+        public double Longitude { get; set; }
+        /// <summary>PHONE0..PHONE9 as the unit holds them (0 GSM channel, 1-3 voice, 4-6 SMS, 7-9 service).</summary>
+        public List<string> Phones { get; set; } = new List<string>();
+        public List<TrackPoint> Track { get; set; } = new List<TrackPoint>();
+    }
+
+    public class TrackPoint
+    {
+        /// <summary>Local time of the point.</summary>
+        public DateTime Time { get; set; }
+        public double Latitude { get; set; }
+        public double Longitude { get; set; }
+        public double Speed { get; set; }
+        public int FSource { get; set; }
+        public int Sats { get; set; }
+        public double Vin { get; set; }
+        public double Vout { get; set; }
+        public double Fuel { get; set; }
+    }
+}
