@@ -8,6 +8,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Color = Xamarin.Forms.Color;
 using Brush = NGraphics.Brush;
+using Rect = NGraphics.Rect;
 
 namespace MagnuM.Cells
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using NControl.Abstractions;
 using NGraphics;
 using Xamarin.Forms;
+using Point = NGraphics.Point;
 
 namespace MagnuM.Controls
 {

@@ -6,7 +6,7 @@ using Android.OS;
 using Prism.Unity;
 using AuditApp.Android;
 using MagnuM.Resources.Strings;
-using Microsoft.Practices.Unity;
+using Unity;
 using MagnuM.Services.Backgrounding;
 using MagnuM.Services.SystemManager;
 using MagnuM.Droid.Services.Backgrounding;

@@ -8,7 +8,7 @@ namespace MagnuM.Helpers
         /// Finds x in [0, 100] where func(x) is within 0.1 of y. func must be decreasing over that
         /// range, and y must be reachable there, or the loop does not end.
         /// </summary>
-        public static double CalcInvertValue(double y, Func<double, double> func)
+        public static double CalcInvertValue(this double y, Func<double, double> func)
         {
             var min = 0d;
             var max = 100d;

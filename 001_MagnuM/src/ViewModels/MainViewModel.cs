@@ -412,7 +412,7 @@ namespace MagnuM.ViewModels
         public ICommand MainButtonsCommand => _MainButtonsCommand ??= new Command(OnCommandsButtonsCommand);
 
         private ICommand _rightPanelCommand;
-        public ICommand RightPanelCommand => _rightPanelCommand ??= SingleExecutionCommand.FromAsyncFunc<object>(OnRightPanelCommandAsync);
+        public ICommand RightPanelCommand => _rightPanelCommand ??= SingleExecutionCommand.FromAsyncFunc(OnRightPanelCommandAsync);
 
         #endregion
 

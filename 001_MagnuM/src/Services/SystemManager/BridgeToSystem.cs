@@ -13,6 +13,7 @@ using MagnuM.Models.AutomaticEngineStart;
 using MagnuM.Models.Notifications;
 using MagnuM.Objects;
 using MagnuM.Resources;
+using MagnuM.ProjConstants;
 using MagnuM.Services.Protocol;
 using MagnuM.Services.Protocol.Objects;
 using MagnuM.Services.SystemModelSwitch;
@@ -639,7 +640,7 @@ namespace MagnuM.Services.SystemManager
             // ServerConnectionWasEstablished stays false if that connect failed.
             if (_protocol == null || !_protocol.ServerConnectionWasEstablished)
             {
-                result.SetResult((int)ExecuteResultError.ServerConnectionDidntEstablished, false, "ServerConnectionDidntEstablished", "Server connection didnt established");
+                result.SetResult(AppConstants.ServerErrorCodes.UNEXPECTRED_DISCONNECTION, false, "ServerConnectionDidntEstablished", "Server connection didnt established");
                 return result;
             }
 
@@ -653,7 +654,7 @@ namespace MagnuM.Services.SystemManager
                 // the result is SendCommandServerRestTimeOut, and the keys are removed below so
                 // the next request is not rejected as busy.
                 var checkedReuslt = await Task.WhenAny(
-                    Task.Delay(20000).ContinueWith(t => (int)ExecuteResultError.SendCommandServerRestTimeOut),
+                    Task.Delay(20000).ContinueWith(t => AppConstants.ServerErrorCodes.TIMEOUT),
                     sendMessageTaskFunc());
 
                 var execResult = await checkedReuslt;
@@ -667,7 +668,7 @@ namespace MagnuM.Services.SystemManager
 
                     // Keys are kept when the result is WaitServerResultAnotherCommand, because
                     // that code means another request still owns those keys.
-                    if (execResult != (int)ExecuteResultError.WaitServerResultAnotherCommand)
+                    if (execResult != AppConstants.ServerErrorCodes.OPERATION_IS_EXECUTING)
                     {
                         // Removing the keys here lets a timed-out or failed request be retried.
                         // Without this step, any later request sharing a key would get -1 forever.
@@ -688,7 +689,7 @@ namespace MagnuM.Services.SystemManager
             }
             catch (ObjectDisposedException ex)
             {
-                result.SetResult((int)ExecuteResultError.ObjectWasDisposed, false, errorId, ex.Message);
+                result.SetResult(AppConstants.ServerErrorCodes.UNEXPECTRED_DISCONNECTION, false, errorId, ex.Message);
             }
 
             return result;
@@ -740,7 +741,7 @@ namespace MagnuM.Services.SystemManager
             return Task.FromResult(
                 _protocol.CarConnectionEstablished
                     ? 0
-                    : (int)ExecuteResultError.SendCommandServerReturnFalse
+                    : AppConstants.ServerErrorCodes.CAR_DISCONNECTED
             );
         }
 
@@ -1065,7 +1066,7 @@ namespace MagnuM.Services.SystemManager
         }
 
         /// <summary>
-        /// Started completes nothing. Starting completes StartEngine, and NotRunning completes
+        /// Started completes nothing. Starting completes StartEngine, and Stopped completes
         /// CancelStartEngine, or StopEngine if no cancel is pending.
         /// </summary>
         private void OnEngineStateUpdated(EEngineState state)
@@ -1078,12 +1079,12 @@ namespace MagnuM.Services.SystemManager
             }
 
             var command = ECarExecuteCommand.StartEngine;
-            if (state == EEngineState.NotRunning)
+            if (state == EEngineState.Stopped)
             {
                 command = ECarExecuteCommand.CancelStartEngine;
             }
 
-            if (!TryCompleteTcs(command) && state == EEngineState.NotRunning)
+            if (!TryCompleteTcs(command) && state == EEngineState.Stopped)
             {
                 TryCompleteTcs(ECarExecuteCommand.StopEngine);
             }
@@ -1103,25 +1104,25 @@ namespace MagnuM.Services.SystemManager
         private void OnEnginePreheatingStateUpdated(bool state)
         {
             SetProperty(nameof(EnginePreheating), state);
-            TryCompleteTcs(state ? ECarExecuteCommand.TurnOnEnginePreheating : ECarExecuteCommand.TurnOffEnginePreheating);
+            TryCompleteTcs(state ? ECarExecuteCommand.EnginePreheatingOn : ECarExecuteCommand.EnginePreheatingOff);
         }
 
         private void OnAdditionalChannel1StateChanged(bool state)
         {
             SetProperty(nameof(AdditionalChannel_1_On), state);
-            TryCompleteTcs(state ? ECarExecuteCommand.TurnOnAdditionalChannel1 : ECarExecuteCommand.TurnOffAdditionalChannel1);
+            TryCompleteTcs(state ? ECarExecuteCommand.AdditionalChannel_1_On : ECarExecuteCommand.AdditionalChannel_1_Off);
         }
 
         private void OnAdditionalChannel2StateChanged(bool state)
         {
             SetProperty(nameof(AdditionalChannel_2_On), state);
-            TryCompleteTcs(state ? ECarExecuteCommand.TurnOnAdditionalChannel2 : ECarExecuteCommand.TurnOffAdditionalChannel2);
+            TryCompleteTcs(state ? ECarExecuteCommand.AdditionalChannel_2_On : ECarExecuteCommand.AdditionalChannel_2_Off);
         }
 
         private void OnAdditionalChannel3StateChanged(bool state)
         {
             SetProperty(nameof(AdditionalChannel_3_On), state);
-            TryCompleteTcs(state ? ECarExecuteCommand.TurnOnAdditionalChannel3 : ECarExecuteCommand.TurnOffAdditionalChannel3);
+            TryCompleteTcs(state ? ECarExecuteCommand.AdditionalChannel_3_On : ECarExecuteCommand.AdditionalChannel_3_Off);
         }
 
         /// <summary>
@@ -1130,7 +1131,7 @@ namespace MagnuM.Services.SystemManager
         private void OnPanicStateChanged(bool state)
         {
             SetProperty(nameof(AlarmOn), state);
-            TryCompleteTcs(state ? ECarExecuteCommand.TurnOnPanic : ECarExecuteCommand.TurnOffPanic);
+            TryCompleteTcs(state ? ECarExecuteCommand.AlarmOn : ECarExecuteCommand.AlarmOff);
 
             if (state)
             {
@@ -1145,13 +1146,13 @@ namespace MagnuM.Services.SystemManager
         private void OnServiceModeStateChanged(bool state)
         {
             SetProperty(nameof(ServiceModeOn), state);
-            TryCompleteTcs(state ? ECarExecuteCommand.StartServiceModeAlarm : ECarExecuteCommand.StopServiceModeAlarm);
+            TryCompleteTcs(state ? ECarExecuteCommand.ServiceModeOn : ECarExecuteCommand.ServiceModeOff);
         }
 
         private void OnAnjStateChanged(bool state)
         {
             SetProperty(nameof(AHJOn), state);
-            TryCompleteTcs(state ? ECarExecuteCommand.EnableAHJ : ECarExecuteCommand.DisableAHJ);
+            TryCompleteTcs(state ? ECarExecuteCommand.AHJOn : ECarExecuteCommand.AHJOff);
         }
 
         private void OnHeadlightsStateChanged(bool state)
@@ -1202,7 +1203,7 @@ namespace MagnuM.Services.SystemManager
 
             foreach (var tcs in SERVER_TASKS_COMPLETERS.Values)
             {
-                tcs.TrySetResult((int)ExecuteResultError.SendCommandServerReturnFalse);
+                tcs.TrySetResult(AppConstants.ServerErrorCodes.CAR_DISCONNECTED);
             }
 
             SERVER_TASKS_COMPLETERS.Clear();

@@ -1,0 +1,49 @@
+// Stand-in for Microsoft.AppCenter (with Analytics and Crashes): prints a line for each call.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace Microsoft.AppCenter
+{
+    public static class AppCenter
+    {
+        public static void Start(string appSecret, params Type[] services)
+        {
+            Console.WriteLine("AppCenter start " + string.Join(" ", services.Select(s => s.Name)));
+        }
+
+        internal static string Format(IDictionary<string, string> properties)
+        {
+            return properties == null ? "" : string.Join(" ", properties.Select(p => p.Key + "=" + p.Value));
+        }
+    }
+}
+
+namespace Microsoft.AppCenter.Analytics
+{
+    public static class Analytics
+    {
+        public static Task SetEnabledAsync(bool enabled)
+        {
+            Console.WriteLine("AppCenter analytics enabled " + enabled);
+            return Task.CompletedTask;
+        }
+
+        public static void TrackEvent(string name, IDictionary<string, string> properties = null)
+        {
+            Console.WriteLine($"AppCenter event {name} {AppCenter.Format(properties)}");
+        }
+    }
+}
+
+namespace Microsoft.AppCenter.Crashes
+{
+    public static class Crashes
+    {
+        public static void TrackError(Exception exception, IDictionary<string, string> properties = null)
+        {
+            Console.WriteLine($"AppCenter error {exception.GetType().Name}: {exception.Message} {AppCenter.Format(properties)}");
+        }
+    }
+}
