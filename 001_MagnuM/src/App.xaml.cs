@@ -16,7 +16,7 @@ using MagnuM.Views;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
-using Microsoft.Practices.Unity;
+using Unity;
 using Plugin.Connectivity;
 using Plugin.Connectivity.Abstractions;
 using Prism.Navigation;

@@ -29,6 +29,20 @@ namespace MagnuM.Servers
         /// <summary>PHONE0..PHONE9 as the unit holds them (0 GSM channel, 1-3 voice, 4-6 SMS, 7-9 service).</summary>
         public List<string> Phones { get; set; } = new List<string>();
         public List<TrackPoint> Track { get; set; } = new List<TrackPoint>();
+        // The car server's state of the car; what the file leaves out starts at these defaults.
+        /// <summary>STATE flags as the unit reports them ("" = disarmed, engine stopped, all closed).</summary>
+        public string State { get; set; } = "";
+        public double Volts { get; set; } = 12.6;
+        public double EngineTemp { get; set; } = 20;
+        public double CabinTemp { get; set; } = 20;
+        /// <summary>FUEL as the unit reports it: "40L", "75%" or "n/a".</summary>
+        public string Fuel { get; set; } = "n/a";
+        public int GsmRssi { get; set; } = 20;
+        public int GpsSats { get; set; }
+        /// <summary>AVFUNCT: engine, trunk, block, preheater, channels 1-3, alarm (1 = available).</summary>
+        public string AvFunct { get; set; } = "11111111";
+        /// <summary>Other NAME=value messages the unit reports after login (SENSORS, SENS_*, NOTIFICAT_*, AUTOSTART1...).</summary>
+        public Dictionary<string, string> Settings { get; set; } = new Dictionary<string, string>();
     }
 
     public class TrackPoint

@@ -18,6 +18,14 @@ namespace MagnuM.Objects
         public String AddChanel3Name { get; set; }
         public bool IsIntroShowed { get; set; }
         public String DeviceId { set; get; }
+        [Ignore]
+        public String[] PhoneNumberVoiceNotification { get; set; }
+        [Ignore]
+        public String[] PhoneNumberSMSNotification { get; set; }
+        [Ignore]
+        public String[] PhoneNumberCustomerService { get; set; }
+        [Ignore]
+        public String PhoneNumberGSMChanelNotification { get; set; }
 
         public AppSettings()
         {

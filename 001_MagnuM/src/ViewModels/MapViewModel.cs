@@ -332,8 +332,8 @@ namespace MagnuM.ViewModels
                 ICollection<TrackPin> trackPins = new LinkedList<TrackPin>();
                 foreach (MapPointModel point in track)
                 {
-                    // Regular points only shape the polyline and get no pin.
-                    if (point.PointType == EMapPointType.Regular)
+                    // Track points only shape the polyline and get no pin.
+                    if (point.PointType == EMapPointType.Track)
                         continue;
 
                     var trackPin = new TrackPin

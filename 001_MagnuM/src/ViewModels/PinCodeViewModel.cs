@@ -323,8 +323,8 @@ namespace MagnuM.ViewModels
 			using (_dialogsService.Loading(General.ConenctingToTheServer))
 			{
 				connectionResult = await _systemManager.ConnectAsync(
-					storeConnection: false,
-					car: SelectedFilter,
+					isDemo: false,
+					carInfo: SelectedFilter,
 					pinCode: PinCode);
 			}
 
@@ -341,7 +341,7 @@ namespace MagnuM.ViewModels
 
 			// Assumes Result has a value whenever there is no exception; a null would throw here.
 			var result = connectionResult.Result.Value;
-			if (result == EServerConnectionResult.Success)
+			if (result == EServerConnectionResult.ConnectionSuccessfull)
 			{
 				// The car GUID and the PIN (only when SavePasswords is on) are stored, so the next
 				// forward navigation can log in automatically.

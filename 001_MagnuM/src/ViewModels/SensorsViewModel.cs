@@ -136,7 +136,7 @@ namespace MagnuM.ViewModels
                     MarkerColor = StyleManager.GetAppResource<Color>("AccordionMarckerColorGreenyBlue"),
                     ImageSource = "sensors_incline",
                     IsHiddenContent = true,
-                    SensorUnits = isOnlyPercent ? ESettingsUnits.Percent : ESettingsUnits.Angles,
+                    SensorUnits = isOnlyPercent ? ESettingsUnits.Percent : ESettingsUnits.Degrees,
                     SensorSettingsCount = EAccordionElementCount.Three
                 };
             if (!isOnlyPercent)
@@ -176,7 +176,7 @@ namespace MagnuM.ViewModels
                         MarkerColor = StyleManager.GetAppResource<Color>("AccordionMarckerColorAlgaeGreen"),
                         ImageSource = "sensors_movement",
                         IsHiddenContent = true,
-                        SensorUnits = isGeofence ? ESettingsUnits.Distance : ESettingsUnits.Percent,
+                        SensorUnits = isGeofence ? ESettingsUnits.Kilometers : ESettingsUnits.Percent,
                         SensorSettingsCount = isGeofence ? EAccordionElementCount.One : EAccordionElementCount.Three
                     };
                 if (!isOnlyPercent)

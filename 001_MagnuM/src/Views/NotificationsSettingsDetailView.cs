@@ -141,7 +141,7 @@ namespace MagnuM.Views
                 case 3:
                     // Row 3 differs by channel: warning zones for push, critical balance for SMS.
                     // Any other type leaves the label and bindings unset.
-                    if (_notificationType == ENotificationType.PUSH)
+                    if (_notificationType == ENotificationType.Voice)
                     {
                         labeledSwitch.Label = Strings.General.WarningSensorZonesTriggeredNotification;
                         _settingslayout?.SetBinding(HeightRequestProperty, nameof(SettingsToggle.WarningSensorZonesTriggeredNotifSettingsOn), BindingMode.Default, new BoolToHeightHiddenDetailViewContentConverter());
@@ -245,7 +245,7 @@ namespace MagnuM.Views
             switch (numCurrentView)
             {
                 case 1:
-                    if (_notificationType == ENotificationType.PUSH)
+                    if (_notificationType == ENotificationType.Voice)
                     {
                         // TwoWay so dragging the slider writes the delay back to the settings.
                         rangedSliderView.SetBinding(RangedSliderView.SliderPositionProperty, nameof(SettingsToggle.GuardOffNotificationTimeValue), BindingMode.TwoWay);

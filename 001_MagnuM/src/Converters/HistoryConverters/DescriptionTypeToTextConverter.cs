@@ -69,9 +69,9 @@ namespace MagnuM.Converters.HistoryConverters
 
                     return General.HistoryDescriptionTrunk;
 
-                case EHistoryDescriptionType.IxrevexOff:
+                case EHistoryDescriptionType.AkumOff:
 
-                    return General.HistoryDescriptionIxrevexOff;
+                    return General.HistoryDescriptionAkumOff;
 
                 case EHistoryDescriptionType.Ignition:
 

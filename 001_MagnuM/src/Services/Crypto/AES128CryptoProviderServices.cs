@@ -17,6 +17,7 @@ namespace MagnuM.Services.Crypto
             _aes.KeySize = _aes.BlockSize = 128;
             _aes.Mode = CipherMode.CBC;
             _aes.Padding = PaddingMode.Zeros;
+            _aes.IV = new byte[16];
         }
 
         public string DecryptString(string base64, string key)

@@ -969,7 +969,7 @@ namespace MagnuM.Services.Protocol
             var fuelModel = new FuelValueModel
             {
                 FuelValue = fuelValue,
-                UnitMeasurement = ("%" == unit ? EFuelUnitMeasurement.Percent : EFuelUnitMeasurement.Liter)
+                UnitMeasurement = ("%" == unit ? EFuelUnitMeasurement.Percentages : EFuelUnitMeasurement.Liters)
             };
 
             FuelValueUpdated?.Invoke(fuelModel);
@@ -1116,7 +1116,7 @@ namespace MagnuM.Services.Protocol
                 };
             }
 
-            HistoryListUpdated?.Invoke(historyModels.Where(x => null != x && EHistoryDescriptionType.None != x.DescriptionType).ToArray());
+            HistoryListUpdated?.Invoke(historyModels.Where(x => null != x && EHistoryDescriptionType.Undefined != x.DescriptionType).ToArray());
         }
 
         private void ParseTPanicMessage(string panic)

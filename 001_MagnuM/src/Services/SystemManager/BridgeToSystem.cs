@@ -84,6 +84,62 @@ namespace MagnuM.Services.SystemManager
 
         public string CarName => _carInfo?.CarName;
 
+        public EModelSystem ModelSystem => GetProperty<EModelSystem>(SP.ModelSystem);
+        public bool IsBatteryDischarged => GetProperty<bool>(SP.IsBatteryDischarged);
+        public bool IsDriverDoorOpened => GetProperty<bool>(SP.IsDriverDoorOpened);
+        public bool IsPassengerDoorOpened => GetProperty<bool>(SP.IsPassengerDoorOpened);
+        public bool IsHeadlightTurnedOn => GetProperty<bool>(SP.IsHeadlightTurnedOn);
+        public bool EngineBlocked => GetProperty<bool>(SP.EngineBlocked);
+        public bool IsHoodOpen => GetProperty<bool>(SP.IsHoodOpen);
+        public bool IsTrunkOpen => GetProperty<bool>(SP.IsTrunkOpen);
+        public bool AlarmOn => GetProperty<bool>(SP.AlarmOn);
+        public bool CentralLockOpened => GetProperty<bool>(SP.CentralLockOpened);
+        public bool AHJOn => GetProperty<bool>(SP.AHJOn);
+        public bool ServiceModeOn => GetProperty<bool>(SP.ServiceModeOn);
+        public bool AdditionalChannel_1_On => GetProperty<bool>(SP.AdditionalChannel_1_On);
+        public bool AdditionalChannel_2_On => GetProperty<bool>(SP.AdditionalChannel_2_On);
+        public bool AdditionalChannel_3_On => GetProperty<bool>(SP.AdditionalChannel_3_On);
+        public bool IgnitionState => GetProperty<bool>(SP.IgnitionState);
+        public EEngineState StateEngine => GetProperty<EEngineState>(SP.StateEngine);
+        public EForceState StateForce => GetProperty<EForceState>(SP.StateForce);
+        public bool TurboTimerMode => GetProperty<bool>(SP.TurboTimerMode);
+        public bool IgnitionSupportMode => GetProperty<bool>(SP.IgnitionSupportMode);
+        public string ModelName => GetProperty<string>(SP.ModelName);
+        public DateTime LastCarPingDateTime => GetProperty<DateTime>(SP.LastCarPingDateTime);
+        public double Balance => GetProperty<double>(SP.Balance);
+        public string Currency => GetProperty<string>(SP.Currency);
+        public ushort? GpsSignalLevel => GetProperty<ushort?>(SP.GpsSignalLevel);
+        public ushort? GsmSignalLevel => GetProperty<ushort?>(SP.GsmSignalLevel);
+        public Position CarPosition => GetProperty<Position>(SP.CarPosition);
+        public DateTime LastUpdateCarPosition => GetProperty<DateTime>(SP.LastUpdateCarPosition);
+        public double? EngineTemperature => GetProperty<double?>(SP.EngineTemperature);
+        public double? CarVoltage => GetProperty<double?>(SP.CarVoltage);
+        public double? SalonTemperature => GetProperty<double?>(SP.SalonTemperature);
+        public FuelValueModel FuelLevel => GetProperty<FuelValueModel>(SP.FuelLevel);
+        public StartEngineErrorCode StartEngineErrorCode => GetProperty<StartEngineErrorCode>(SP.StartEngineErrorCode);
+        public string PhoneNumberGSMChanelNotification => GetProperty<string>(SP.PhoneNumberGSMChanelNotification);
+        public string[] PhoneNumberCustomerService => GetProperty<string[]>(SP.PhoneNumberCustomerService);
+        public string[] PhoneNumberSMSNotification => GetProperty<string[]>(SP.PhoneNumberSMSNotification);
+        public string[] PhoneNumberVoiceNotification => GetProperty<string[]>(SP.PhoneNumberVoiceNotification);
+        public Sensor HitSensor => GetProperty<Sensor>(SP.HitSensor);
+        public Sensor InclineSensor => GetProperty<Sensor>(SP.InclineSensor);
+        public Sensor MovementSensor => GetProperty<Sensor>(SP.MovementSensor);
+        public Sensor MotionSensor => GetProperty<Sensor>(SP.MotionSensor);
+        public Sensor DimensionSensor => GetProperty<Sensor>(SP.DimensionSensor);
+        public Sensor AdditionalSensor => GetProperty<Sensor>(SP.AdditionalSensor);
+        public CallNotificationSettings NotificationCall => GetProperty<CallNotificationSettings>(SP.NotificationCall);
+        public byte? NotificationAlertDisarm => GetProperty<byte?>(SP.NotificationAlertDisarm);
+        public SmsNotificationSettings NotificationSMS => GetProperty<SmsNotificationSettings>(SP.NotificationSMS);
+        public ushort? NotificationAlertCriticalBalance => GetProperty<ushort?>(SP.NotificationAlertCriticalBalance);
+        public bool EnginePreheating => GetProperty<bool>(SP.EnginePreheating);
+        public EngineRunRangedSetting EngineWarmUp => GetProperty<EngineRunRangedSetting>(SP.EngineWarmUp);
+        public EngineRunRangedSetting SalonCooling => GetProperty<EngineRunRangedSetting>(SP.SalonCooling);
+        public EngineRunRangedSetting BatteryCharge => GetProperty<EngineRunRangedSetting>(SP.BatteryCharge);
+        public IList<AutorunEngineScheduleItem> ScheduledList => GetProperty<IList<AutorunEngineScheduleItem>>(SP.ScheduledList);
+        public EAvailableSysFunction AvailableSysFunction => GetProperty<EAvailableSysFunction>(SP.AvailableSysFunction);
+        public IEnumerable<HistoryModel> HistoryMessages => GetProperty<IEnumerable<HistoryModel>>(SP.HistoryMessages);
+        public MapSpan MapRegion => GetProperty<MapSpan>(SP.MapRegion);
+
 
         /// <summary>
         /// Creates a fresh protocol for each call and resets the local state. It connects to the
@@ -651,7 +707,7 @@ namespace MagnuM.Services.SystemManager
                     await _protocol.ReconnectAsync();
                 }
                 // The 20000 ms delay races the confirmation wait. If no event arrives within 20 s,
-                // the result is SendCommandServerRestTimeOut, and the keys are removed below so
+                // the result is TIMEOUT, and the keys are removed below so
                 // the next request is not rejected as busy.
                 var checkedReuslt = await Task.WhenAny(
                     Task.Delay(20000).ContinueWith(t => AppConstants.ServerErrorCodes.TIMEOUT),
@@ -666,7 +722,7 @@ namespace MagnuM.Services.SystemManager
                 {
                     result.SetResult(execResult, false, errorId, $"API error occured: {execResult}");
 
-                    // Keys are kept when the result is WaitServerResultAnotherCommand, because
+                    // Keys are kept when the result is OPERATION_IS_EXECUTING, because
                     // that code means another request still owns those keys.
                     if (execResult != AppConstants.ServerErrorCodes.OPERATION_IS_EXECUTING)
                     {
@@ -1191,7 +1247,7 @@ namespace MagnuM.Services.SystemManager
         }
 
         /// <summary>
-        /// When the car link drops, every pending waiter fails with SendCommandServerReturnFalse
+        /// When the car link drops, every pending waiter fails with CAR_DISCONNECTED
         /// instead of waiting for the 20 s timeout.
         /// </summary>
         private void OnCarConnectionStateChanged(bool state)

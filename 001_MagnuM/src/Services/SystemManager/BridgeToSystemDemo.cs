@@ -59,6 +59,9 @@ namespace MagnuM.Services.SystemManager
 
 		public string CarName => General.Demo;
 
+		public EModelSystem ModelSystem => GetProperty<EModelSystem>(SP.ModelSystem);
+		public string ModelName => GetProperty<string>(SP.ModelName);
+
 		public async Task<AOResult<EServerConnectionResult?>> ConnectAsync(CarInfo carInfo, string pinCode)
 		{
 			await Task.Delay(500);

@@ -7,6 +7,7 @@ using MagnuM.Models.AutomaticEngineStart;
 using MagnuM.Models.Notifications;
 using MagnuM.Objects;
 using MagnuM.ViewModels;
+using TK.CustomMap;
 
 namespace MagnuM.Services.SystemManager
 {
@@ -19,6 +20,55 @@ namespace MagnuM.Services.SystemManager
 		bool ServerConnectionWasEstablished { get; }
 
 		string CarName { get; }
+
+		EModelSystem ModelSystem { get; }
+		bool IsDriverDoorOpened { get; }
+		bool IsPassengerDoorOpened { get; }
+		bool IsHeadlightTurnedOn { get; }
+		bool EngineBlocked { get; }
+		bool IsHoodOpen { get; }
+		bool IsTrunkOpen { get; }
+		bool AlarmOn { get; }
+		bool CentralLockOpened { get; }
+		bool AHJOn { get; }
+		bool ServiceModeOn { get; }
+		bool AdditionalChannel_1_On { get; }
+		bool AdditionalChannel_2_On { get; }
+		bool AdditionalChannel_3_On { get; }
+		bool IgnitionState { get; }
+		EEngineState StateEngine { get; }
+		EForceState StateForce { get; }
+		bool IgnitionSupportMode { get; }
+		string ModelName { get; }
+		System.DateTime LastCarPingDateTime { get; }
+		double Balance { get; }
+		string Currency { get; }
+		ushort? GpsSignalLevel { get; }
+		ushort? GsmSignalLevel { get; }
+		Position CarPosition { get; }
+		System.DateTime LastUpdateCarPosition { get; }
+		double? EngineTemperature { get; }
+		double? CarVoltage { get; }
+		double? SalonTemperature { get; }
+		FuelValueModel FuelLevel { get; }
+		StartEngineErrorCode StartEngineErrorCode { get; }
+		string PhoneNumberGSMChanelNotification { get; }
+		string[] PhoneNumberCustomerService { get; }
+		string[] PhoneNumberSMSNotification { get; }
+		string[] PhoneNumberVoiceNotification { get; }
+		Sensor HitSensor { get; }
+		Sensor InclineSensor { get; }
+		Sensor MovementSensor { get; }
+		Sensor MotionSensor { get; }
+		Sensor DimensionSensor { get; }
+		Sensor AdditionalSensor { get; }
+		bool SavePasswords { get; }
+		AdditionalChannelNames AdditionalChannelNames { get; }
+		bool EnginePreheating { get; }
+		EAvailableSysFunction AvailableSysFunction { get; }
+		IEnumerable<HistoryModel> HistoryMessages { get; }
+		string PinCode { get; }
+		MapSpan MapRegion { get; set; }
 
 		/// <summary>
 		/// The demo flag is chosen at connect time; the model and system name are optional and

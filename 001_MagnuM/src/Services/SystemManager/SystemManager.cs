@@ -12,7 +12,7 @@ using MagnuM.Models;
 using MagnuM.Models.AutomaticEngineStart;
 using MagnuM.Models.Notifications;
 using MagnuM.Objects;
-using MagnuM.Resources;
+using Strings = MagnuM.Resources.Strings;
 using MagnuM.Services.SystemModelSwitch;
 using MagnuM.Services.SystemSetup;
 using MagnuM.Services.Tracking;
@@ -53,6 +53,59 @@ namespace MagnuM.Services.SystemManager
         public bool IsDemo => _isDemo;
         public bool ServerConnectionWasEstablished => _bridgeToSystem?.ServerConnectionWasEstablished ?? false;
         public string CarName => _bridgeToSystem?.CarName;
+
+        public EModelSystem ModelSystem => GetProperty<EModelSystem>(SP.ModelSystem);
+        public bool IsDriverDoorOpened => GetProperty<bool>(SP.IsDriverDoorOpened);
+        public bool IsPassengerDoorOpened => GetProperty<bool>(SP.IsPassengerDoorOpened);
+        public bool IsHeadlightTurnedOn => GetProperty<bool>(SP.IsHeadlightTurnedOn);
+        public bool EngineBlocked => GetProperty<bool>(SP.EngineBlocked);
+        public bool IsHoodOpen => GetProperty<bool>(SP.IsHoodOpen);
+        public bool IsTrunkOpen => GetProperty<bool>(SP.IsTrunkOpen);
+        public bool AlarmOn => GetProperty<bool>(SP.AlarmOn);
+        public bool CentralLockOpened => GetProperty<bool>(SP.CentralLockOpened);
+        public bool AHJOn => GetProperty<bool>(SP.AHJOn);
+        public bool ServiceModeOn => GetProperty<bool>(SP.ServiceModeOn);
+        public bool AdditionalChannel_1_On => GetProperty<bool>(SP.AdditionalChannel_1_On);
+        public bool AdditionalChannel_2_On => GetProperty<bool>(SP.AdditionalChannel_2_On);
+        public bool AdditionalChannel_3_On => GetProperty<bool>(SP.AdditionalChannel_3_On);
+        public bool IgnitionState => GetProperty<bool>(SP.IgnitionState);
+        public EEngineState StateEngine => GetProperty<EEngineState>(SP.StateEngine);
+        public EForceState StateForce => GetProperty<EForceState>(SP.StateForce);
+        public bool IgnitionSupportMode => GetProperty<bool>(SP.IgnitionSupportMode);
+        public string ModelName => GetProperty<string>(SP.ModelName);
+        public DateTime LastCarPingDateTime => GetProperty<DateTime>(SP.LastCarPingDateTime);
+        public double Balance => GetProperty<double>(SP.Balance);
+        public string Currency => GetProperty<string>(SP.Currency);
+        public ushort? GpsSignalLevel => GetProperty<ushort?>(SP.GpsSignalLevel);
+        public ushort? GsmSignalLevel => GetProperty<ushort?>(SP.GsmSignalLevel);
+        public Position CarPosition => GetProperty<Position>(SP.CarPosition);
+        public DateTime LastUpdateCarPosition => GetProperty<DateTime>(SP.LastUpdateCarPosition);
+        public double? EngineTemperature => GetProperty<double?>(SP.EngineTemperature);
+        public double? CarVoltage => GetProperty<double?>(SP.CarVoltage);
+        public double? SalonTemperature => GetProperty<double?>(SP.SalonTemperature);
+        public FuelValueModel FuelLevel => GetProperty<FuelValueModel>(SP.FuelLevel);
+        public StartEngineErrorCode StartEngineErrorCode => GetProperty<StartEngineErrorCode>(SP.StartEngineErrorCode);
+        public string PhoneNumberGSMChanelNotification => GetProperty<string>(SP.PhoneNumberGSMChanelNotification);
+        public string[] PhoneNumberCustomerService => GetProperty<string[]>(SP.PhoneNumberCustomerService);
+        public string[] PhoneNumberSMSNotification => GetProperty<string[]>(SP.PhoneNumberSMSNotification);
+        public string[] PhoneNumberVoiceNotification => GetProperty<string[]>(SP.PhoneNumberVoiceNotification);
+        public Sensor HitSensor => GetProperty<Sensor>(SP.HitSensor);
+        public Sensor InclineSensor => GetProperty<Sensor>(SP.InclineSensor);
+        public Sensor MovementSensor => GetProperty<Sensor>(SP.MovementSensor);
+        public Sensor MotionSensor => GetProperty<Sensor>(SP.MotionSensor);
+        public Sensor DimensionSensor => GetProperty<Sensor>(SP.DimensionSensor);
+        public Sensor AdditionalSensor => GetProperty<Sensor>(SP.AdditionalSensor);
+        public bool SavePasswords => GetProperty<bool>(SP.SavePasswords);
+        public AdditionalChannelNames AdditionalChannelNames => GetProperty<AdditionalChannelNames>(SP.AdditionalChannelNames);
+        public bool EnginePreheating => GetProperty<bool>(SP.EnginePreheating);
+        public EAvailableSysFunction AvailableSysFunction => GetProperty<EAvailableSysFunction>(SP.AvailableSysFunction);
+        public IEnumerable<HistoryModel> HistoryMessages => GetProperty<IEnumerable<HistoryModel>>(SP.HistoryMessages);
+        public string PinCode => GetProperty<string>(SP.PinCode);
+        public MapSpan MapRegion
+        {
+            get => GetProperty<MapSpan>(SP.MapRegion);
+            set => SetProperty(SP.MapRegion, value);
+        }
 
         public Task<AOResult<EServerConnectionResult?>> ConnectAsync(bool isDemo, CarInfo carInfo, string pinCode,
                                                                         EModelSystem? modelSystem = null, string modelName = null)

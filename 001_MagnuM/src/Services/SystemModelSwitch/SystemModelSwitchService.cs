@@ -60,8 +60,8 @@ namespace MagnuM.Services.SystemModelSwitch
                 throw new Exception("Unknow system model!");
             }
 
-            // Many entries already list Map by default, for example MBEM. For those, only GPS is
-            // actually added. For models that list both, such as MRMUDESK1FCGPSARC, nothing
+            // Many entries already list Map by default, for example MH830. For those, only GPS is
+            // actually added. For models that list both, such as S40, nothing
             // changes.
             var gpsFuncs = new List<EModelFeature>
             {
@@ -140,7 +140,7 @@ namespace MagnuM.Services.SystemModelSwitch
             models = new Dictionary<EModelSystem, ModelSystemFeatures>
             {
                 {
-                    EModelSystem.MBEM, new ModelSystemFeatures
+                    EModelSystem.MH830, new ModelSystemFeatures
                     {
                         EModelFeature.OpenTrunk,
                         EModelFeature.EngineState,
@@ -164,32 +164,7 @@ namespace MagnuM.Services.SystemModelSwitch
                     }
                 },
                 {
-                    EModelSystem.MRMUH, new ModelSystemFeatures
-                    {
-                        EModelFeature.OpenTrunk,
-                        EModelFeature.EngineState,
-                        EModelFeature.AdditionalChannel_1_State,
-                        EModelFeature.AdditionalChannel_2_State,
-                        EModelFeature.AdditionalChannel_1,
-                        EModelFeature.AdditionalChannel_2,
-                        EModelFeature.AHJState,
-                        EModelFeature.AlarmState,
-                        EModelFeature.BlockEngine,
-                        EModelFeature.ServiceModeState,
-
-                        EModelFeature.EngineTemperature,
-                        EModelFeature.CarBattery,
-                        EModelFeature.PassengerCompartmentTemperature,
-                        EModelFeature.IsEngineTurnedOn,
-
-                        EModelFeature.OnlyPercentSensors,
-                        EModelFeature.AddedChanel,
-                        EModelFeature.CommandHack,
-                        EModelFeature.Map
-                    }
-                },
-                {
-                    EModelSystem.MRMUGSMH, new ModelSystemFeatures
+                    EModelSystem.MH840, new ModelSystemFeatures
                     {
                         EModelFeature.OpenTrunk,
                         EModelFeature.EngineState,
@@ -214,31 +189,7 @@ namespace MagnuM.Services.SystemModelSwitch
                     }
                 },
                 {
-                    EModelSystem.MGPSRMUH, new ModelSystemFeatures
-                    {
-                        EModelFeature.OpenTrunk,
-                        EModelFeature.EngineState,
-                        EModelFeature.AdditionalChannel_1_State,
-                        EModelFeature.AdditionalChannel_2_State,
-                        EModelFeature.AdditionalChannel_1,
-                        EModelFeature.AdditionalChannel_2,
-                        EModelFeature.AHJState,
-                        EModelFeature.AlarmState,
-                        EModelFeature.BlockEngine,
-                        EModelFeature.ServiceModeState,
-
-                        EModelFeature.EngineTemperature,
-                        EModelFeature.CarBattery,
-                        EModelFeature.PassengerCompartmentTemperature,
-
-                        EModelFeature.OnlyPercentSensors,
-                        EModelFeature.AddedChanel,
-                        EModelFeature.CommandHack,
-                        EModelFeature.Map
-                    }
-                },
-                {
-                    EModelSystem.MGSMGPSRMUH, new ModelSystemFeatures
+                    EModelSystem.MH845, new ModelSystemFeatures
                     {
                         EModelFeature.OpenTrunk,
                         EModelFeature.EngineState,
@@ -263,7 +214,56 @@ namespace MagnuM.Services.SystemModelSwitch
                     }
                 },
                 {
-                    EModelSystem.MRMUDESK1FC, new ModelSystemFeatures
+                    EModelSystem.MH860, new ModelSystemFeatures
+                    {
+                        EModelFeature.OpenTrunk,
+                        EModelFeature.EngineState,
+                        EModelFeature.AdditionalChannel_1_State,
+                        EModelFeature.AdditionalChannel_2_State,
+                        EModelFeature.AdditionalChannel_1,
+                        EModelFeature.AdditionalChannel_2,
+                        EModelFeature.AHJState,
+                        EModelFeature.AlarmState,
+                        EModelFeature.BlockEngine,
+                        EModelFeature.ServiceModeState,
+
+                        EModelFeature.EngineTemperature,
+                        EModelFeature.CarBattery,
+                        EModelFeature.PassengerCompartmentTemperature,
+
+                        EModelFeature.OnlyPercentSensors,
+                        EModelFeature.AddedChanel,
+                        EModelFeature.CommandHack,
+                        EModelFeature.Map
+                    }
+                },
+                {
+                    EModelSystem.MH880, new ModelSystemFeatures
+                    {
+                        EModelFeature.OpenTrunk,
+                        EModelFeature.EngineState,
+                        EModelFeature.AdditionalChannel_1_State,
+                        EModelFeature.AdditionalChannel_2_State,
+                        EModelFeature.AdditionalChannel_1,
+                        EModelFeature.AdditionalChannel_2,
+                        EModelFeature.AHJState,
+                        EModelFeature.AlarmState,
+                        EModelFeature.BlockEngine,
+                        EModelFeature.ServiceModeState,
+
+                        EModelFeature.EngineTemperature,
+                        EModelFeature.CarBattery,
+                        EModelFeature.PassengerCompartmentTemperature,
+                        EModelFeature.IsEngineTurnedOn,
+
+                        EModelFeature.OnlyPercentSensors,
+                        EModelFeature.AddedChanel,
+                        EModelFeature.CommandHack,
+                        EModelFeature.Map
+                    }
+                },
+                {
+                    EModelSystem.M10, new ModelSystemFeatures
                     {
                         // Стандартные возможности
                         EModelFeature.OpenTrunk,
@@ -304,7 +304,7 @@ namespace MagnuM.Services.SystemModelSwitch
                     }
                 },
                 {
-                    EModelSystem.MRMUDESK3FC, new ModelSystemFeatures
+                    EModelSystem.M20, new ModelSystemFeatures
                     {
                         // Стандартные возможности
                         EModelFeature.OpenTrunk,
@@ -345,51 +345,7 @@ namespace MagnuM.Services.SystemModelSwitch
                     }
                 },
                 {
-                    EModelSystem.MRMUDESK1FCARC, new ModelSystemFeatures
-                    {
-                        // Стандартные возможности
-                        EModelFeature.OpenTrunk,
-                        EModelFeature.EngineState,
-                        EModelFeature.PreheatingState,
-                        EModelFeature.AdditionalChannel_1_State,
-                        EModelFeature.AdditionalChannel_2_State,
-                        EModelFeature.AdditionalChannel_3_State,
-                        EModelFeature.AdditionalChannel_1,
-                        EModelFeature.AdditionalChannel_2,
-                        EModelFeature.AdditionalChannel_3,
-                        EModelFeature.AHJState,
-                        EModelFeature.AlarmState,
-                        EModelFeature.BlockEngine,
-                        EModelFeature.ServiceModeState,
-
-                        // Методы связи
-                        EModelFeature.GSM,
-
-                        // Показатели
-                        EModelFeature.EngineTemperature,
-                        EModelFeature.CarBattery,
-                        EModelFeature.PassengerCompartmentTemperature,
-                        EModelFeature.FuelLevel,
-
-                        // Ограничения
-                        EModelFeature.HasMessageTypes,
-                        EModelFeature.IsEngineTurnedOn,
-
-                        EModelFeature.AddedChanel,
-
-                        EModelFeature.NeedNotification,
-
-                        EModelFeature.AutoRunEngine,
-
-                        EModelFeature.TrackBuilding,
-
-                        EModelFeature.LastUpdateSystemData,
-                        EModelFeature.SystemApiV2,
-                        EModelFeature.AvailableSysFunction
-                    }
-                },
-                {
-                    EModelSystem.MRMUDESK3FCARC, new ModelSystemFeatures
+                    EModelSystem.S10, new ModelSystemFeatures
                     {
                         // Стандартные возможности
                         EModelFeature.OpenTrunk,
@@ -433,7 +389,7 @@ namespace MagnuM.Services.SystemModelSwitch
                     }
                 },
                 {
-                    EModelSystem.MRMUDESK1FCGPSARC, new ModelSystemFeatures
+                    EModelSystem.S20, new ModelSystemFeatures
                     {
                         // Стандартные возможности
                         EModelFeature.OpenTrunk,
@@ -452,7 +408,6 @@ namespace MagnuM.Services.SystemModelSwitch
 
                         // Методы связи
                         EModelFeature.GSM,
-                        EModelFeature.GPS,
 
                         // Показатели
                         EModelFeature.EngineTemperature,
@@ -471,15 +426,14 @@ namespace MagnuM.Services.SystemModelSwitch
                         EModelFeature.AutoRunEngine,
 
                         EModelFeature.TrackBuilding,
+
                         EModelFeature.LastUpdateSystemData,
-                        EModelFeature.Map,
                         EModelFeature.SystemApiV2,
-                        EModelFeature.GeofenceRadius,
                         EModelFeature.AvailableSysFunction
                     }
                 },
                 {
-                    EModelSystem.MRMUDESK3FCGPSARC, new ModelSystemFeatures
+                    EModelSystem.S40, new ModelSystemFeatures
                     {
                         // Стандартные возможности
                         EModelFeature.OpenTrunk,
@@ -525,179 +479,7 @@ namespace MagnuM.Services.SystemModelSwitch
                     }
                 },
                 {
-                    EModelSystem.MRMUDESK3FCPC6, new ModelSystemFeatures
-                    {
-                        // Стандартные возможности
-                        EModelFeature.OpenTrunk,
-                        EModelFeature.EngineState,
-                        EModelFeature.PreheatingState,
-                        EModelFeature.AdditionalChannel_1_State,
-                        EModelFeature.AdditionalChannel_2_State,
-                        EModelFeature.AdditionalChannel_3_State,
-                        EModelFeature.AdditionalChannel_1,
-                        EModelFeature.AdditionalChannel_2,
-                        EModelFeature.AdditionalChannel_3,
-                        EModelFeature.AHJState,
-                        EModelFeature.AlarmState,
-                        EModelFeature.BlockEngine,
-                        EModelFeature.ServiceModeState,
-
-                        // Методы связи
-                        EModelFeature.GSM,
-
-                        // Показатели
-                        EModelFeature.EngineTemperature,
-                        EModelFeature.CarBattery,
-                        EModelFeature.PassengerCompartmentTemperature,
-                        EModelFeature.FuelLevel,
-
-                        // Ограничения
-                        EModelFeature.HasMessageTypes,
-
-                        EModelFeature.AddedChanel,
-
-                        EModelFeature.NeedNotification,
-
-                        EModelFeature.LastUpdateSystemData,
-                        EModelFeature.SystemApiV2,
-                        EModelFeature.GeofenceRadius,
-                        EModelFeature.Map,
-                        EModelFeature.GPS,
-                        EModelFeature.TrackBuilding,
-                        EModelFeature.AvailableSysFunction
-                    }
-                },
-                {
-                    EModelSystem.MRMUDESK3FCGPSPC6, new ModelSystemFeatures
-                    {
-                        // Стандартные возможности
-                        EModelFeature.OpenTrunk,
-                        EModelFeature.EngineState,
-                        EModelFeature.PreheatingState,
-                        EModelFeature.AdditionalChannel_1_State,
-                        EModelFeature.AdditionalChannel_2_State,
-                        EModelFeature.AdditionalChannel_3_State,
-                        EModelFeature.AdditionalChannel_1,
-                        EModelFeature.AdditionalChannel_2,
-                        EModelFeature.AdditionalChannel_3,
-                        EModelFeature.AHJState,
-                        EModelFeature.AlarmState,
-                        EModelFeature.BlockEngine,
-                        EModelFeature.ServiceModeState,
-
-                        // Методы связи
-                        EModelFeature.GSM,
-
-                        // Показатели
-                        EModelFeature.EngineTemperature,
-                        EModelFeature.CarBattery,
-                        EModelFeature.PassengerCompartmentTemperature,
-                        EModelFeature.FuelLevel,
-
-                        // Ограничения
-                        EModelFeature.HasMessageTypes,
-
-                        EModelFeature.AddedChanel,
-
-                        EModelFeature.NeedNotification,
-
-                        EModelFeature.LastUpdateSystemData,
-                        EModelFeature.SystemApiV2,
-                        EModelFeature.GeofenceRadius,
-                        EModelFeature.Map,
-                        EModelFeature.GPS,
-                        EModelFeature.TrackBuilding,
-                        EModelFeature.AvailableSysFunction
-                    }
-                },
-                {
-                    EModelSystem.MRMUDESK3FCGSMPC6, new ModelSystemFeatures
-                    {
-                        // Стандартные возможности
-                        EModelFeature.OpenTrunk,
-                        EModelFeature.EngineState,
-                        EModelFeature.PreheatingState,
-                        EModelFeature.AdditionalChannel_1_State,
-                        EModelFeature.AdditionalChannel_2_State,
-                        EModelFeature.AdditionalChannel_3_State,
-                        EModelFeature.AdditionalChannel_1,
-                        EModelFeature.AdditionalChannel_2,
-                        EModelFeature.AdditionalChannel_3,
-                        EModelFeature.AHJState,
-                        EModelFeature.AlarmState,
-                        EModelFeature.BlockEngine,
-                        EModelFeature.ServiceModeState,
-
-                        // Методы связи
-                        EModelFeature.GSM,
-
-                        // Показатели
-                        EModelFeature.EngineTemperature,
-                        EModelFeature.CarBattery,
-                        EModelFeature.PassengerCompartmentTemperature,
-                        EModelFeature.FuelLevel,
-
-                        // Ограничения
-                        EModelFeature.HasMessageTypes,
-
-                        EModelFeature.AddedChanel,
-
-                        EModelFeature.NeedNotification,
-
-                        EModelFeature.LastUpdateSystemData,
-                        EModelFeature.SystemApiV2,
-                        EModelFeature.GeofenceRadius,
-                        EModelFeature.Map,
-                        EModelFeature.GPS,
-                        EModelFeature.TrackBuilding,
-                        EModelFeature.AvailableSysFunction
-                    }
-                },
-                {
-                    EModelSystem.MRMUDESK3FCGSMGPSPC6, new ModelSystemFeatures
-                    {
-                        // Стандартные возможности
-                        EModelFeature.OpenTrunk,
-                        EModelFeature.EngineState,
-                        EModelFeature.PreheatingState,
-                        EModelFeature.AdditionalChannel_1_State,
-                        EModelFeature.AdditionalChannel_2_State,
-                        EModelFeature.AdditionalChannel_3_State,
-                        EModelFeature.AdditionalChannel_1,
-                        EModelFeature.AdditionalChannel_2,
-                        EModelFeature.AdditionalChannel_3,
-                        EModelFeature.AHJState,
-                        EModelFeature.AlarmState,
-                        EModelFeature.BlockEngine,
-                        EModelFeature.ServiceModeState,
-
-                        // Методы связи
-                        EModelFeature.GSM,
-
-                        // Показатели
-                        EModelFeature.EngineTemperature,
-                        EModelFeature.CarBattery,
-                        EModelFeature.PassengerCompartmentTemperature,
-                        EModelFeature.FuelLevel,
-
-                        // Ограничения
-                        EModelFeature.HasMessageTypes,
-
-                        EModelFeature.AddedChanel,
-
-                        EModelFeature.NeedNotification,
-
-                        EModelFeature.LastUpdateSystemData,
-                        EModelFeature.SystemApiV2,
-                        EModelFeature.GeofenceRadius,
-                        EModelFeature.Map,
-                        EModelFeature.GPS,
-                        EModelFeature.TrackBuilding,
-                        EModelFeature.AvailableSysFunction
-                    }
-                },
-                {
-                    EModelSystem.MRMUDESK3FCARCPC6, new ModelSystemFeatures
+                    EModelSystem.S80, new ModelSystemFeatures
                     {
                         // Стандартные возможности
                         EModelFeature.OpenTrunk,
@@ -743,7 +525,225 @@ namespace MagnuM.Services.SystemModelSwitch
                     }
                 },
                 {
-                    EModelSystem.MRMUDESK3FCGPSARCPC6, new ModelSystemFeatures
+                    EModelSystem.iL10, new ModelSystemFeatures
+                    {
+                        // Стандартные возможности
+                        EModelFeature.OpenTrunk,
+                        EModelFeature.EngineState,
+                        EModelFeature.PreheatingState,
+                        EModelFeature.AdditionalChannel_1_State,
+                        EModelFeature.AdditionalChannel_2_State,
+                        EModelFeature.AdditionalChannel_3_State,
+                        EModelFeature.AdditionalChannel_1,
+                        EModelFeature.AdditionalChannel_2,
+                        EModelFeature.AdditionalChannel_3,
+                        EModelFeature.AHJState,
+                        EModelFeature.AlarmState,
+                        EModelFeature.BlockEngine,
+                        EModelFeature.ServiceModeState,
+
+                        // Методы связи
+                        EModelFeature.GSM,
+
+                        // Показатели
+                        EModelFeature.EngineTemperature,
+                        EModelFeature.CarBattery,
+                        EModelFeature.PassengerCompartmentTemperature,
+                        EModelFeature.FuelLevel,
+
+                        // Ограничения
+                        EModelFeature.HasMessageTypes,
+
+                        EModelFeature.AddedChanel,
+
+                        EModelFeature.NeedNotification,
+
+                        EModelFeature.LastUpdateSystemData,
+                        EModelFeature.SystemApiV2,
+                        EModelFeature.GeofenceRadius,
+                        EModelFeature.Map,
+                        EModelFeature.GPS,
+                        EModelFeature.TrackBuilding,
+                        EModelFeature.AvailableSysFunction
+                    }
+                },
+                {
+                    EModelSystem.iL20, new ModelSystemFeatures
+                    {
+                        // Стандартные возможности
+                        EModelFeature.OpenTrunk,
+                        EModelFeature.EngineState,
+                        EModelFeature.PreheatingState,
+                        EModelFeature.AdditionalChannel_1_State,
+                        EModelFeature.AdditionalChannel_2_State,
+                        EModelFeature.AdditionalChannel_3_State,
+                        EModelFeature.AdditionalChannel_1,
+                        EModelFeature.AdditionalChannel_2,
+                        EModelFeature.AdditionalChannel_3,
+                        EModelFeature.AHJState,
+                        EModelFeature.AlarmState,
+                        EModelFeature.BlockEngine,
+                        EModelFeature.ServiceModeState,
+
+                        // Методы связи
+                        EModelFeature.GSM,
+
+                        // Показатели
+                        EModelFeature.EngineTemperature,
+                        EModelFeature.CarBattery,
+                        EModelFeature.PassengerCompartmentTemperature,
+                        EModelFeature.FuelLevel,
+
+                        // Ограничения
+                        EModelFeature.HasMessageTypes,
+
+                        EModelFeature.AddedChanel,
+
+                        EModelFeature.NeedNotification,
+
+                        EModelFeature.LastUpdateSystemData,
+                        EModelFeature.SystemApiV2,
+                        EModelFeature.GeofenceRadius,
+                        EModelFeature.Map,
+                        EModelFeature.GPS,
+                        EModelFeature.TrackBuilding,
+                        EModelFeature.AvailableSysFunction
+                    }
+                },
+                {
+                    EModelSystem.iX10, new ModelSystemFeatures
+                    {
+                        // Стандартные возможности
+                        EModelFeature.OpenTrunk,
+                        EModelFeature.EngineState,
+                        EModelFeature.PreheatingState,
+                        EModelFeature.AdditionalChannel_1_State,
+                        EModelFeature.AdditionalChannel_2_State,
+                        EModelFeature.AdditionalChannel_3_State,
+                        EModelFeature.AdditionalChannel_1,
+                        EModelFeature.AdditionalChannel_2,
+                        EModelFeature.AdditionalChannel_3,
+                        EModelFeature.AHJState,
+                        EModelFeature.AlarmState,
+                        EModelFeature.BlockEngine,
+                        EModelFeature.ServiceModeState,
+
+                        // Методы связи
+                        EModelFeature.GSM,
+
+                        // Показатели
+                        EModelFeature.EngineTemperature,
+                        EModelFeature.CarBattery,
+                        EModelFeature.PassengerCompartmentTemperature,
+                        EModelFeature.FuelLevel,
+
+                        // Ограничения
+                        EModelFeature.HasMessageTypes,
+
+                        EModelFeature.AddedChanel,
+
+                        EModelFeature.NeedNotification,
+
+                        EModelFeature.LastUpdateSystemData,
+                        EModelFeature.SystemApiV2,
+                        EModelFeature.GeofenceRadius,
+                        EModelFeature.Map,
+                        EModelFeature.GPS,
+                        EModelFeature.TrackBuilding,
+                        EModelFeature.AvailableSysFunction
+                    }
+                },
+                {
+                    EModelSystem.iX20, new ModelSystemFeatures
+                    {
+                        // Стандартные возможности
+                        EModelFeature.OpenTrunk,
+                        EModelFeature.EngineState,
+                        EModelFeature.PreheatingState,
+                        EModelFeature.AdditionalChannel_1_State,
+                        EModelFeature.AdditionalChannel_2_State,
+                        EModelFeature.AdditionalChannel_3_State,
+                        EModelFeature.AdditionalChannel_1,
+                        EModelFeature.AdditionalChannel_2,
+                        EModelFeature.AdditionalChannel_3,
+                        EModelFeature.AHJState,
+                        EModelFeature.AlarmState,
+                        EModelFeature.BlockEngine,
+                        EModelFeature.ServiceModeState,
+
+                        // Методы связи
+                        EModelFeature.GSM,
+
+                        // Показатели
+                        EModelFeature.EngineTemperature,
+                        EModelFeature.CarBattery,
+                        EModelFeature.PassengerCompartmentTemperature,
+                        EModelFeature.FuelLevel,
+
+                        // Ограничения
+                        EModelFeature.HasMessageTypes,
+
+                        EModelFeature.AddedChanel,
+
+                        EModelFeature.NeedNotification,
+
+                        EModelFeature.LastUpdateSystemData,
+                        EModelFeature.SystemApiV2,
+                        EModelFeature.GeofenceRadius,
+                        EModelFeature.Map,
+                        EModelFeature.GPS,
+                        EModelFeature.TrackBuilding,
+                        EModelFeature.AvailableSysFunction
+                    }
+                },
+                {
+                    EModelSystem.iS40, new ModelSystemFeatures
+                    {
+                        // Стандартные возможности
+                        EModelFeature.OpenTrunk,
+                        EModelFeature.EngineState,
+                        EModelFeature.PreheatingState,
+                        EModelFeature.AdditionalChannel_1_State,
+                        EModelFeature.AdditionalChannel_2_State,
+                        EModelFeature.AdditionalChannel_3_State,
+                        EModelFeature.AdditionalChannel_1,
+                        EModelFeature.AdditionalChannel_2,
+                        EModelFeature.AdditionalChannel_3,
+                        EModelFeature.AHJState,
+                        EModelFeature.AlarmState,
+                        EModelFeature.BlockEngine,
+                        EModelFeature.ServiceModeState,
+
+                        // Методы связи
+                        EModelFeature.GSM,
+                        EModelFeature.GPS,
+
+                        // Показатели
+                        EModelFeature.EngineTemperature,
+                        EModelFeature.CarBattery,
+                        EModelFeature.PassengerCompartmentTemperature,
+                        EModelFeature.FuelLevel,
+
+                        // Ограничения
+                        EModelFeature.HasMessageTypes,
+                        EModelFeature.IsEngineTurnedOn,
+
+                        EModelFeature.AddedChanel,
+
+                        EModelFeature.NeedNotification,
+
+                        EModelFeature.AutoRunEngine,
+
+                        EModelFeature.TrackBuilding,
+                        EModelFeature.LastUpdateSystemData,
+                        EModelFeature.Map,
+                        EModelFeature.SystemApiV2,
+                        EModelFeature.GeofenceRadius,
+                        EModelFeature.AvailableSysFunction
+                    }
+                },
+                {
+                    EModelSystem.iS80, new ModelSystemFeatures
                     {
                         // Стандартные возможности
                         EModelFeature.OpenTrunk,
