@@ -158,14 +158,17 @@ namespace MagnuM.Host
         public const int Width = 360;
         public const int Height = 640;
 
+        private static bool _ready;
+
         public static UiLoop Loop { get; set; }
 
         public static void Init()
         {
-            if (Device.PlatformServices is Platform)
+            if (_ready)
             {
                 return;
             }
+            _ready = true;
             Device.PlatformServices = new Platform();
             Device.Info = new PhoneInfo();
             Device.SetIdiom(TargetIdiom.Phone);

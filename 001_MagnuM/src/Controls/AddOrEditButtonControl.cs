@@ -3,6 +3,7 @@ using System.Windows.Input;
 using MagnuM.Enums;
 using MagnuM.Helpers;
 using MagnuM.Resources.Strings;
+using Strings = MagnuM.Resources.Strings;
 using Xamarin.Forms;
 
 namespace MagnuM.Controls

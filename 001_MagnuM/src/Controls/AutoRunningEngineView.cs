@@ -1,5 +1,6 @@
 using System;
 using MagnuM.Resources;
+using Strings = MagnuM.Resources.Strings;
 using Xamarin.Forms;
 using NControl.Controls;
 using MagnuM.ViewModels;

@@ -30,7 +30,7 @@ namespace MagnuM.Controls
         /// </summary>
         public static readonly BindableProperty DisplayedValueProperty = BindableProperty.Create(
             propertyName: nameof(DisplayedValue),
-            returnType: typeof(EAutorunType),
+            returnType: typeof(object),
             declaringType: typeof(ButtonWithArrowForPicker),
             defaultValue: EAutorunType.ByTime,
             defaultBindingMode: BindingMode.TwoWay);
@@ -43,7 +43,7 @@ namespace MagnuM.Controls
 
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(
             propertyName: nameof(ItemsSource),
-            returnType: typeof(IList<EAutorunType>),
+            returnType: typeof(System.Collections.IList),
             declaringType: typeof(ButtonWithArrowForPicker));
         #endregion
 
@@ -59,9 +59,9 @@ namespace MagnuM.Controls
             set => SetValue(TitleProperty, value);
         }
 
-        public EAutorunType DisplayedValue
+        public object DisplayedValue
         {
-            get => (EAutorunType)GetValue(DisplayedValueProperty);
+            get => GetValue(DisplayedValueProperty);
             set => SetValue(DisplayedValueProperty, value);
         }
 
@@ -71,16 +71,25 @@ namespace MagnuM.Controls
             set => SetValue(EnablePickerProperty, value);
         }
 
-        public IList<EAutorunType> ItemsSource
+        public System.Collections.IList ItemsSource
         {
-            get => (IList<EAutorunType>)GetValue(ItemsSourceProperty);
+            get => (System.Collections.IList)GetValue(ItemsSourceProperty);
             set => SetValue(ItemsSourceProperty, value);
         }
 
         private ExtendedPicker _picker;
 
-        public ButtonWithArrowForPicker()
+        public ButtonWithArrowForPicker() : this(new EScheduleTypeConverter(), EAutorunType.ByTime)
         {
+        }
+
+        /// <summary>
+        /// Shows value and the picker items through converter, e.g. a DayOfWeek through
+        /// DayOfWeekConverter.
+        /// </summary>
+        public ButtonWithArrowForPicker(IValueConverter converter, object value)
+        {
+            DisplayedValue = value;
             Padding = new Thickness(1);
             BackgroundColor = StyleManager.GetAppResource<Color>(Theme.Colors.dark.ToString());
 
@@ -108,7 +117,7 @@ namespace MagnuM.Controls
             };
             // This uses the same converter as the picker's ItemDisplayBinding, so the button text
             // matches the chosen list entry.
-            labelButton.SetBinding(Label.TextProperty, DisplayedValueProperty.PropertyName, converter: new EScheduleTypeConverter());
+            labelButton.SetBinding(Label.TextProperty, DisplayedValueProperty.PropertyName, converter: converter);
 
             Image image = new Image
             {
@@ -131,7 +140,7 @@ namespace MagnuM.Controls
 
             picker.SetBinding(Picker.ItemsSourceProperty, ItemsSourceProperty.PropertyName);
             // The path "." passes each enum item itself to the converter to produce its list text.
-            picker.ItemDisplayBinding = new Binding(".", BindingMode.Default, new EScheduleTypeConverter());
+            picker.ItemDisplayBinding = new Binding(".", BindingMode.Default, converter);
             picker.SetBinding(VisualElement.IsEnabledProperty, EnablePickerProperty.PropertyName);
             picker.SetBinding(Picker.SelectedItemProperty, DisplayedValueProperty.PropertyName, BindingMode.TwoWay);
 

@@ -4,6 +4,7 @@ using MagnuM.Converters;
 using MagnuM.Helpers;
 using MagnuM.Objects;
 using MagnuM.Resources;
+using Strings = MagnuM.Resources.Strings;
 using Xamarin.Forms;
 
 namespace MagnuM.Controls

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using MagnuM.ProjConstants;
 using MagnuM.Resources;
+using Strings = MagnuM.Resources.Strings;
 using MagnuM.Helpers;
 using System;
 using System.Collections.Generic;

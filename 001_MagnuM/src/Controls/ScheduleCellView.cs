@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Windows.Input;
+using MagnuM.Converters;
 using MagnuM.Enums;
 using MagnuM.Helpers;
 using Xamarin.Forms;
@@ -94,15 +95,15 @@ namespace MagnuM.Controls
 					days.Enqueue(days.Dequeue());
 				}
 
-				var weekDayPicker = new ButtonForPicker
+				var weekDayPicker = new ButtonWithArrowForPicker(new DayOfWeekConverter { Abbreviated = true }, DayOfWeek.Sunday)
 				{
-					Title = Resources.Strings.General.Schedule,
+					Title = global::MagnuM.Resources.Strings.General.Schedule,
 					WidthRequest = 40,
 					ItemsSource = days.ToArray(),
 					HorizontalOptions = LayoutOptions.EndAndExpand,
 					EnablePicker = true
 				};
-				weekDayPicker.SetBinding(ButtonForPicker.DisplayedValueProperty, "WeekDay", BindingMode.TwoWay);
+				weekDayPicker.SetBinding(ButtonWithArrowForPicker.DisplayedValueProperty, "WeekDay", BindingMode.TwoWay);
 
 				var timePicker = new ButtonTimePicker
 				{
@@ -134,7 +135,7 @@ namespace MagnuM.Controls
 
 				_deleteLebel = new Label
 				{
-					Text = Resources.Strings.General.Delete,
+					Text = global::MagnuM.Resources.Strings.General.Delete,
 					TextColor = StyleManager.GetAppResource<Color>("white"),
 					FontSize = StyleManager.GetAppResource<double>("FontSize_15"),
 					BackgroundColor = StyleManager.GetAppResource<Color>("tomato"),

@@ -4,6 +4,8 @@ namespace MagnuM.Helpers
 {
     public static class StyleManager
     {
+        public const string DefaultButtonStyle = "DefaultButtonStyle";
+
         /// <summary>
         /// Throws if the key is absent or the stored value is not of type T.
         /// </summary>

@@ -5,6 +5,7 @@ using MagnuM.Enums;
 using MagnuM.Helpers;
 using MagnuM.Models;
 using MagnuM.Resources;
+using Strings = MagnuM.Resources.Strings;
 using MagnuM.Services.SystemManager;
 using MagnuM.Services.SystemModelSwitch;
 using MagnuM.Services.SystemSetup;

@@ -7,6 +7,7 @@ using MagnuM.Enums;
 using MagnuM.Helpers;
 using MagnuM.Models.AutomaticEngineStart;
 using MagnuM.Resources;
+using Strings = MagnuM.Resources.Strings;
 using MagnuM.Services.SystemManager;
 using Prism.Navigation;
 using System.Collections.ObjectModel;

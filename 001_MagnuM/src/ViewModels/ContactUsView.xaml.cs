@@ -6,6 +6,7 @@ using MagnuM.Services.ContactUs;
 using Prism.Navigation;
 using Xamarin.Forms;
 using MagnuM.Resources;
+using Strings = MagnuM.Resources.Strings;
 
 namespace MagnuM.ViewModels
 {

@@ -8,6 +8,7 @@ using MagnuM.Helpers;
 using MagnuM.Models;
 using MagnuM.ProjConstants;
 using MagnuM.Resources;
+using Strings = MagnuM.Resources.Strings;
 using MagnuM.Services.SystemManager;
 using MagnuM.Services.SystemModelSwitch;
 using Prism.Navigation;

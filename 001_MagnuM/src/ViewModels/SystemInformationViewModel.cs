@@ -7,6 +7,7 @@ using MagnuM.Helpers;
 using MagnuM.Models;
 using MagnuM.Services.SystemManager;
 using MagnuM.Resources;
+using Strings = MagnuM.Resources.Strings;
 using Prism.Navigation;
 
 namespace MagnuM.ViewModels

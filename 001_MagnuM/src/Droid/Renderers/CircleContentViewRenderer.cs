@@ -4,6 +4,7 @@ using MagnuM.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(CircleContentView), typeof(MagnuM.Droid.Renderers.CircleContentViewRenderer))]
 namespace MagnuM.Droid.Renderers
 {
     /// <summary>

@@ -8,6 +8,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AColor = Android.Graphics.Color;
 
+[assembly: ExportRenderer(typeof(ExtendedBorderEditor), typeof(MagnuM.Droid.Renderers.ExtendedBorderEditorRenderer))]
 namespace MagnuM.Droid.Renderers
 {
     /// <summary>

@@ -9,6 +9,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using XColor = Xamarin.Forms.Color;
 
+[assembly: ExportRenderer(typeof(ExtendedSwitch), typeof(MagnuM.Droid.Renderers.ExtendedSwitchRenderer))]
 namespace MagnuM.Droid.Renderers
 {
     /// <summary>

@@ -4,6 +4,7 @@ using MagnuM.Controls;
 using NGraphics;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(GestureBoxViewRecognizer), typeof(MagnuM.Droid.Renderers.GestureBoxViewRecognizerRenderer))]
 namespace MagnuM.Droid.Renderers
 {
     /// <summary>
