@@ -169,6 +169,8 @@ namespace MagnuM.Host
                 return;
             }
             _ready = true;
+            // The app keeps its database in MyDocuments, which a phone always has.
+            Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
             Device.PlatformServices = new Platform();
             Device.Info = new PhoneInfo();
             Device.SetIdiom(TargetIdiom.Phone);

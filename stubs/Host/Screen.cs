@@ -34,11 +34,12 @@ namespace MagnuM.Host
         }
 
         /// <summary>
-        /// What the renderers do: lay out the shown pages and send Appearing/Disappearing.
+        /// What the renderers do: enable and lay out the shown pages, send Appearing/Disappearing.
         /// </summary>
         private void SyncPages()
         {
-            bool Synced() => Roots().All(r => r.Bounds == Full && Leaf(r).Width > 0) && Roots().Select(Leaf).SequenceEqual(_appeared);
+            bool Synced() => Roots().All(r => r.Bounds == Full && Tree(r).All(e => !(e is VisualElement v) || v.IsPlatformEnabled))
+                && Roots().Select(Leaf).SequenceEqual(_appeared);
             if (Synced())
             {
                 return;
@@ -51,9 +52,17 @@ namespace MagnuM.Host
                 {
                     gone.SendDisappearing();
                 }
-                foreach (Page page in roots.Concat(leaves).Where(p => p.Bounds != Full))
+                foreach (Page root in roots)
                 {
-                    page.Layout(Full);
+                    foreach (VisualElement v in Tree(root).OfType<VisualElement>())
+                    {
+                        v.IsPlatformEnabled = true;
+                    }
+                    if (root.Bounds == Full)
+                    {
+                        root.ForceLayout();
+                    }
+                    root.Layout(Full);
                 }
                 foreach (Page come in leaves.Except(_appeared))
                 {
@@ -62,6 +71,8 @@ namespace MagnuM.Host
                 _appeared = leaves;
             });
         }
+
+        private static IEnumerable<Element> Tree(Element element) => element.LogicalChildren.SelectMany(Tree).Prepend(element);
 
         private string Render()
         {
@@ -74,18 +85,30 @@ namespace MagnuM.Host
                 {
                     Add(0, "toolbar", tool.Text, tool, ((IMenuItemController)tool).Activate);
                 }
-                Walk(page, 0, null);
+                Walk(page, 0, null, Point.Zero);
             }
             AddDialogs();
             int n = 0;
             return string.Join("\n", _items.Select(i => i.Depth < 0 ? i.Name : $"[{++n}] {i}"));
         }
 
-        private void Walk(Element element, int depth, Item owner)
+        /// <summary>
+        /// Shows the element and its children when visible; origin is its parent's place on the screen.
+        /// </summary>
+        private void Walk(Element element, int depth, Item owner, Point origin)
         {
-            if (element is VisualElement v && (!v.IsVisible || OffScreen(v) || v.Opacity <= 0 && !(v is Picker || v is DatePicker || v is TimePicker)))
+            if (element is VisualElement v)
             {
-                return;
+                origin = origin.Offset(v.X + v.TranslationX, v.Y + v.TranslationY);
+                if (!v.IsVisible || v.Opacity <= 0 && !(v is Picker || v is DatePicker || v is TimePicker)
+                    || v.Width > 0 && (origin.X + v.Width <= 0 || origin.X >= Platform.Width || origin.Y + v.Height <= 0))
+                {
+                    return;
+                }
+                if (v is ScrollView scroll)
+                {
+                    origin = origin.Offset(-scroll.ScrollX, -scroll.ScrollY);
+                }
             }
             _shown.Add(element);
             switch (element)
@@ -129,7 +152,7 @@ namespace MagnuM.Host
                         Show(item, depth, (cell as TextCell)?.Detail, false);
                         if (cell is ViewCell viewCell && viewCell.View != null)
                         {
-                            Walk(viewCell.View, depth + 1, item);
+                            Walk(viewCell.View, depth + 1, item, Point.Zero);
                         }
                     }
                     return;
@@ -144,7 +167,7 @@ namespace MagnuM.Host
             }
             foreach (Element child in element.LogicalChildren)
             {
-                Walk(child, depth, owner);
+                Walk(child, depth, owner, origin);
             }
         }
 
@@ -175,16 +198,6 @@ namespace MagnuM.Host
                 };
             }
             return null;
-        }
-
-        private static bool OffScreen(VisualElement v)
-        {
-            if (v.TranslationX == 0 && v.TranslationY == 0 || !(v.Parent is VisualElement parent) || parent.Width <= 0)
-            {
-                return false;
-            }
-            var bounds = new Rectangle(v.X + v.TranslationX, v.Y + v.TranslationY, v.Width, v.Height);
-            return !bounds.IntersectsWith(new Rectangle(0, 0, parent.Width, parent.Height));
         }
 
         private static string ImageName(ImageSource source) => source is FileImageSource file ? "(" + file.File + ")" : source == null ? null : "(" + source.GetType().Name + ")";

@@ -13,6 +13,7 @@ using Prism.Navigation;
 using Prism.Unity;
 using Rg.Plugins.Popup.Services;
 using TK.CustomMap;
+using TK.CustomMap.Overlays;
 using Unity;
 using Xamarin.Forms;
 

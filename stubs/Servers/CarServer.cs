@@ -141,11 +141,14 @@ namespace MagnuM.Servers
                 catch (IOException)
                 {
                 }
-                Console.WriteLine("car: connection closed");
+                finally
+                {
+                    Console.WriteLine("car: connection closed");
+                }
             }
         }
 
-        void Apply(NetworkStream stream, string key, Car car, string name, string value)
+        static void Apply(NetworkStream stream, string key, Car car, string name, string value)
         {
             if (name == "PING")
             {
@@ -287,7 +290,7 @@ namespace MagnuM.Servers
             {
                 using var aes = Cipher(key);
                 string text = Encoding.UTF8.GetString(aes.DecryptCbc(Convert.FromBase64String(line), new byte[16], PaddingMode.Zeros)).TrimEnd('\0', ' ');
-                return text.All(c => c >= ' ' && c <= '~') ? text : null;
+                return text.All(c => !char.IsControl(c) && c != '\uFFFD') ? text : null;
             }
             catch (Exception e) when (e is FormatException || e is CryptographicException)
             {
