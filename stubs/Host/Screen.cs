@@ -10,6 +10,7 @@ namespace MagnuM.Host
 {
     public sealed partial class Phone
     {
+        private const double Below = 1e6;
         private static readonly Rectangle Full = new Rectangle(0, 0, Platform.Width, Platform.Height);
         private List<Item> _items = new List<Item>();
         private List<Element> _shown = new List<Element>();
@@ -85,7 +86,7 @@ namespace MagnuM.Host
                 {
                     Add(0, "toolbar", tool.Text, tool, ((IMenuItemController)tool).Activate);
                 }
-                Walk(page, 0, null, Point.Zero);
+                Walk(page, 0, null, Point.Zero, new Rectangle(0, 0, Platform.Width, Below));
             }
             AddDialogs();
             int n = 0;
@@ -93,21 +94,27 @@ namespace MagnuM.Host
         }
 
         /// <summary>
-        /// Shows the element and its children when visible; origin is its parent's place on the screen.
+        /// Shows the element and its children when visible: inside the area its parents leave it,
+        /// in screen units from origin (area runs on downwards, where a scroll would reach).
         /// </summary>
-        private void Walk(Element element, int depth, Item owner, Point origin)
+        private void Walk(Element element, int depth, Item owner, Point origin, Rectangle area)
         {
             if (element is VisualElement v)
             {
-                origin = origin.Offset(v.X + v.TranslationX, v.Y + v.TranslationY);
-                if (!v.IsVisible || v.Opacity <= 0 && !(v is Picker || v is DatePicker || v is TimePicker)
-                    || v.Width > 0 && (origin.X + v.Width <= 0 || origin.X >= Platform.Width || origin.Y + v.Height <= 0))
+                if (!v.IsVisible || v.Opacity <= 0 && !(v is Picker || v is DatePicker || v is TimePicker))
                 {
                     return;
                 }
-                if (v is ScrollView scroll)
+                if (v.Width >= 0 && v.Height >= 0)
                 {
-                    origin = origin.Offset(-scroll.ScrollX, -scroll.ScrollY);
+                    var place = new Rectangle(origin.X + v.X + v.TranslationX, origin.Y + v.Y + v.TranslationY, v.Width, v.Height);
+                    if (!place.IntersectsWith(area))
+                    {
+                        return;
+                    }
+                    area = Rectangle.Intersect(place, area);
+                    area.Height = Below;
+                    origin = place.Location.Offset(-(v as ScrollView)?.ScrollX ?? 0, -(v as ScrollView)?.ScrollY ?? 0);
                 }
             }
             _shown.Add(element);
@@ -120,7 +127,9 @@ namespace MagnuM.Host
                     Show(owner, depth, ImageName(image.Source), true);
                     return;
                 case Button button:
-                    Add(depth, "button", button.Text ?? ImageName(button.ImageSource), button, button.SendClicked, !button.IsEnabled);
+                    // A button without text or image lies over a row: the row's labels name it.
+                    string name = button.Text ?? ImageName(button.ImageSource) ?? string.Join(" | ", Tree(button.Parent).OfType<Label>().Select(l => l.Text).Where(t => !string.IsNullOrWhiteSpace(t)).Take(2));
+                    Add(depth, "button", name, button, button.SendClicked, !button.IsEnabled).Where = origin;
                     return;
                 case InputView input:
                     Add(depth, input is Editor ? "editor" : "entry", (input as Entry)?.Placeholder ?? (input as Editor)?.Placeholder, input, null, !input.IsEnabled).Value = input.Text ?? "";
@@ -152,7 +161,7 @@ namespace MagnuM.Host
                         Show(item, depth, (cell as TextCell)?.Detail, false);
                         if (cell is ViewCell viewCell && viewCell.View != null)
                         {
-                            Walk(viewCell.View, depth + 1, item, Point.Zero);
+                            Walk(viewCell.View, depth + 1, item, Point.Zero, new Rectangle(0, 0, Platform.Width, Below));
                         }
                     }
                     return;
@@ -164,10 +173,11 @@ namespace MagnuM.Host
             if (element is View view && Tapper(view) is Action tap)
             {
                 owner = Add(depth++, "tap", null, view, tap, !view.IsEnabled);
+                owner.Where = origin;
             }
             foreach (Element child in element.LogicalChildren)
             {
-                Walk(child, depth, owner, origin);
+                Walk(child, depth, owner, origin, area);
             }
         }
 
@@ -303,12 +313,13 @@ namespace MagnuM.Host
             public Action Tap;
             public bool Disabled;
             public string Value;
+            public Point Where;
             public readonly List<string> Texts = new List<string>();
             public readonly List<string> Images = new List<string>();
 
             public string Name => Texts.Count > 0 ? string.Join(" | ", Texts.Distinct().Take(4))
                 : Images.Count > 0 ? string.Join(" ", Images.Distinct().Take(2))
-                : Kind == "tap" ? "<" + Target.GetType().Name + ">" : "";
+                : Tap != null ? $"<{Target.GetType().Name} at {Where.X:0},{Where.Y:0}>" : "";
 
             public override string ToString() => new string(' ', 2 * Math.Min(Depth, 3)) + Kind + (Kind != null && Name != "" ? ": " : "") + Name
                 + (Value == null ? "" : " = " + Value) + (Disabled ? " (disabled)" : "");
