@@ -33,13 +33,21 @@ namespace MagnuM.Host
             Platform.Init();
             var phone = new Phone();
             Platform.Loop = phone._loop;
-            phone.OnUi(() =>
+            try
             {
-                Ticker.SetDefault(null);
-                ResetStandIns();
-                phone._toastBase = ToastCount();
-                CreateApp().SendStart();
-            });
+                phone.OnUi(() =>
+                {
+                    Ticker.SetDefault(null);
+                    ResetStandIns();
+                    phone._toastBase = ToastCount();
+                    CreateApp().SendStart();
+                });
+            }
+            catch
+            {
+                phone._loop.Stop();
+                throw;
+            }
             phone.Every(100, phone.SyncPages);
             phone.Every(500, () =>
             {
@@ -88,7 +96,7 @@ namespace MagnuM.Host
                     OnUi(() => Find(arg, i => i.Tap != null).Tap());
                     break;
                 case "type":
-                    OnUi(() => Type((InputView)Find(arg, i => i.Target is InputView).Target, rest));
+                    OnUi(() => Type((InputView)Find(arg, i => i.Target is InputView).Target, rest.Trim('"')));
                     break;
                 case "toggle":
                     OnUi(() => { var s = (Switch)Find(arg, i => i.Target is Switch).Target; s.IsToggled = !s.IsToggled; });
@@ -128,6 +136,7 @@ namespace MagnuM.Host
         /// </summary>
         public void Dispose()
         {
+            Changed = null;
             try
             {
                 OnUi(StopApp);

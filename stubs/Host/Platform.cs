@@ -164,13 +164,13 @@ namespace MagnuM.Host
 
         public static void Init()
         {
+            // The app keeps its database in MyDocuments, which a phone always has.
+            Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
             if (_ready)
             {
                 return;
             }
             _ready = true;
-            // The app keeps its database in MyDocuments, which a phone always has.
-            Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
             Device.PlatformServices = new Platform();
             Device.Info = new PhoneInfo();
             Device.SetIdiom(TargetIdiom.Phone);

@@ -15,6 +15,7 @@ namespace MagnuM.Host
         private List<Item> _items = new List<Item>();
         private List<Element> _shown = new List<Element>();
         private List<Page> _appeared = new List<Page>();
+        private int _covered;
 
         /// <summary>
         /// The page filling the screen (top modal, else MainPage) and the top popup over it.
@@ -79,23 +80,45 @@ namespace MagnuM.Host
         {
             _items = new List<Item>();
             _shown = new List<Element>();
+            _covered = int.MaxValue;
             foreach (Page page in Roots().Select(Leaf).Reverse())
             {
+                _covered = _items.Count == 0 ? int.MaxValue : _items.Count;
                 Add(-1, "==", "== " + page.GetType().Name + (string.IsNullOrEmpty(page.Title) ? "" : ": " + page.Title) + " ==");
                 foreach (ToolbarItem tool in page.ToolbarItems)
                 {
                     Add(0, "toolbar", tool.Text, tool, ((IMenuItemController)tool).Activate);
                 }
-                Walk(page, 0, null, Point.Zero, new Rectangle(0, 0, Platform.Width, Below));
+                Walk(page, 0, null, Point.Zero, Full);
             }
             AddDialogs();
+            // Short sibling elements of one kind (tabs, calendar days, dialog buttons) share a line.
+            var lines = new List<string>();
+            Item previous = null;
             int n = 0;
-            return string.Join("\n", _items.Select(i => i.Depth < 0 ? i.Name : $"[{++n}] {i}"));
+            foreach (Item item in _items)
+            {
+                if (item.Depth < 0)
+                {
+                    lines.Add(item.Name);
+                }
+                else if (previous?.Group != null && item.Group == previous.Group && item.Kind == previous.Kind && item.Depth == previous.Depth
+                    && item.Value == null && item.Name.Length <= 12 && previous.Name.Length <= 12 && lines[^1].Length < 90)
+                {
+                    lines[^1] += $"  [{++n}] {item.Name}" + (item.Disabled ? " (disabled)" : "");
+                }
+                else
+                {
+                    lines.Add($"[{++n}] {item}");
+                }
+                previous = item.Depth < 0 || item.Kind == null ? null : item;
+            }
+            return string.Join("\n", lines);
         }
 
         /// <summary>
         /// Shows the element and its children when visible: inside the area its parents leave it,
-        /// in screen units from origin (area runs on downwards, where a scroll would reach).
+        /// in screen units from origin (inside a scroll view, the area runs on downwards).
         /// </summary>
         private void Walk(Element element, int depth, Item owner, Point origin, Rectangle area)
         {
@@ -108,12 +131,15 @@ namespace MagnuM.Host
                 if (v.Width >= 0 && v.Height >= 0)
                 {
                     var place = new Rectangle(origin.X + v.X + v.TranslationX, origin.Y + v.Y + v.TranslationY, v.Width, v.Height);
-                    if (!place.IntersectsWith(area))
+                    if (v.Width == 0 || v.Height == 0 || !place.IntersectsWith(area))
                     {
                         return;
                     }
                     area = Rectangle.Intersect(place, area);
-                    area.Height = Below;
+                    if (v is ScrollView)
+                    {
+                        area.Height = Below;
+                    }
                     origin = place.Location.Offset(-(v as ScrollView)?.ScrollX ?? 0, -(v as ScrollView)?.ScrollY ?? 0);
                 }
             }
@@ -121,10 +147,10 @@ namespace MagnuM.Host
             switch (element)
             {
                 case Label label:
-                    Show(owner, depth, label.FormattedText?.ToString() ?? label.Text, false);
+                    Show(label, owner, depth, label.FormattedText?.ToString() ?? label.Text, false);
                     return;
                 case Image image:
-                    Show(owner, depth, ImageName(image.Source), true);
+                    Show(image, owner, depth, ImageName(image.Source), true);
                     return;
                 case Button button:
                     // A button without text or image lies over a row: the row's labels name it.
@@ -132,7 +158,9 @@ namespace MagnuM.Host
                     Add(depth, "button", name, button, button.SendClicked, !button.IsEnabled).Where = origin;
                     return;
                 case InputView input:
-                    Add(depth, input is Editor ? "editor" : "entry", (input as Entry)?.Placeholder ?? (input as Editor)?.Placeholder, input, null, !input.IsEnabled).Value = input.Text ?? "";
+                    // Without a placeholder, the label just above names the field.
+                    string field = (input as Entry)?.Placeholder ?? (input as Editor)?.Placeholder ?? _items.TakeLast(3).LastOrDefault(i => i.Kind == null)?.Name;
+                    Add(depth, input is Editor ? "editor" : "entry", field, input, null, !input.IsEnabled).Value = input.Text ?? "";
                     return;
                 case Switch toggle:
                     Add(depth, "switch", null, toggle, null, !toggle.IsEnabled).Value = toggle.IsToggled ? "on" : "off";
@@ -150,7 +178,7 @@ namespace MagnuM.Host
                     Add(depth, "time", null, time, null, !time.IsEnabled).Value = time.Time.ToString(@"hh\:mm");
                     return;
                 case ActivityIndicator busy:
-                    Show(owner, depth, busy.IsRunning ? "(busy)" : null, false);
+                    Show(busy, owner, depth, busy.IsRunning ? "(busy)" : null, false);
                     return;
                 case ListView list:
                     int index = 0;
@@ -158,7 +186,7 @@ namespace MagnuM.Host
                     {
                         int row = index++;
                         Item item = Add(depth, "row", (cell as TextCell)?.Text, cell, () => list.NotifyRowTapped(row, cell));
-                        Show(item, depth, (cell as TextCell)?.Detail, false);
+                        Show(cell, item, depth, (cell as TextCell)?.Detail, false);
                         if (cell is ViewCell viewCell && viewCell.View != null)
                         {
                             Walk(viewCell.View, depth + 1, item, Point.Zero, new Rectangle(0, 0, Platform.Width, Below));
@@ -172,7 +200,7 @@ namespace MagnuM.Host
             }
             if (element is View view && Tapper(view) is Action tap)
             {
-                owner = Add(depth++, "tap", null, view, tap, !view.IsEnabled);
+                owner = Add(depth++, "tap", null, view, tap, !view.IsEnabled || view.InputTransparent);
                 owner.Where = origin;
             }
             foreach (Element child in element.LogicalChildren)
@@ -186,10 +214,6 @@ namespace MagnuM.Host
         /// </summary>
         private static Action Tapper(View view)
         {
-            if (view.InputTransparent)
-            {
-                return null;
-            }
             TapGestureRecognizer gesture = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
             if (gesture != null)
             {
@@ -213,27 +237,33 @@ namespace MagnuM.Host
         private static string ImageName(ImageSource source) => source is FileImageSource file ? "(" + file.File + ")" : source == null ? null : "(" + source.GetType().Name + ")";
 
         /// <summary>
-        /// Text inside a tappable or a row names it; elsewhere it is a line of its own.
+        /// Text inside a tappable or a row names it; elsewhere an icon or a short text joins its neighbour's line.
         /// </summary>
-        private void Show(Item owner, int depth, string text, bool image)
+        private void Show(Element element, Item owner, int depth, string text, bool image)
         {
+            Item last = _items.LastOrDefault();
             if (string.IsNullOrWhiteSpace(text))
             {
                 return;
             }
-            if (owner == null)
+            if (owner != null)
             {
-                Add(depth, image ? "image" : null, text);
+                (image ? owner.Images : owner.Texts).Add(text);
+            }
+            else if (last != null && last.Kind == null && last.Depth == depth && last.Group == element.Parent && last.Name.Length + text.Length < 60
+                && (image || text.Length <= 3 || last.Texts.All(t => t.StartsWith('(') || t.Length <= 3)))
+            {
+                last.Texts.Add(text);
             }
             else
             {
-                (image ? owner.Images : owner.Texts).Add(text);
+                Add(depth, null, text, element);
             }
         }
 
         private Item Add(int depth, string kind, string text, object target = null, Action tap = null, bool disabled = false)
         {
-            var item = new Item { Depth = depth, Kind = kind, Target = target, Tap = tap, Disabled = disabled };
+            var item = new Item { Depth = depth, Kind = kind, Target = target, Group = (target as Element)?.Parent ?? target, Tap = tap, Disabled = disabled };
             if (!string.IsNullOrWhiteSpace(text))
             {
                 item.Texts.Add(text);
@@ -265,6 +295,10 @@ namespace MagnuM.Host
             if (!can(found))
             {
                 throw new ArgumentException($"element {key} ({found}) can't do that");
+            }
+            if (found.Kind != "dialog" && (_items.Any(i => i.Kind == "dialog" || i.Kind == "loading") || _items.IndexOf(found) >= _covered))
+            {
+                throw new InvalidOperationException($"element {key} is under a popup or dialog");
             }
             if (found.Disabled)
             {
@@ -310,6 +344,7 @@ namespace MagnuM.Host
             public int Depth;
             public string Kind;
             public object Target;
+            public object Group;
             public Action Tap;
             public bool Disabled;
             public string Value;
@@ -317,7 +352,8 @@ namespace MagnuM.Host
             public readonly List<string> Texts = new List<string>();
             public readonly List<string> Images = new List<string>();
 
-            public string Name => Texts.Count > 0 ? string.Join(" | ", Texts.Distinct().Take(4))
+            public string Name => Kind == null ? string.Join(" ", Texts)
+                : Texts.Count > 0 ? string.Join(" | ", Texts.Distinct().Take(4))
                 : Images.Count > 0 ? string.Join(" ", Images.Distinct().Take(2))
                 : Tap != null ? $"<{Target.GetType().Name} at {Where.X:0},{Where.Y:0}>" : "";
 

@@ -89,7 +89,7 @@ namespace MagnuM.Host
             {
                 return false;
             }
-            Add(depth, "map", null);
+            Add(depth, "map", map.MapType.ToString());
             foreach (TKCustomMapPin pin in map.Pins ?? Enumerable.Empty<TKCustomMapPin>())
             {
                 Add(depth + 1, "pin", $"{pin.Title} {pin.Subtitle} ({pin.Position.Latitude:0.#####}, {pin.Position.Longitude:0.#####})".Trim(), pin,
@@ -114,7 +114,7 @@ namespace MagnuM.Host
             }
             if (UserDialogs.LoadingText != null)
             {
-                Add(-1, null, "-- loading: " + UserDialogs.LoadingText);
+                Add(-1, "loading", "-- loading: " + UserDialogs.LoadingText);
             }
             foreach (string toast in UserDialogs.Toasts.Skip(_toastBase))
             {

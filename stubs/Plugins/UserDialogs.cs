@@ -42,7 +42,7 @@ namespace Acr.UserDialogs
 
         public IDisposable Loading(string title = null)
         {
-            SetLoadingText(title);
+            SetLoadingText(title ?? "");
             return new Hide(() => SetLoadingText(null));
         }
 

@@ -26,14 +26,16 @@ namespace MagnuM.Controls
 
         /// <summary>
         /// Two-way by default so a choice made in the picker flows back to the bound view-model
-        /// value. ByTime is shown until something is bound.
+        /// value. The constructor's value (ByTime by default) is shown until something is bound.
+        /// A null, e.g. from the picker while its items are reset, keeps the current value.
         /// </summary>
         public static readonly BindableProperty DisplayedValueProperty = BindableProperty.Create(
             propertyName: nameof(DisplayedValue),
             returnType: typeof(object),
             declaringType: typeof(ButtonWithArrowForPicker),
-            defaultValue: EAutorunType.ByTime,
-            defaultBindingMode: BindingMode.TwoWay);
+            defaultBindingMode: BindingMode.TwoWay,
+            defaultValueCreator: bindable => ((ButtonWithArrowForPicker)bindable)._defaultValue,
+            coerceValue: (bindable, value) => value ?? ((ButtonWithArrowForPicker)bindable).DisplayedValue);
 
         public static readonly BindableProperty EnablePickerProperty = BindableProperty.Create(
             propertyName: nameof(EnablePicker),
@@ -79,6 +81,8 @@ namespace MagnuM.Controls
 
         private ExtendedPicker _picker;
 
+        private readonly object _defaultValue;
+
         public ButtonWithArrowForPicker() : this(new EScheduleTypeConverter(), EAutorunType.ByTime)
         {
         }
@@ -89,7 +93,7 @@ namespace MagnuM.Controls
         /// </summary>
         public ButtonWithArrowForPicker(IValueConverter converter, object value)
         {
-            DisplayedValue = value;
+            _defaultValue = value;
             Padding = new Thickness(1);
             BackgroundColor = StyleManager.GetAppResource<Color>(Theme.Colors.dark.ToString());
 

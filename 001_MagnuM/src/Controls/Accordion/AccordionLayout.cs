@@ -317,7 +317,7 @@ namespace MagnuM.Controls.Accordion
                 // request is 60.
                 var renderY = ((elementHeight - hiddenViewHeightRequest)) * y;
                 entry.ViewDetail.HeightRequest = elementHeight - renderY;
-            }, rate: 0, length: AnimationDuration, easing: Easing.SpringIn, finished: (v, b) =>
+            }, rate: 16, length: AnimationDuration, easing: Easing.SpringIn, finished: (v, b) =>
                 {
                     entry.ViewDetail.HeightRequest = closeTo;
                 });
