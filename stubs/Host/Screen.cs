@@ -149,6 +149,9 @@ namespace MagnuM.Host
                 case Label label:
                     Show(label, owner, depth, label.FormattedText?.ToString() ?? label.Text, false);
                     return;
+                case Image image when Tapper(image) is Action tapImage:
+                    Add(depth, "tap", ImageName(image.Source), image, tapImage, !image.IsEnabled || image.InputTransparent).Where = origin;
+                    return;
                 case Image image:
                     Show(image, owner, depth, ImageName(image.Source), true);
                     return;
@@ -358,6 +361,7 @@ namespace MagnuM.Host
                 : Tap != null ? $"<{Target.GetType().Name} at {Where.X:0},{Where.Y:0}>" : "";
 
             public override string ToString() => new string(' ', 2 * Math.Min(Depth, 3)) + Kind + (Kind != null && Name != "" ? ": " : "") + Name
+                + (Kind == "row" && Texts.Count > 0 && Images.Count > 0 ? " " + string.Join(" ", Images.Distinct().Take(2)) : "")
                 + (Value == null ? "" : " = " + Value) + (Disabled ? " (disabled)" : "");
         }
     }

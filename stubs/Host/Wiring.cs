@@ -92,7 +92,7 @@ namespace MagnuM.Host
             Add(depth, "map", map.MapType.ToString());
             foreach (TKCustomMapPin pin in map.Pins ?? Enumerable.Empty<TKCustomMapPin>())
             {
-                Add(depth + 1, "pin", $"{pin.Title} {pin.Subtitle} ({pin.Position.Latitude:0.#####}, {pin.Position.Longitude:0.#####})".Trim(), pin,
+                Add(depth + 1, "pin", $"{ImageName(pin.Image)} {pin.Title} {pin.Subtitle} ({pin.Position.Latitude:0.#####}, {pin.Position.Longitude:0.#####})".Trim(), pin,
                     () => map.PinSelectedCommand?.Execute(pin));
             }
             foreach (TKPolyline line in map.Polylines ?? Enumerable.Empty<TKPolyline>())
