@@ -102,7 +102,7 @@ namespace MagnuM.Host
                 {
                     lines.Add(item.Name);
                 }
-                else if (previous?.Group != null && item.Group == previous.Group && item.Kind == previous.Kind && item.Depth == previous.Depth
+                else if (previous?.Group != null && item.Group == previous.Group && item.Kind == previous.Kind && item.Kind != "row" && item.Depth == previous.Depth
                     && item.Value == null && item.Name.Length <= 12 && previous.Name.Length <= 12 && lines[^1].Length < 90)
                 {
                     lines[^1] += $"  [{++n}] {item.Name}" + (item.Disabled ? " (disabled)" : "");

@@ -89,7 +89,9 @@ namespace MagnuM.Host
             {
                 return false;
             }
-            Add(depth, "map", map.MapType.ToString());
+            // A tap on the map is a double tap: it zooms in one step on the same centre.
+            Add(depth, "map", map.MapType.ToString(), map, map.MapRegion == null ? null : (System.Action)(() =>
+                map.MapRegion = new MapSpan(map.MapRegion.Center, map.MapRegion.LatitudeDegrees / 2, map.MapRegion.LongitudeDegrees / 2)));
             foreach (TKCustomMapPin pin in map.Pins ?? Enumerable.Empty<TKCustomMapPin>())
             {
                 Add(depth + 1, "pin", $"{ImageName(pin.Image)} {pin.Title} {pin.Subtitle} ({pin.Position.Latitude:0.#####}, {pin.Position.Longitude:0.#####})".Trim(), pin,

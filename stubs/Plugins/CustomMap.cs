@@ -142,8 +142,20 @@ namespace TK.CustomMap
             set => SetValue(PolylinesProperty, value);
         }
 
+        /// <summary>
+        /// Like a real map after its camera moves, the region shown is reported back: the asked
+        /// latitude span, fitted to the view's width.
+        /// </summary>
         public static readonly BindableProperty MapRegionProperty = BindableProperty.Create(nameof(MapRegion),
-            typeof(MapSpan), typeof(TKCustomMap), null, BindingMode.TwoWay);
+            typeof(MapSpan), typeof(TKCustomMap), null, BindingMode.TwoWay, propertyChanged: (map, old, region) =>
+            {
+                var view = (TKCustomMap)map;
+                if (region is MapSpan asked && view.Width > 0 && view.Height > 0)
+                {
+                    Device.BeginInvokeOnMainThread(() => view.MapRegion = new MapSpan(asked.Center,
+                        asked.LatitudeDegrees, asked.LatitudeDegrees * view.Width / view.Height));
+                }
+            });
 
         public MapSpan MapRegion
         {

@@ -157,6 +157,7 @@ namespace MagnuM.Servers
             else if (name == "CMD")
             {
                 var flags = Flags(car.State);
+                int fail = value == "20" ? StartFail(flags) : 0;
                 if (Commands.TryGetValue(value, out var change))
                 {
                     flags = flags.Except(change.Clear.Split(' ')).Union(change.Set.Split(' ')).Where(f => f != "").ToList();
@@ -173,7 +174,7 @@ namespace MagnuM.Servers
                 Send(stream, key, "STATE=" + car.State);
                 if (value == "20")
                 {
-                    _ = StartedAsync(stream, key, car);
+                    _ = StartedAsync(stream, key, car, fail);
                 }
             }
             else if (Regex.IsMatch(name, "^PHONE[0-9]?$"))
@@ -195,18 +196,25 @@ namespace MagnuM.Servers
             }
         }
 
-        // The engine runs a moment after it starts, unless stopped meanwhile.
-        static async Task StartedAsync(NetworkStream stream, string key, Car car)
+        // The engine runs a moment after it starts, unless stopped meanwhile or the start fails (STARTFAIL with the reason, then stopped).
+        static async Task StartedAsync(NetworkStream stream, string key, Car car, int fail)
         {
             await Task.Delay(3000);
             lock (car)
             {
                 if (car.State.Contains('d'))
                 {
-                    car.State = car.State.Replace("d", "D");
-                    Send(stream, key, "STATE=" + car.State);
+                    car.State = car.State.Replace("d", fail == 0 ? "D" : "");
+                    Send(stream, key, fail == 0 ? new[] { "STATE=" + car.State } : new[] { "STARTFAIL=" + fail, "STATE=" + car.State });
                 }
             }
+        }
+
+        // Why the unit can't start the engine (the codes of STARTFAIL), 0 when it can.
+        static int StartFail(List<string> flags)
+        {
+            var reasons = new[] { ("S", 2), ("B", 8), ("ID", 4), ("IP", 5), ("IH", 6), ("IB", 7) };
+            return !flags.Contains("F") ? 1 : reasons.Where(r => flags.Contains(r.Item1)).Select(r => r.Item2).FirstOrDefault();
         }
 
         static string[] Login(Car car)
