@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using MagnuM.Enums;
 using MagnuM.Servers;
-using MagnuM.Services.SystemManager;
 using MagnuM.ViewModels;
 using Xamarin.Forms;
 using Xunit;
@@ -39,7 +38,7 @@ namespace MagnuM.Tests
             Reaches(world, "ALERT_DISARM", "9");
             Reaches(world, "NOTIFICAT_SMS", "010111");
             Reaches(world, "ALERT_CRITIC_BALANCE", "200");
-            Assert.Empty(Acr.UserDialogs.UserDialogs.Toasts);
+            Assert.DoesNotContain("-- toast", world.Phone.Screen());
         }
 
         /// <summary>
@@ -79,7 +78,7 @@ namespace MagnuM.Tests
             world.Phone.OnUi(() => vm.IsOpenedScheduleState = false);
             world.Do("back");
             Reaches(world, "RASPSTART", "");
-            Assert.Empty(Acr.UserDialogs.UserDialogs.Toasts);
+            Assert.DoesNotContain("-- toast", world.Phone.Screen());
         }
 
         [Fact]
@@ -149,7 +148,7 @@ namespace MagnuM.Tests
         }
 
         /// <summary>
-        /// Waits until the car server holds the value the app sent and echoed, and the app holds the echo.
+        /// Waits until the car server holds the value the app sent on leaving.
         /// </summary>
         private static void Reaches(World world, string name, string value)
         {

@@ -722,12 +722,16 @@ namespace MagnuM.ViewModels
             AdditionalChannel_2_Name = AdditionalChannel_2_Name + " " + _addCh2Name;
             AdditionalChannel_3_Name = AdditionalChannel_3_Name + " " + _addCh3Name;
 
-            // The indexes assume that the three additional channels sit at left menu positions 1
-            // to 3, right after the trunk item. They shift, or go out of range, when the model
-            // filters out any of the first four items in InitLeftCommand.
-            LeftMenuItems[1].CustomTitle = AdditionalChannel_1_Name;
-            LeftMenuItems[2].CustomTitle = AdditionalChannel_2_Name;
-            LeftMenuItems[3].CustomTitle = AdditionalChannel_3_Name;
+            // The channel items are found by feature: the model may filter out any item in InitLeftCommand.
+            foreach (var item in LeftMenuItems)
+            {
+                if (item.Feature == EModelFeature.AdditionalChannel_1_State)
+                    item.CustomTitle = AdditionalChannel_1_Name;
+                else if (item.Feature == EModelFeature.AdditionalChannel_2_State)
+                    item.CustomTitle = AdditionalChannel_2_Name;
+                else if (item.Feature == EModelFeature.AdditionalChannel_3_State)
+                    item.CustomTitle = AdditionalChannel_3_Name;
+            }
         }
 
         private void InitRightCommand()
