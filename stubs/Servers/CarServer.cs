@@ -45,6 +45,9 @@ namespace MagnuM.Servers
             ["31"] = ("", "OP"),
         };
 
+        // Each car's latest engine start: an earlier start's delay must not run a later one.
+        static readonly ConcurrentDictionary<Car, int> Starts = new ConcurrentDictionary<Car, int>();
+
         static readonly Regex SettingNames = new Regex("^(SENSORS|SENSLEVS|SENS_.*|DISTANCE|NOTIFICAT_.*|ALERT_.*|ENGTIME|AUTOSTART[123]|RASPSTART)$");
 
         readonly CarsFile _file;
@@ -174,7 +177,7 @@ namespace MagnuM.Servers
                 Send(stream, key, "STATE=" + car.State);
                 if (value == "20")
                 {
-                    _ = StartedAsync(stream, key, car, fail);
+                    _ = StartedAsync(stream, key, car, fail, Starts.AddOrUpdate(car, 1, (_, n) => n + 1));
                 }
             }
             else if (Regex.IsMatch(name, "^PHONE[0-9]?$"))
@@ -197,12 +200,12 @@ namespace MagnuM.Servers
         }
 
         // The engine runs a moment after it starts, unless stopped meanwhile or the start fails (STARTFAIL with the reason, then stopped).
-        static async Task StartedAsync(NetworkStream stream, string key, Car car, int fail)
+        static async Task StartedAsync(NetworkStream stream, string key, Car car, int fail, int start)
         {
             await Task.Delay(3000);
             lock (car)
             {
-                if (car.State.Contains('d'))
+                if (car.State.Contains('d') && Starts[car] == start)
                 {
                     car.State = car.State.Replace("d", fail == 0 ? "D" : "");
                     Send(stream, key, fail == 0 ? new[] { "STATE=" + car.State } : new[] { "STARTFAIL=" + fail, "STATE=" + car.State });

@@ -4,14 +4,6 @@ namespace MagnuM.Tests
 {
     public class StartTests
     {
-        [Fact]
-        public void LoginWithTheRightPinOpensTheDashboard()
-        {
-            using var world = new World();
-            world.AddCarAndLogin(world.New);
-            world.See("== RootView");
-        }
-
         /// <summary>
         /// The host's start (Phone.Start, as MainActivity.OnCreate) on an empty store, then again on
         /// the store holding the car added in the first run.

@@ -17,7 +17,7 @@ namespace MagnuM.Tests
         public static readonly string Root = FindRoot();
 
         public readonly CarsFile Cars = CarsFile.Load(Path.Combine(Root, "stubs/Servers/cars.json"));
-        public readonly Phone Phone;
+        public Phone Phone { get; private set; }
         private readonly CarServer _carServer;
         private readonly TrackingServer _trackingServer;
 
@@ -44,6 +44,15 @@ namespace MagnuM.Tests
         }
 
         public string Home { get; }
+
+        /// <summary>
+        /// Switches the phone off and on again on the same storage; the servers go on.
+        /// </summary>
+        public void Restart()
+        {
+            Phone.Dispose();
+            Phone = Phone.Start();
+        }
 
         public Car Old => Cars.Cars.First(c => c.Model.StartsWith("MH"));
 
