@@ -23,8 +23,6 @@ namespace MagnuM.Host
         /// </summary>
         public event Action<string> Changed;
 
-        public UiLoop Loop => _loop;
-
         /// <summary>
         /// What MainActivity.OnCreate does: the platform, the screen size, new App, then its start.
         /// </summary>

@@ -1,6 +1,5 @@
 // Stand-in for the Forms Android platform (Forms.Init and the activity's UI thread): one UI loop, timers, device info, system resources.
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -35,11 +34,6 @@ namespace MagnuM.Host
             _thread = new Thread(Run) { IsBackground = true, Name = "ui" };
             _thread.Start();
         }
-
-        /// <summary>
-        /// Exceptions that escaped the app's code on the loop (an Android app would crash).
-        /// </summary>
-        public ConcurrentQueue<Exception> Errors { get; } = new ConcurrentQueue<Exception>();
 
         public bool IsOnLoop => Thread.CurrentThread == _thread;
 
@@ -136,7 +130,6 @@ namespace MagnuM.Host
                 }
                 catch (Exception e)
                 {
-                    Errors.Enqueue(e);
                     Console.Error.WriteLine("ui error: " + e);
                 }
                 if (!next.Quiet)

@@ -1,4 +1,4 @@
-// Stand-in for Plugin.DeviceInfo: the model, OS version and a per-machine id of the machine it runs on.
+// Stand-in for Plugin.DeviceInfo: the stand-in phone's model name, the OS version and a per-machine id.
 using System;
 using System.IO;
 

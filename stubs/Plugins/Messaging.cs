@@ -28,6 +28,9 @@ namespace Plugin.Messaging
         /// </summary>
         public static List<IEmailMessage> Composed { get; } = new List<IEmailMessage>();
 
+        /// <summary>
+        /// The stand-in phone always has a mail composer.
+        /// </summary>
         public bool CanSendEmail => true;
 
         public void SendEmail(IEmailMessage email)

@@ -38,8 +38,6 @@ namespace Acr.UserDialogs
 
         public static IReadOnlyList<string> Toasts { get { lock (_sync) return _toasts.ToArray(); } }
 
-        public static event Action Changed;
-
         public IDisposable Loading(string title = null)
         {
             SetLoadingText(title ?? "");
@@ -69,27 +67,23 @@ namespace Acr.UserDialogs
         public void Toast(string title, TimeSpan? dismissTimer = null)
         {
             lock (_sync) _toasts.Add(title);
-            Changed?.Invoke();
         }
 
         internal static void Close(OpenDialog dialog)
         {
             lock (_sync) _open.Remove(dialog);
-            Changed?.Invoke();
         }
 
         private static Task<string> Show(string title, string message, params string[] buttons)
         {
             var dialog = new OpenDialog(title, message, buttons);
             lock (_sync) _open.Add(dialog);
-            Changed?.Invoke();
             return dialog.Answered;
         }
 
         private static void SetLoadingText(string text)
         {
             lock (_sync) _loadingText = text;
-            Changed?.Invoke();
         }
 
         private class Hide : IDisposable

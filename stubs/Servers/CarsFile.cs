@@ -1,5 +1,4 @@
-// The stand-in servers' data: the cars the car server knows and the track points the tracking
-// service serves, read from the JSON file given on the command line. Nothing here is made up.
+// The stand-in servers' data: the cars and track points of the JSON file given on the command line; fields it leaves out start at the defaults below.
 using System;
 using System.Collections.Generic;
 using System.IO;

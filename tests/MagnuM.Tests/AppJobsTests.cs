@@ -26,7 +26,7 @@ namespace MagnuM.Tests
             using (var first = new World(servers: false))
             {
                 home = first.Home;
-                Begin(first);
+                first.Begin();
                 first.See("== RegistrationView");
                 Assert.True(first.Phone.OnUi(() => App.Resolve<ICarSystemsSetupsService>().IsIntroShowed));
             }
@@ -150,21 +150,11 @@ namespace MagnuM.Tests
             Assert.Equal(General.HistoryDescriptionAkumOff, texts[Array.IndexOf(values, EHistoryDescriptionType.AkumOff)]);
         }
 
-        private static void Begin(World world)
-        {
-            world.See("== IntroView");
-            for (int i = 0; i < 20 && !world.Phone.Screen().Contains("Begin"); i++)
-            {
-                world.Do("swipe left");
-            }
-            world.Do("tap Begin");
-        }
-
         private static void OpenDemo(World world, string model)
         {
             if (world.Phone.Screen().Contains("== IntroView"))
             {
-                Begin(world);
+                world.Begin();
             }
             world.See("] Demo");
             world.Do("tap Demo");

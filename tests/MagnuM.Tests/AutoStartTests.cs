@@ -2,9 +2,7 @@
 using System;
 using System.Linq;
 using MagnuM.Enums;
-using MagnuM.Servers;
 using MagnuM.ViewModels;
-using Xamarin.Forms;
 using Xunit;
 using Strings = MagnuM.Resources.Strings;
 
@@ -20,7 +18,9 @@ namespace MagnuM.Tests
         {
             using var world = new World();
             world.New.Settings["ALERT_DISARM"] = "off";
-            var vm = Open<AppSettingNotificationSettingViewModel>(world, "Notifications");
+            world.AddCarAndLogin(world.New);
+            world.Open<AppSettingsViewModel>("Settings");
+            var vm = world.Open<AppSettingNotificationSettingViewModel>("Notifications", menu: false);
             Assert.Equal(1, world.Phone.OnUi(() => vm.Settings[0].GuardOffNotificationTimeValue));
             Assert.Equal("UAH", world.Phone.OnUi(() => vm.Settings[1].CriticalBalanceCurrency));
 
@@ -34,10 +34,10 @@ namespace MagnuM.Tests
             });
             world.Do("back");
 
-            Reaches(world, "NOTIFICAT_CALL", "1111");
-            Reaches(world, "ALERT_DISARM", "9");
-            Reaches(world, "NOTIFICAT_SMS", "010111");
-            Reaches(world, "ALERT_CRITIC_BALANCE", "200");
+            world.Holds(() => World.Setting(world.New, "NOTIFICAT_CALL"), "1111");
+            world.Holds(() => World.Setting(world.New, "ALERT_DISARM"), "9");
+            world.Holds(() => World.Setting(world.New, "NOTIFICAT_SMS"), "010111");
+            world.Holds(() => World.Setting(world.New, "ALERT_CRITIC_BALANCE"), "200");
             Assert.DoesNotContain("-- toast", world.Phone.Screen());
         }
 
@@ -49,7 +49,9 @@ namespace MagnuM.Tests
         public void AutomaticStartSettingsAreSentOnLeaving()
         {
             using var world = new World();
-            var vm = Open<AppSettingAutoRunningEngineViewModel>(world, "Engine autostart");
+            world.AddCarAndLogin(world.New);
+            world.Open<AppSettingsViewModel>("Settings");
+            var vm = world.Open<AppSettingAutoRunningEngineViewModel>("Engine autostart", menu: false);
             Assert.Equal(2, world.Phone.OnUi(() => vm.ScheduleItems.Count));
             Assert.Equal(-15f, world.Phone.OnUi(() => vm.EngineItems[0].AutorunValue));
 
@@ -68,16 +70,16 @@ namespace MagnuM.Tests
             });
             world.Do("back");
 
-            Reaches(world, "ENGTIME", "0,25");
-            Reaches(world, "AUTOSTART1", "1,-15,1,60");
-            Reaches(world, "AUTOSTART2", "0,30,1,25.5");
-            Reaches(world, "RASPSTART", "5.1800.3,3.0645.2");
+            world.Holds(() => World.Setting(world.New, "ENGTIME"), "0,25");
+            world.Holds(() => World.Setting(world.New, "AUTOSTART1"), "1,-15,1,60");
+            world.Holds(() => World.Setting(world.New, "AUTOSTART2"), "0,30,1,25.5");
+            world.Holds(() => World.Setting(world.New, "RASPSTART"), "5.1800.3,3.0645.2");
 
-            vm = Open<AppSettingAutoRunningEngineViewModel>(world, "Engine autostart", login: false);
+            vm = world.Open<AppSettingAutoRunningEngineViewModel>("Engine autostart", menu: false);
             Assert.Equal(new[] { DayOfWeek.Friday, DayOfWeek.Wednesday }, world.Phone.OnUi(() => vm.ScheduleItems.Select(s => s.WeekDay).ToArray()));
             world.Phone.OnUi(() => vm.IsOpenedScheduleState = false);
             world.Do("back");
-            Reaches(world, "RASPSTART", "");
+            world.Holds(() => World.Setting(world.New, "RASPSTART"), "");
             Assert.DoesNotContain("-- toast", world.Phone.Screen());
         }
 
@@ -85,7 +87,9 @@ namespace MagnuM.Tests
         public void TheScheduleHoldsAtMostFourteenRows()
         {
             using var world = new World();
-            var vm = Open<AppSettingAutoRunningEngineViewModel>(world, "Engine autostart");
+            world.AddCarAndLogin(world.New);
+            world.Open<AppSettingsViewModel>("Settings");
+            var vm = world.Open<AppSettingAutoRunningEngineViewModel>("Engine autostart", menu: false);
 
             world.Phone.OnUi(() =>
             {
@@ -113,7 +117,9 @@ namespace MagnuM.Tests
         {
             using var world = new World();
             world.New.AvFunct = "10110010";
-            var vm = Open<SystemInformationViewModel>(world, "System information");
+            world.AddCarAndLogin(world.New);
+            world.Open<AppSettingsViewModel>("Settings");
+            var vm = world.Open<SystemInformationViewModel>("System information", menu: false);
 
             var shown = world.Phone.OnUi(() => vm.Options.ToDictionary(o => o.OptionName, o => o.IsEnable));
             Assert.Equal(8, shown.Count);
@@ -127,40 +133,6 @@ namespace MagnuM.Tests
             Assert.False(shown[Strings.General.ControlOfAlarm]);
             world.See($"row: {Strings.General.OpenTrunk}\n");
             world.See($"row: {Strings.General.StartEngine} (confirm_blue)");
-        }
-
-        /// <summary>
-        /// Logs in to the new-model car (unless already in), opens the right menu's Settings and the
-        /// link, and returns the page's view model as the app built it.
-        /// </summary>
-        private static T Open<T>(World world, string link, bool login = true)
-        {
-            if (login)
-            {
-                world.AddCarAndLogin(world.New);
-                world.See("== RootView");
-                world.Do("tap \"(navbar_menu_settings)\"", "tap Settings");
-            }
-            world.See($"tap: {link}");
-            world.Do($"tap \"{link}\"");
-            Assert.True(world.Phone.WaitUntil(() => Application.Current.MainPage.Navigation.NavigationStack.Last().BindingContext is T), world.Phone.Screen());
-            return world.Phone.OnUi(() => (T)Application.Current.MainPage.Navigation.NavigationStack.Last().BindingContext);
-        }
-
-        /// <summary>
-        /// Waits until the car server holds the value the app sent on leaving.
-        /// </summary>
-        private static void Reaches(World world, string name, string value)
-        {
-            Car car = world.New;
-            string Held()
-            {
-                lock (car)
-                {
-                    return car.Settings.TryGetValue(name, out string held) ? held : null;
-                }
-            }
-            Assert.True(world.Phone.WaitUntil(() => Held() == value, 5000), $"{name}={Held()}, expected {value}");
         }
     }
 }

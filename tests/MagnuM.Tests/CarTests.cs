@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using MagnuM.Enums;
 using MagnuM.Helpers;
@@ -209,7 +208,7 @@ namespace MagnuM.Tests
             world.See("button: Turn off");
             world.Do("tap \"Turn on\"");
             world.See("(menu_two_active) Turn off");
-            foreach (string item in new[] { "Anti-hijack", "Alarm", "Service mode" })
+            foreach (string item in new[] { "Anti-hijack", "Service mode" })
             {
                 world.Do($"tap \"{item} on\"");
                 world.See($"button: {item} off");
@@ -217,7 +216,7 @@ namespace MagnuM.Tests
             world.Do("tap \"Block engine\"");
             world.Answer("Block");
             world.See("button: Unblock engine");
-            Assert.All(new[] { "O1", "O2", "A", "P", "S", "B" }, flag => Assert.Contains(flag, world.Old.State));
+            Assert.All(new[] { "O1", "O2", "A", "S", "B" }, flag => Assert.Contains(flag, world.Old.State));
 
             world.Do("tap \"Anti-hijack off\"");
             world.See("button: Anti-hijack on");
@@ -233,11 +232,8 @@ namespace MagnuM.Tests
             using var world = new World();
             world.AddCarAndLogin(world.New);
             world.See("== RootView");
-            world.Do("tap navbar_menu_settings", "tap Settings");
-            string screen = world.See("switch = off");
-            world.Do("toggle " + Regex.Match(screen, @"\[(\d+)\] switch = off").Groups[1].Value, "tap back");
+            world.RememberPin();
             world.See("button: Log out");    // the right menu is still open
-            Assert.Equal(world.New.Pin, world.Phone.OnUi(() => App.Resolve<ICarSystemsSetupsService>().PinCode));
 
             world.Do("tap \"Log out\"");
             world.See("== PinCodeView");

@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using MagnuM.Droid.Services.Backgrounding;
 using MagnuM.Services.Backgrounding;
 using MagnuM.Services.SystemManager;
@@ -37,9 +36,7 @@ namespace MagnuM.Tests
             using var world = new World();
             world.AddCarAndLogin(world.New);
             world.See("== RootView");
-            world.Do("tap navbar_menu_settings", "tap Settings");
-            string screen = world.See("switch = off");
-            world.Do("toggle " + Regex.Match(screen, @"\[(\d+)\] switch = off").Groups[1].Value, "tap back");
+            world.RememberPin();
             world.See("== RootView");
 
             world.Do("sleep");

@@ -1,11 +1,8 @@
 // The right side menu's pages (phones, sensors, settings, channel names): what reaches the car server or the storage on leaving.
-using System;
 using System.Linq;
 using MagnuM.Enums;
-using MagnuM.Servers;
 using MagnuM.Services.SystemSetup;
 using MagnuM.ViewModels;
-using Xamarin.Forms;
 using Xunit;
 using Strings = MagnuM.Resources.Strings;
 
@@ -21,7 +18,7 @@ namespace MagnuM.Tests
         {
             using var world = new World();
             world.AddCarAndLogin(world.Old);
-            var vm = Open<PhonesViewModel>(world, "Phones");
+            var vm = world.Open<PhonesViewModel>("Phones");
             Assert.Equal("*111#", world.Phone.OnUi(() => vm.PhonesItems[2].FirstTelephone));
 
             world.Phone.OnUi(() =>
@@ -31,9 +28,9 @@ namespace MagnuM.Tests
             });
             world.Do("tap \"(back)\"");
 
-            Holds(world, () => world.Old.Phones[0], "+380501110000");
+            world.Holds(() => world.Old.Phones[0], "+380501110000");
             Assert.Equal("+380509998877", world.Old.Phones[2]);
-            vm = Open<PhonesViewModel>(world, "Phones");
+            vm = world.Open<PhonesViewModel>("Phones");
             Assert.Equal("+380509998877", world.Phone.OnUi(() => vm.PhonesItems[0].SecondTelephone));
             Assert.Equal("+380501110000", world.Phone.OnUi(() => vm.PhonesItems[3].FirstTelephone));
             Assert.DoesNotContain("-- toast", world.Phone.Screen());
@@ -48,14 +45,14 @@ namespace MagnuM.Tests
         {
             using var world = new World();
             world.AddCarAndLogin(world.New);
-            var vm = Open<PhonesViewModel>(world, "Phones");
+            var vm = world.Open<PhonesViewModel>("Phones");
             Assert.Equal(3, world.Phone.OnUi(() => vm.PhonesItems.Count));
 
             world.Phone.OnUi(() => vm.PhonesItems[2].FirstTelephone = "*100#");
             world.Do("tap \"(back)\"");
-            Holds(world, () => world.New.Phones[7], "*100#");
+            world.Holds(() => world.New.Phones[7], "*100#");
 
-            vm = Open<PhonesViewModel>(world, "Phones");
+            vm = world.Open<PhonesViewModel>("Phones");
             world.Phone.OnUi(() => vm.PhonesItems[1].SecondTelephone = "+380670000000");
             world.Do("network off", "tap \"(back)\"");
             world.See("toast: " + Strings.General.ServerUnavailableMessage);
@@ -70,7 +67,7 @@ namespace MagnuM.Tests
         {
             using var world = new World();
             world.AddCarAndLogin(world.Old);
-            var vm = Open<SensorsViewModel>(world, "Sensors");
+            var vm = world.Open<SensorsViewModel>("Sensors");
             var hit = world.Phone.OnUi(() => vm.Sensors.Single(s => s.SensorType == ECarSensorType.Hit));
             Assert.Equal(new[] { ECarSensorType.Hit, ECarSensorType.Incline, ECarSensorType.Movement, ECarSensorType.Motion, ECarSensorType.Additional },
                 world.Phone.OnUi(() => vm.Sensors.Select(s => s.SensorType).ToArray()));
@@ -83,9 +80,9 @@ namespace MagnuM.Tests
             });
             world.Do("tap \"(back)\"");
 
-            Holds(world, () => Setting(world.Old, "SENSLEVS"), "s@6Ed@;Ea@;Em@;Ez@;O");
-            Assert.Equal("s", Setting(world.Old, "SENSORS"));
-            vm = Open<SensorsViewModel>(world, "Sensors");
+            world.Holds(() => World.Setting(world.Old, "SENSLEVS"), "s@6Ed@;Ea@;Em@;Ez@;O");
+            Assert.Equal("s", World.Setting(world.Old, "SENSORS"));
+            vm = world.Open<SensorsViewModel>("Sensors");
             Assert.False(world.Phone.OnUi(() => vm.Sensors[0].WarningZoneSettingsOn));
             Assert.DoesNotContain("-- toast", world.Phone.Screen());
         }
@@ -99,7 +96,7 @@ namespace MagnuM.Tests
         {
             using var world = new World();
             world.AddCarAndLogin(world.New);
-            var vm = Open<SensorsViewModel>(world, "Sensors");
+            var vm = world.Open<SensorsViewModel>("Sensors");
             Assert.Equal(new[] { ECarSensorType.Hit, ECarSensorType.Incline, ECarSensorType.Motion, ECarSensorType.Dimension, ECarSensorType.Additional },
                 world.Phone.OnUi(() => vm.Sensors.Select(s => s.SensorType).ToArray()));
 
@@ -111,10 +108,10 @@ namespace MagnuM.Tests
             });
             world.Do("tap \"(back)\"");
 
-            Holds(world, () => Setting(world.New, "DISTANCE"), "3000");
-            Assert.Equal("s", Setting(world.New, "SENSORS"));
-            Assert.Equal("75", Setting(world.New, "SENS_SHOCK_M"));
-            Assert.Equal("30", Setting(world.New, "SENS_SHOCK_E"));
+            world.Holds(() => World.Setting(world.New, "DISTANCE"), "3000");
+            Assert.Equal("s", World.Setting(world.New, "SENSORS"));
+            Assert.Equal("75", World.Setting(world.New, "SENS_SHOCK_M"));
+            Assert.Equal("30", World.Setting(world.New, "SENS_SHOCK_E"));
             Assert.DoesNotContain("-- toast", world.Phone.Screen());
         }
 
@@ -127,7 +124,7 @@ namespace MagnuM.Tests
         {
             using var world = new World();
             world.AddCarAndLogin(world.Old);
-            var vm = Open<AppSettingsViewModel>(world, "Settings");
+            var vm = world.Open<AppSettingsViewModel>("Settings");
             Assert.Equal((true, false, false, false), world.Phone.OnUi(() =>
                 (vm.IsNeedAdditionalChanel, vm.IsNeedNotificationSettings, vm.IsNeedAutoRunningEngine, vm.IsNeedSystemInformation)));
 
@@ -138,7 +135,7 @@ namespace MagnuM.Tests
 
             world.Restart();
             world.See("== RootView");
-            vm = Open<AppSettingsViewModel>(world, "Settings");
+            vm = world.Open<AppSettingsViewModel>("Settings");
             Assert.True(world.Phone.OnUi(() => vm.IsSavePassword));
             world.Phone.OnUi(() => vm.IsSavePassword = false);
             world.Do("tap \"(back)\"");
@@ -155,10 +152,10 @@ namespace MagnuM.Tests
         {
             using var world = new World();
             world.AddCarAndLogin(world.New);
-            var settings = Open<AppSettingsViewModel>(world, "Settings");
+            var settings = world.Open<AppSettingsViewModel>("Settings");
             Assert.Equal((true, true, true, true), world.Phone.OnUi(() =>
                 (settings.IsNeedAdditionalChanel, settings.IsNeedNotificationSettings, settings.IsNeedAutoRunningEngine, settings.IsNeedSystemInformation)));
-            var vm = Open<AppSettingAdditionalChanelViewModel>(world, "Additional channels", menu: false);
+            var vm = world.Open<AppSettingAdditionalChanelViewModel>("Additional channels", menu: false);
             Assert.True(world.Phone.OnUi(() => vm.IsShowThirdAdditionalChannel));
 
             world.Phone.OnUi(() =>
@@ -178,43 +175,6 @@ namespace MagnuM.Tests
             world.Do("tap \"(back)\"", "tap \"(navbar_menu_more_options)\"");
             world.See("Lights");
             world.See("Windows1");
-        }
-
-        /// <summary>
-        /// Opens the right menu's item from the dashboard (the menu stays open after coming back),
-        /// or, with menu false, taps the item on the page shown; returns the new page's view model
-        /// as the app built it.
-        /// </summary>
-        private static T Open<T>(World world, string item, bool menu = true)
-        {
-            if (menu)
-            {
-                world.See("== RootView");
-                if (!world.Phone.Screen().Contains("button: Settings"))
-                {
-                    world.Do("tap \"(navbar_menu_settings)\"");
-                }
-            }
-            world.See($": {item}");
-            world.Do($"tap \"{item}\"");
-            Assert.True(world.Phone.WaitUntil(() => Application.Current.MainPage.Navigation.NavigationStack.Last().BindingContext is T), world.Phone.Screen());
-            return world.Phone.OnUi(() => (T)Application.Current.MainPage.Navigation.NavigationStack.Last().BindingContext);
-        }
-
-        private static string Setting(Car car, string name)
-        {
-            lock (car)
-            {
-                return car.Settings.TryGetValue(name, out string held) ? held : null;
-            }
-        }
-
-        /// <summary>
-        /// Waits until the car server holds what the app sent.
-        /// </summary>
-        private static void Holds(World world, Func<string> held, string value)
-        {
-            Assert.True(world.Phone.WaitUntil(() => held() == value, 5000), $"{held()}, expected {value}");
         }
     }
 }

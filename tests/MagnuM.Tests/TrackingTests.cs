@@ -113,12 +113,8 @@ namespace MagnuM.Tests
         public void TheAddFormChecksEmptyFieldsThenFormats()
         {
             using var world = new World(servers: false);
-            world.See("== IntroView");
-            for (int i = 0; i < 20 && !world.Phone.Screen().Contains("Begin"); i++)
-            {
-                world.Do("swipe left");
-            }
-            world.Do("tap Begin", "tap \"Add system\"");
+            world.Begin();
+            world.Do("tap \"Add system\"");
             string[] labels = { "Enter a name", "The IMEI has 15 digits", "Invalid secret key", "Invalid server address" };
 
             world.Do("tap Add");

@@ -3,9 +3,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using Acr.UserDialogs;
 using MagnuM.Host;
 using MagnuM.Servers;
+using Xamarin.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -92,12 +94,7 @@ namespace MagnuM.Tests
         /// </summary>
         public void AddCarAndLogin(Car car, string pin = null)
         {
-            See("== IntroView");
-            for (int i = 0; i < 20 && !Phone.Screen().Contains("Begin"); i++)
-            {
-                Do("swipe left");
-            }
-            Do("tap Begin");
+            Begin();
             See("Add system");
             Do("tap \"Add system\"");
             See("Show additional settings");
@@ -106,6 +103,73 @@ namespace MagnuM.Tests
             EnterPin(pin ?? car.Pin);
         }
 
+        /// <summary>
+        /// Leaves the intro: swipes left until Begin shows, then taps it.
+        /// </summary>
+        public void Begin()
+        {
+            See("== IntroView");
+            for (int i = 0; i < 20 && !Phone.Screen().Contains("Begin"); i++)
+            {
+                Do("swipe left");
+            }
+            Do("tap Begin");
+        }
+
+        /// <summary>
+        /// From the dashboard, opens the right menu's Settings, turns the Remember PIN switch (the page's
+        /// switch that is off) on and goes back; the right menu stays open.
+        /// </summary>
+        public void RememberPin()
+        {
+            Do("tap navbar_menu_settings", "tap Settings");
+            string screen = See("switch = off");
+            Do("toggle " + Regex.Match(screen, @"\[(\d+)\] switch = off").Groups[1].Value, "tap back");
+        }
+
+        /// <summary>
+        /// Opens the right menu's item from the dashboard (the menu stays open after coming back),
+        /// or, with menu false, taps the item on the page shown; returns the new page's view model
+        /// as the app built it.
+        /// </summary>
+        public T Open<T>(string item, bool menu = true)
+        {
+            if (menu)
+            {
+                See("== RootView");
+                if (!Phone.Screen().Contains("button: Settings"))
+                {
+                    Do("tap \"(navbar_menu_settings)\"");
+                }
+            }
+            See($": {item}");
+            Do($"tap \"{item}\"");
+            Assert.True(Phone.WaitUntil(() => Application.Current.MainPage.Navigation.NavigationStack.Last().BindingContext is T), Phone.Screen());
+            return Phone.OnUi(() => (T)Application.Current.MainPage.Navigation.NavigationStack.Last().BindingContext);
+        }
+
+        /// <summary>
+        /// The car server's value of the setting, or null when it holds none.
+        /// </summary>
+        public static string Setting(Car car, string name)
+        {
+            lock (car)
+            {
+                return car.Settings.TryGetValue(name, out string held) ? held : null;
+            }
+        }
+
+        /// <summary>
+        /// Waits until the car server holds what the app sent.
+        /// </summary>
+        public void Holds(Func<string> held, string value)
+        {
+            Assert.True(Phone.WaitUntil(() => held() == value, 5000), $"{held()}, expected {value}");
+        }
+
+        /// <summary>
+        /// Types the PIN's digits on the PIN page.
+        /// </summary>
         public void EnterPin(string pin)
         {
             See("== PinCodeView");

@@ -141,7 +141,7 @@ namespace MagnuM.Views
                     }
                     break;
                 case 3:
-                    // Row 3 differs by channel: warning zones for push, critical balance for SMS.
+                    // Row 3 differs by channel: warning zones for voice calls, critical balance for SMS.
                     // Any other type leaves the label and bindings unset.
                     if (_notificationType == ENotificationType.Voice)
                     {
