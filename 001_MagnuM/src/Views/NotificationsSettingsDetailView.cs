@@ -5,7 +5,7 @@ using MagnuM.Converters;
 using MagnuM.Enums;
 using MagnuM.Helpers;
 using MagnuM.Resources;
-using MagnuM.ViewModels;
+using SettingsToggle = MagnuM.ViewModels.SettingsNotificationsDetailViewModel;
 using Strings = MagnuM.Resources.Strings;
 using Xamarin.Forms;
 
@@ -110,34 +110,34 @@ namespace MagnuM.Views
                     labeledSwitch.Label = Strings.General.AlarmTriggeredNotification;
                     // Panel height follows the switch through the converter, so turning the switch
                     // off collapses the slider.
-                    _settingslayout?.SetBinding(HeightRequestProperty, nameof(SettingsNotificationsDetailViewModel.AlarmTriggeredNotifSettingsOn), BindingMode.Default, new BoolToHeightHiddenDetailViewContentConverter());
-                    labeledSwitch.SetBinding(LabeledSwitch.IsToggledProperty, nameof(SettingsNotificationsDetailViewModel.AlarmTriggeredNotifSettingsOn));
+                    _settingslayout?.SetBinding(HeightRequestProperty, nameof(SettingsToggle.AlarmTriggeredNotifSettingsOn), BindingMode.Default, new BoolToHeightHiddenDetailViewContentConverter());
+                    labeledSwitch.SetBinding(LabeledSwitch.IsToggledProperty, nameof(SettingsToggle.AlarmTriggeredNotifSettingsOn));
 
                     // On Android the panel is also hidden outright, since the converted height
                     // alone is not relied on there.
                     if (Device.RuntimePlatform == Device.Android)
                     {
-                        _settingslayout?.SetBinding(VisualElement.IsVisibleProperty, nameof(SettingsNotificationsDetailViewModel.AlarmTriggeredNotifSettingsOn));
+                        _settingslayout?.SetBinding(VisualElement.IsVisibleProperty, nameof(SettingsToggle.AlarmTriggeredNotifSettingsOn));
                     }
                     break;
                 case 1:
                     labeledSwitch.Label = Strings.General.GuardOffNotification;
-                    _settingslayout?.SetBinding(HeightRequestProperty, nameof(SettingsNotificationsDetailViewModel.GuardOffNotifSettingsOn), BindingMode.Default, new BoolToHeightHiddenDetailViewContentConverter());
-                    labeledSwitch.SetBinding(LabeledSwitch.IsToggledProperty, nameof(SettingsNotificationsDetailViewModel.GuardOffNotifSettingsOn));
+                    _settingslayout?.SetBinding(HeightRequestProperty, nameof(SettingsToggle.GuardOffNotifSettingsOn), BindingMode.Default, new BoolToHeightHiddenDetailViewContentConverter());
+                    labeledSwitch.SetBinding(LabeledSwitch.IsToggledProperty, nameof(SettingsToggle.GuardOffNotifSettingsOn));
 
                     if (Device.RuntimePlatform == Device.Android)
                     {
-                        _settingslayout?.SetBinding(VisualElement.IsVisibleProperty, nameof(SettingsNotificationsDetailViewModel.GuardOffNotifSettingsOn));
+                        _settingslayout?.SetBinding(VisualElement.IsVisibleProperty, nameof(SettingsToggle.GuardOffNotifSettingsOn));
                     }
                     break;
                 case 2:
                     labeledSwitch.Label = Strings.General.BatteryDischargedNotification;
-                    _settingslayout?.SetBinding(HeightRequestProperty, nameof(SettingsNotificationsDetailViewModel.BatteryDischargedNotifSettingsOn), BindingMode.Default, new BoolToHeightHiddenDetailViewContentConverter());
-                    labeledSwitch.SetBinding(LabeledSwitch.IsToggledProperty, nameof(SettingsNotificationsDetailViewModel.BatteryDischargedNotifSettingsOn));
+                    _settingslayout?.SetBinding(HeightRequestProperty, nameof(SettingsToggle.BatteryDischargedNotifSettingsOn), BindingMode.Default, new BoolToHeightHiddenDetailViewContentConverter());
+                    labeledSwitch.SetBinding(LabeledSwitch.IsToggledProperty, nameof(SettingsToggle.BatteryDischargedNotifSettingsOn));
 
                     if (Device.RuntimePlatform == Device.Android)
                     {
-                        _settingslayout?.SetBinding(VisualElement.IsVisibleProperty, nameof(SettingsNotificationsDetailViewModel.BatteryDischargedNotifSettingsOn));
+                        _settingslayout?.SetBinding(VisualElement.IsVisibleProperty, nameof(SettingsToggle.BatteryDischargedNotifSettingsOn));
                     }
                     break;
                 case 3:
@@ -146,46 +146,46 @@ namespace MagnuM.Views
                     if (_notificationType == ENotificationType.Voice)
                     {
                         labeledSwitch.Label = Strings.General.WarningSensorZonesTriggeredNotification;
-                        _settingslayout?.SetBinding(HeightRequestProperty, nameof(SettingsNotificationsDetailViewModel.WarningSensorZonesTriggeredNotifSettingsOn), BindingMode.Default, new BoolToHeightHiddenDetailViewContentConverter());
-                        labeledSwitch.SetBinding(LabeledSwitch.IsToggledProperty, nameof(SettingsNotificationsDetailViewModel.WarningSensorZonesTriggeredNotifSettingsOn));
+                        _settingslayout?.SetBinding(HeightRequestProperty, nameof(SettingsToggle.WarningSensorZonesTriggeredNotifSettingsOn), BindingMode.Default, new BoolToHeightHiddenDetailViewContentConverter());
+                        labeledSwitch.SetBinding(LabeledSwitch.IsToggledProperty, nameof(SettingsToggle.WarningSensorZonesTriggeredNotifSettingsOn));
 
                         if (Device.RuntimePlatform == Device.Android)
                         {
-                            _settingslayout?.SetBinding(VisualElement.IsVisibleProperty, nameof(SettingsNotificationsDetailViewModel.WarningSensorZonesTriggeredNotifSettingsOn));
+                            _settingslayout?.SetBinding(VisualElement.IsVisibleProperty, nameof(SettingsToggle.WarningSensorZonesTriggeredNotifSettingsOn));
                         }
                     }
                     else if (_notificationType == ENotificationType.SMS)
                     {
                         labeledSwitch.Label = Strings.General.CriticalBalanceNotification;
-                        _settingslayout?.SetBinding(HeightRequestProperty, nameof(SettingsNotificationsDetailViewModel.CriticalBalanceNotifSettingsOn), BindingMode.Default, new BoolToHeightHiddenDetailViewContentConverter());
-                        labeledSwitch.SetBinding(LabeledSwitch.IsToggledProperty, nameof(SettingsNotificationsDetailViewModel.CriticalBalanceNotifSettingsOn));
+                        _settingslayout?.SetBinding(HeightRequestProperty, nameof(SettingsToggle.CriticalBalanceNotifSettingsOn), BindingMode.Default, new BoolToHeightHiddenDetailViewContentConverter());
+                        labeledSwitch.SetBinding(LabeledSwitch.IsToggledProperty, nameof(SettingsToggle.CriticalBalanceNotifSettingsOn));
 
                         if (Device.RuntimePlatform == Device.Android)
                         {
-                            _settingslayout?.SetBinding(VisualElement.IsVisibleProperty, nameof(SettingsNotificationsDetailViewModel.CriticalBalanceNotifSettingsOn));
+                            _settingslayout?.SetBinding(VisualElement.IsVisibleProperty, nameof(SettingsToggle.CriticalBalanceNotifSettingsOn));
                         }
                     }
                     break;
                 case 4:
                     labeledSwitch.Label = Strings.General.EngineStartupNotification;
-                    _settingslayout?.SetBinding(HeightRequestProperty, nameof(SettingsNotificationsDetailViewModel.EngineStartupNotifSettingsOn), BindingMode.Default, new BoolToHeightHiddenDetailViewContentConverter());
-                    labeledSwitch.SetBinding(LabeledSwitch.IsToggledProperty, nameof(SettingsNotificationsDetailViewModel.EngineStartupNotifSettingsOn));
+                    _settingslayout?.SetBinding(HeightRequestProperty, nameof(SettingsToggle.EngineStartupNotifSettingsOn), BindingMode.Default, new BoolToHeightHiddenDetailViewContentConverter());
+                    labeledSwitch.SetBinding(LabeledSwitch.IsToggledProperty, nameof(SettingsToggle.EngineStartupNotifSettingsOn));
 
                     if (Device.RuntimePlatform == Device.Android)
                     {
-                        _settingslayout?.SetBinding(VisualElement.IsVisibleProperty, nameof(SettingsNotificationsDetailViewModel.EngineStartupNotifSettingsOn));
+                        _settingslayout?.SetBinding(VisualElement.IsVisibleProperty, nameof(SettingsToggle.EngineStartupNotifSettingsOn));
                     }
                     break;
                 // Rows past 4 fall back to the warning-zone setting, so several rows can bind the
                 // same property.
                 default:
                     labeledSwitch.Label = Strings.General.WarningSensorZonesTriggeredNotification;
-                    _settingslayout?.SetBinding(HeightRequestProperty, nameof(SettingsNotificationsDetailViewModel.WarningSensorZonesTriggeredNotifSettingsOn), BindingMode.Default, new BoolToHeightHiddenDetailViewContentConverter());
-                    labeledSwitch.SetBinding(LabeledSwitch.IsToggledProperty, nameof(SettingsNotificationsDetailViewModel.WarningSensorZonesTriggeredNotifSettingsOn));
+                    _settingslayout?.SetBinding(HeightRequestProperty, nameof(SettingsToggle.WarningSensorZonesTriggeredNotifSettingsOn), BindingMode.Default, new BoolToHeightHiddenDetailViewContentConverter());
+                    labeledSwitch.SetBinding(LabeledSwitch.IsToggledProperty, nameof(SettingsToggle.WarningSensorZonesTriggeredNotifSettingsOn));
 
                     if (Device.RuntimePlatform == Device.Android)
                     {
-                        _settingslayout?.SetBinding(VisualElement.IsVisibleProperty, nameof(SettingsNotificationsDetailViewModel.WarningSensorZonesTriggeredNotifSettingsOn));
+                        _settingslayout?.SetBinding(VisualElement.IsVisibleProperty, nameof(SettingsToggle.WarningSensorZonesTriggeredNotifSettingsOn));
                     }
                     break;
             }
@@ -237,10 +237,10 @@ namespace MagnuM.Views
 
             // Range ends are bound twice, once as limits and once as the range markers, so both
             // follow the same Min and Max values.
-            rangedSliderView.SetBinding(RangedSliderView.MinimalValueProperty, nameof(SettingsNotificationsDetailViewModel.MinimalValue));
-            rangedSliderView.SetBinding(RangedSliderView.FirstRangeProperty, nameof(SettingsNotificationsDetailViewModel.MinimalValue));
-            rangedSliderView.SetBinding(RangedSliderView.MaximalValueProperty, nameof(SettingsNotificationsDetailViewModel.MaximalValue));
-            rangedSliderView.SetBinding(RangedSliderView.SecondRangeProperty, nameof(SettingsNotificationsDetailViewModel.MaximalValue));
+            rangedSliderView.SetBinding(RangedSliderView.MinimalValueProperty, nameof(SettingsToggle.MinimalValue));
+            rangedSliderView.SetBinding(RangedSliderView.FirstRangeProperty, nameof(SettingsToggle.MinimalValue));
+            rangedSliderView.SetBinding(RangedSliderView.MaximalValueProperty, nameof(SettingsToggle.MaximalValue));
+            rangedSliderView.SetBinding(RangedSliderView.SecondRangeProperty, nameof(SettingsToggle.MaximalValue));
 
             // Only these row and channel pairs bind a value; any other row still gets an unbound
             // slider.
@@ -250,10 +250,10 @@ namespace MagnuM.Views
                     if (_notificationType == ENotificationType.Voice)
                     {
                         // TwoWay so dragging the slider writes the delay back to the settings.
-                        rangedSliderView.SetBinding(RangedSliderView.SliderPositionProperty, nameof(SettingsNotificationsDetailViewModel.GuardOffNotificationTimeValue), BindingMode.TwoWay);
-                        rangedSliderView.SetBinding(RangedSliderView.VisualValueProperty, nameof(SettingsNotificationsDetailViewModel.GuardOffNotificationTimeValue), stringFormat: Strings.General.EvenStringFormat);
+                        rangedSliderView.SetBinding(RangedSliderView.SliderPositionProperty, nameof(SettingsToggle.GuardOffNotificationTimeValue), BindingMode.TwoWay);
+                        rangedSliderView.SetBinding(RangedSliderView.VisualValueProperty, nameof(SettingsToggle.GuardOffNotificationTimeValue), stringFormat: Strings.General.EvenStringFormat);
 
-                        rangedSliderView.SetBinding(RangedSliderView.UnitProperty, nameof(SettingsNotificationsDetailViewModel.NotificationUnits), converter: new EUnitsConverter());
+                        rangedSliderView.SetBinding(RangedSliderView.UnitProperty, nameof(SettingsToggle.NotificationUnits), converter: new EUnitsConverter());
                     }
                     break;
                 case 3:
@@ -261,9 +261,9 @@ namespace MagnuM.Views
                     {
                         // Same pattern for the SMS balance threshold, with its currency as the
                         // unit.
-                        rangedSliderView.SetBinding(RangedSliderView.SliderPositionProperty, nameof(SettingsNotificationsDetailViewModel.CriticalBalanceValue), BindingMode.TwoWay);
-                        rangedSliderView.SetBinding(RangedSliderView.VisualValueProperty, nameof(SettingsNotificationsDetailViewModel.CriticalBalanceValue), stringFormat: Strings.General.EvenStringFormat);
-                        rangedSliderView.SetBinding(RangedSliderView.UnitProperty, nameof(SettingsNotificationsDetailViewModel.CriticalBalanceCurrency));
+                        rangedSliderView.SetBinding(RangedSliderView.SliderPositionProperty, nameof(SettingsToggle.CriticalBalanceValue), BindingMode.TwoWay);
+                        rangedSliderView.SetBinding(RangedSliderView.VisualValueProperty, nameof(SettingsToggle.CriticalBalanceValue), stringFormat: Strings.General.EvenStringFormat);
+                        rangedSliderView.SetBinding(RangedSliderView.UnitProperty, nameof(SettingsToggle.CriticalBalanceCurrency));
                     }
                     break;
             }
