@@ -23,8 +23,18 @@ namespace Acr.UserDialogs
         private static readonly List<OpenDialog> _open = new List<OpenDialog>();
         private static readonly List<string> _toasts = new List<string>();
         private static string _loadingText;
+        private static Func<object> _topActivity;
 
         public static IUserDialogs Instance { get; } = new UserDialogs();
+
+        /// <summary>
+        /// The Android head hands in the getter of the activity that dialogs show on; kept, though
+        /// here they show on the stand-in phone's screen.
+        /// </summary>
+        public static void Init(Func<object> topActivity)
+        {
+            _topActivity = topActivity;
+        }
 
         /// <summary>
         /// Dialogs waiting for a tap, oldest first.
