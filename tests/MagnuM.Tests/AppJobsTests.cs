@@ -15,7 +15,7 @@ using Xunit;
 namespace MagnuM.Tests
 {
     /// <summary>
-    /// Intro, demo mode, history, contact us.
+    /// Intro, demo mode, history, contact us, help.
     /// </summary>
     public class AppJobsTests
     {
@@ -135,6 +135,43 @@ namespace MagnuM.Tests
             var mail = EmailMessenger.Composed.Skip(composed).Single();
             Assert.Equal("Hello", mail.Subject);
             Assert.Equal("The alarm beeps", mail.Body);
+        }
+
+        /// <summary>
+        /// The add form's Help lists the six topics, each opening its page with its text; the IMEI's and
+        /// the key's question marks open their info pages, whose More opens getting started and the key page.
+        /// </summary>
+        [Fact]
+        public void HelpTopicsAndInfoPagesShowTheirTexts()
+        {
+            using var world = new World(servers: false);
+            world.Begin();
+            world.Do("tap \"Add system\"", "tap Help");
+            foreach (var (topic, page, text) in new[]
+            {
+                (General.HelpGettingStarted, "HelpGettingStartedView", General.HelpGettingStartedInfo1),
+                (General.HelpAPN, "HelpAPNView", General.HelpAPNInfo1),
+                (General.HelpKey, "HelpKeyView", General.HelpKeyInfo1),
+                (General.HelpGPRS, "HelpGPRSView", General.HelpGPRSInfo1),
+                (General.HelpConfigurationMessages, "HelpConfigurationMessagesView", General.HelpConfigurationMessagesInfo1),
+                (General.HelpRoaming, "HelpRoamingView", General.HelpRoamingInfo1),
+            })
+            {
+                world.See("== HelpView");
+                world.Do($"tap \"{topic}\"");
+                Assert.Contains(text, world.See($"== {page}"));
+                world.Do("tap \"(back)\"");
+            }
+
+            world.See("== HelpView");
+            world.Do("tap \"(back)\"", "tap question");
+            Assert.Contains(General.ImeiInfo, world.See("== IMEIInfoView"));
+            world.Do("tap More");
+            world.See("== HelpGettingStartedView");
+            world.Do("tap \"(back)\"", "tap close", "tap 10");    // the key's question mark
+            Assert.Contains(General.EncryptionKeyInfo1, world.See("== EncryptionKeyInfoView"));
+            world.Do("tap More");
+            world.See("== HelpKeyView");
         }
 
         [Fact]

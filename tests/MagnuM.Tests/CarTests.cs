@@ -23,14 +23,6 @@ namespace MagnuM.Tests
 {
     public class CarTests
     {
-        [Fact]
-        public void LoginWithTheRightPinOpensTheDashboard()
-        {
-            using var world = new World();
-            world.AddCarAndLogin(world.New);
-            world.See("== RootView");
-        }
-
         /// <summary>
         /// The server's WRONGCODE shows the incorrect status for 2 s, then the PIN resets, so the next
         /// four digits are a new try.
@@ -66,6 +58,41 @@ namespace MagnuM.Tests
             world.See("Car not found", 30000);
             world.Answer("OK");
             world.See("== AddOrEditSystemView");
+        }
+
+        /// <summary>
+        /// With two cars stored, the PIN page's settings button opens the second in the editor: an empty
+        /// name gives FillAllEntry; saved as the old model's car it logs in, which makes it the car the
+        /// next start shows, so after a restart its name and PIN open the dashboard again. Deleting it
+        /// goes back to the PIN page with the other car; deleting that one opens the start screen.
+        /// </summary>
+        [Fact]
+        public void AnEditedCarIsStoredAndDeletingBothLeavesNoCar()
+        {
+            using var world = new World();
+            world.AddCarAndLogin(world.New, pin: "");
+            world.Do("tap Car", "tap \"Add system\"");
+            world.See("Show additional settings");
+            world.Do("type Name Spare", "type IMEI 123456789012345", "type \"Secret key\" A1b2C3",
+                "tap \"Show additional settings\"", "type \"Server address\" 127.0.0.1", "tap Add");
+            world.See("tap: Spare");
+
+            world.Do("tap navbar_menu_settings", "type Name \"\"", "tap Save");
+            world.See("Fill in all fields.");
+            world.Answer("OK");
+            world.Do("type Name Old", $"type IMEI {world.Old.Imei}", $"type \"Secret key\" {world.Old.SecretKey}", "tap Save");
+            world.EnterPin(world.Old.Pin);
+            world.See("== RootView");
+            world.Restart();
+            world.See("tap: Old");
+            world.EnterPin(world.Old.Pin);
+            world.See("== RootView");
+
+            world.Do("tap navbar_menu_settings", "tap \"Log out\"", "tap navbar_menu_settings", "tap Delete");
+            world.See("tap: Car");
+            world.Do("tap navbar_menu_settings", "tap Delete");
+            world.See("tap: Add system");
+            Assert.False(world.Phone.OnUi(() => App.Resolve<ICarSystemsSetupsService>().IsAnySystemAdded));
         }
 
         /// <summary>

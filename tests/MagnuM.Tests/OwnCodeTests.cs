@@ -2,11 +2,8 @@ using System;
 using System.Threading.Tasks;
 using MagnuM.Enums;
 using MagnuM.Helpers;
-using MagnuM.Objects;
-using MagnuM.Servers;
 using MagnuM.Services.SystemManager;
 using MagnuM.Services.SystemModelSwitch;
-using MagnuM.Services.Tracking;
 using Xunit;
 
 namespace MagnuM.Tests
@@ -51,41 +48,6 @@ namespace MagnuM.Tests
                 Assert.True(sent.Result.IsSuccess, command.ToString());
                 Assert.Equal(alarm, world.Phone.OnUi(() => manager.AlarmOn));
             }
-        }
-
-        /// <summary>
-        /// The tracking service's calls as the app builds the service: with the tracking stand-in up,
-        /// register, sign in, add the car and find its id succeed; with it stopped, the id lookup fails
-        /// with its error and exception, and a new sign-in fails as NetError, with IsSuccess false.
-        /// </summary>
-        [Fact]
-        public void TrackingCallsSucceedWithTheServiceAndFailWithoutIt()
-        {
-            using var world = new World(servers: false);
-            using var tracking = TrackingServer.Start(world.Cars, 8090);
-            var gps = world.Phone.OnUi(() => App.Resolve<IGpsTrackingService>());
-            var car = new CarInfo { IMEI = world.New.Imei, SecretKey = world.New.SecretKey };
-
-            Assert.True(gps.RegisterDeviceAsync("phone-1").Result.IsSuccess);
-            var auth = gps.AuthorizeAsync("phone-1").Result;
-            Assert.True(auth.IsSuccess);
-            Assert.Equal(ETrackServiceAuthResult.Success, auth.Result);
-            Assert.True(gps.AddSystemAsync(car).Result.IsSuccess);
-            var id = gps.GetTrackingSystemIdAsync(car).Result;
-            Assert.True(id.IsSuccess);
-            Assert.False(string.IsNullOrEmpty(id.Result));
-
-            tracking.Dispose();
-            var failed = gps.GetTrackingSystemIdAsync(car).Result;
-            Assert.False(failed.IsSuccess);
-            Assert.Null(failed.Result);
-            Assert.Equal("GetTrackingSystemIdAsync_HttpRequestException", failed.ErrorId);
-            Assert.NotNull(failed.Exception);
-            Assert.False(string.IsNullOrEmpty(failed.Message));
-
-            var newAuth = world.Phone.OnUi(() => App.Resolve<GpsTrackingService>()).AuthorizeAsync("phone-1").Result;
-            Assert.False(newAuth.IsSuccess);
-            Assert.Equal(ETrackServiceAuthResult.NetError, newAuth.Result);
         }
     }
 }

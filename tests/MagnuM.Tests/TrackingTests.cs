@@ -18,7 +18,8 @@ namespace MagnuM.Tests
         /// Adding the iS80-1 through the app's CarSystemsSetupsService registers it with the tracking
         /// stand-in and stores it; the calendar's days are the file's days, the 12th's track comes back
         /// with its start, stop, parking and finish, the 11th (parking only) as a parking point, and a
-        /// day without points fails. With the stand-in stopped, adding a car is a NetError and stores nothing.
+        /// day without points fails. With the stand-in stopped, the id lookup fails with its ErrorId and
+        /// exception, a new sign-in is a NetError, and adding a car is a NetError and stores nothing.
         /// </summary>
         [Fact]
         public void AddingACarRegistersItAndItsTrackDaysLoad()
@@ -47,6 +48,15 @@ namespace MagnuM.Tests
             Assert.False(Await(world, () => gps.GetTrakAsync(id, new DateTime(2026, 12, 10))).IsSuccess);
 
             tracking.Dispose();
+            var failed = Await(world, () => gps.GetTrackingSystemIdAsync(car));
+            Assert.False(failed.IsSuccess);
+            Assert.Null(failed.Result);
+            Assert.Equal("GetTrackingSystemIdAsync_HttpRequestException", failed.ErrorId);
+            Assert.NotNull(failed.Exception);
+            Assert.False(string.IsNullOrEmpty(failed.Message));
+            var newAuth = Await(world, () => App.Resolve<GpsTrackingService>().AuthorizeAsync("phone-1"));
+            Assert.False(newAuth.IsSuccess);
+            Assert.Equal(ETrackServiceAuthResult.NetError, newAuth.Result);
             var other = new CarInfo { CarName = "Old", IMEI = world.Old.Imei, SecretKey = world.Old.SecretKey };
             Assert.Equal(ECarChangesResult.NetError, Await(world, () => setups.AddSystemAsync(other)));
             Assert.Single(world.Phone.OnUi(() => setups.Cars.ToList()));
