@@ -91,7 +91,7 @@ namespace MagnuM.Tests
             world.Do("tap navbar_menu_settings", "tap \"Log out\"", "tap navbar_menu_settings", "tap Delete");
             world.See("tap: Car");
             world.Do("tap navbar_menu_settings", "tap Delete");
-            world.See("tap: Add system");
+            world.See("== RegistrationView");
             Assert.False(world.Phone.OnUi(() => App.Resolve<ICarSystemsSetupsService>().IsAnySystemAdded));
         }
 
