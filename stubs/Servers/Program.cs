@@ -1,4 +1,4 @@
-// Starts the stand-in servers (car-alarm server on TCP 8082, tracking service on HTTP 8090) for the cars of the JSON file args[0].
+// Starts the stand-in servers (car-alarm server on TCP 8082, tracking service on 8090, HTTPS through the proxy) for the cars of the JSON file args[0].
 using System;
 
 namespace MagnuM.Servers

@@ -1,11 +1,14 @@
-// Stands in for the GPS tracking REST service http://gps.tracking.example/1.0/, reached as an HTTP proxy on 127.0.0.1.
+// Stands in for the GPS tracking REST service https://gps.tracking.example/1.0/, reached as an HTTP proxy on 127.0.0.1
+// (CONNECT, then TLS with the self-signed tracking.crt, which the phone trusts through SSL_CERT_FILE).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -71,15 +74,19 @@ namespace MagnuM.Servers
                 try
                 {
                     client.ReceiveTimeout = 30000;
-                    var stream = new BufferedStream(client.GetStream());
-                    var head = new StringBuilder();
-                    int b;
-                    while (!head.ToString().EndsWith("\r\n\r\n") && (b = stream.ReadByte()) >= 0)
-                    {
-                        head.Append((char)b);
-                    }
-                    var lines = head.ToString().Split("\r\n");
+                    Stream stream = new BufferedStream(client.GetStream());
+                    var lines = ReadHead(stream);
                     var requestLine = lines[0].Split(' ');
+                    if (requestLine[0] == "CONNECT")
+                    {
+                        stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection Established\r\n\r\n"));
+                        stream.Flush();
+                        var tls = new SslStream(stream);
+                        tls.AuthenticateAsServer(Certificate);
+                        stream = tls;
+                        lines = ReadHead(stream);
+                        requestLine = lines[0].Split(' ');
+                    }
                     if (requestLine.Length != 3)
                     {
                         return;
@@ -91,7 +98,7 @@ namespace MagnuM.Servers
 
                     var method = requestLine[0];
                     var target = requestLine[1];
-                    var uri = new Uri(target.StartsWith("/") ? "http://" + headers["Host"].FirstOrDefault() + target : target);
+                    var uri = new Uri(target.StartsWith("/") ? "https://" + headers["Host"].FirstOrDefault() + target : target);
                     var (status, answer) = uri.Host != ServiceHost ? (502, new { message = "only " + ServiceHost + " is served" })
                         : !uri.AbsolutePath.StartsWith(ServicePath) ? (404, new { message = "not found" })
                         : Handle(method, uri.AbsolutePath.Substring(ServicePath.Length), HttpUtility.ParseQueryString(uri.Query),
@@ -111,6 +118,20 @@ namespace MagnuM.Servers
                     Console.WriteLine($"tracking: request dropped: {e.Message}");
                 }
             }
+        }
+
+        static readonly X509Certificate2 Certificate = X509Certificate2.CreateFromPemFile(
+            Path.Combine(AppContext.BaseDirectory, "tracking.crt"), Path.Combine(AppContext.BaseDirectory, "tracking.key"));
+
+        static string[] ReadHead(Stream stream)
+        {
+            var head = new StringBuilder();
+            int b;
+            while (!head.ToString().EndsWith("\r\n\r\n") && (b = stream.ReadByte()) >= 0)
+            {
+                head.Append((char)b);
+            }
+            return head.ToString().Split("\r\n");
         }
 
         (int, object) Handle(string method, string resource, System.Collections.Specialized.NameValueCollection query, string authorization, string body)

@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using Acr.UserDialogs;
 using MagnuM.Host;
@@ -25,9 +26,14 @@ namespace MagnuM.Tests
 
         static World()
         {
-            // The app reaches the tracking service through the proxy setting, as the README's start does.
-            Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:8090");
+            // The app reaches the tracking service through the proxy setting and trusts its certificate, as the README's start does.
+            Environment.SetEnvironmentVariable("https_proxy", "http://127.0.0.1:8090");
+            // OpenSSL reads SSL_CERT_FILE from the process's own environment, which SetEnvironmentVariable leaves alone.
+            setenv("SSL_CERT_FILE", Path.Combine(Root, "stubs/Servers/tracking.crt"), 1);
         }
+
+        [DllImport("libc")]
+        private static extern int setenv(string name, string value, int overwrite);
 
         /// <summary>
         /// Starts the servers (unless told not to) and a phone; a home of an earlier world is kept

@@ -24,6 +24,8 @@ namespace MagnuM.Droid.Renderers
         protected override void OnElementChanged(ElementChangedEventArgs<View> e)
         {
             base.OnElementChanged(e);
+            if (Element == null)
+                return;
 
             // BorderColor is read once, when the element is attached. OnDraw only ever uses this
             // copy.

@@ -41,6 +41,9 @@ namespace MagnuM.Droid.Renderers
                 element = e.NewElement as ExtendedBorderEditor;
             }
 
+            if (Control == null)
+                return;
+
             // Removes the native underline background, so only the custom border is drawn.
             Control.SetBackgroundColor(AColor.Transparent);
             if (Control != null)
@@ -51,12 +54,12 @@ namespace MagnuM.Droid.Renderers
             }
 
             // Below API 29 TextView has no public cursor drawable setter. The private field
-            // mCursorDrawableRes is written through JNI with a resource id instead.
+            // mCursorDrawableRes is written through JNI with the editor_cursor drawable's id instead.
             if ((int)Build.VERSION.SdkInt < 29)
             {
                 IntPtr textViewClass = JNIEnv.FindClass(typeof(Android.Widget.TextView));
                 IntPtr mCursorDrawableResProperty = JNIEnv.GetFieldID(textViewClass, "mCursorDrawableRes", "I");
-                JNIEnv.SetField(Control.Handle, mCursorDrawableResProperty, 2131165285);
+                JNIEnv.SetField(Control.Handle, mCursorDrawableResProperty, Resource.Drawable.editor_cursor);
             }
             else
             {

@@ -41,8 +41,8 @@ namespace MagnuM.Droid.Renderers
         }
 
         /// <summary>
-        /// Multiplies the track drawable by the on or off colour, depending on IsToggled. Element
-        /// must be an ExtendedSwitch, otherwise ourControl is null and reading IsToggled throws.
+        /// Multiplies the track drawable by the on or off colour, depending on IsToggled. Without an
+        /// ExtendedSwitch element (detached) the off colour is used.
         /// </summary>
         private void UpdateColorFilter()
         {
@@ -50,7 +50,7 @@ namespace MagnuM.Droid.Renderers
             var trackdrawableColor = StyleManager.GetAppResource<Xamarin.Forms.Color>("ToggleOffColor").ToAndroid();
 
             var ourControl = Element as ExtendedSwitch;
-            if (ourControl.IsToggled)
+            if (ourControl?.IsToggled == true)
             {
                 trackdrawableColor = StyleManager.GetAppResource<Xamarin.Forms.Color>("ToggleOnColor").ToAndroid();
             }

@@ -22,7 +22,7 @@ namespace MagnuM.Droid.Renderers
             var nCtrl = (GestureBoxViewRecognizer)Element;
             // Element width is in Forms units and Width is in pixels. With 360 units over 990 px
             // the factor is about 0.364, so a touch at x 495 px becomes about 180.
-            var correction = nCtrl.Width / Width;
+            var correction = (nCtrl?.Width ?? 0) / Width;
 
             // Only the first pointer is reported; other fingers are ignored.
             var xfPoints = new Point[] { new Point(e.GetX() * correction, e.GetY() * correction) };

@@ -21,7 +21,8 @@ namespace MagnuM.Droid.Renderers
             cell.Selected = false;
             cell.Clickable = false;
             // Setting a click listener makes an Android view clickable again. The cell then takes
-            // the tap itself instead of the list.
+            // the tap itself instead of the list. A recycled cell already has it, so it is not added twice.
+            cell.Click -= Cell_Click;
             cell.Click += Cell_Click;
             return cell;
         }
@@ -29,7 +30,7 @@ namespace MagnuM.Droid.Renderers
         /// <summary>
         /// Does nothing. Its only effect is that a click listener is present on the cell.
         /// </summary>
-        void Cell_Click(object sender, EventArgs e)
+        static void Cell_Click(object sender, EventArgs e)
         {
 
         }

@@ -25,7 +25,7 @@ namespace MagnuM.Services.Rest
         readonly IJsonService _jsonService;
         public RestService(IJsonService jsonService)
         {
-            var defaultApiUrl = "http://gps.tracking.example/1.0/";
+            var defaultApiUrl = "https://gps.tracking.example/1.0/";
 
             BaseUrl = defaultApiUrl;
 
@@ -224,7 +224,7 @@ namespace MagnuM.Services.Rest
             string url = string.Empty;
             string ParBody = BuildParametersString(parameters);
 
-            if(resource.Contains("local"))
+            if(Uri.IsWellFormedUriString(resource, UriKind.Absolute))
             {
                 url = resource + ParBody;
             }
