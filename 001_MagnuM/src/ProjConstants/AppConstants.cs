@@ -62,7 +62,7 @@ namespace MagnuM.ProjConstants
 		public static string ANDROID_GOOGLE_MAP_API_KEY = "<ANDROID_GOOGLE_MAP_API_KEY>";
 
 		public const string MAGNUM_M8_SERVER_ADRES = "srv1.carguard.example";
-		public const string GPS_TRACKING_SERVER = "http://gps.carguard.example/1.0/";
+		public const string GPS_TRACKING_SERVER = "https://gps.carguard.example/1.0/";
 		public const int MAGNUM_M8_PORT = 8082;
 
 		// Contacts Page
