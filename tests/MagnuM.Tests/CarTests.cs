@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
+using MagnuM.Controls;
 using MagnuM.Enums;
 using MagnuM.Helpers;
 using MagnuM.Objects;
@@ -65,12 +66,14 @@ namespace MagnuM.Tests
         /// name gives FillAllEntry; saved as the old model's car it logs in, which makes it the car the
         /// next start shows, so after a restart its name and PIN open the dashboard again. Deleting it
         /// goes back to the PIN page with the other car; deleting that one opens the start screen.
+        /// The PIN page's car list keeps its header row's height once filled with the cars.
         /// </summary>
         [Fact]
         public void AnEditedCarIsStoredAndDeletingBothLeavesNoCar()
         {
             using var world = new World();
             world.AddCarAndLogin(world.New, pin: "");
+            Assert.Equal(64, world.Phone.OnUi(() => Find<DropDownCarListControl>(Application.Current.MainPage).RowDefinitions[0].Height.Value));
             world.Do("tap Car", "tap \"Add system\"");
             world.See("Show additional settings");
             world.Do("type Name Spare", "type IMEI 123456789012345", "type \"Secret key\" A1b2C3",

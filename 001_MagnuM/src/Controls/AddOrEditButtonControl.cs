@@ -65,9 +65,8 @@ namespace MagnuM.Controls
                 Text = Strings.General.Add,
                 Margin = new Thickness(30, 0, 30, 0)
             };
-            // Binds by name to a path on the BindingContext, not to this control's AddCommand
-            // property, so the inherited context must expose a member with that name.
-            save.SetBinding(Button.CommandProperty, nameof(AddCommand));
+            // Binds to this control's AddCommand property, whatever the inherited context names it.
+            save.SetBinding(Button.CommandProperty, new Binding(nameof(AddCommand), source: this));
             Children.Add(save);
         }
 
@@ -80,8 +79,8 @@ namespace MagnuM.Controls
                 Text = Strings.General.Change,
                 Margin = new Thickness(30, 0, 30, 10)
             };
-            // Like the Add button, this resolves EditCommand on the BindingContext.
-            save.SetBinding(Button.CommandProperty, nameof(EditCommand));
+            // Like the Add button, this binds to this control's EditCommand.
+            save.SetBinding(Button.CommandProperty, new Binding(nameof(EditCommand), source: this));
             var delete = new Button
             {
                 Style = StyleManager.GetAppResource<Style>(nameof(StyleManager.DefaultButtonStyle)),
@@ -89,7 +88,7 @@ namespace MagnuM.Controls
                 Text = Strings.General.Delete,
                 Margin = new Thickness(30, 0, 30, 0)
             };
-            delete.SetBinding(Button.CommandProperty, nameof(DeleteCommand));
+            delete.SetBinding(Button.CommandProperty, new Binding(nameof(DeleteCommand), source: this));
             Children.Add(save);
             Children.Add(delete);
         }

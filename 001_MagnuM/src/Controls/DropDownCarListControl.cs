@@ -261,11 +261,11 @@ namespace MagnuM.Controls
 				this.Children.RemoveAt(0);
 			}
 
-			// Row definitions are cleared as well, because each row adds its own definition and a
-			// rebuild would otherwise pile up extra rows.
-			while (RowDefinitions.Count > 0)
+			// Row definitions but the header's are cleared as well, because each row adds its own
+			// definition and a rebuild would otherwise pile up extra rows.
+			while (RowDefinitions.Count > 1)
 			{
-				this.RowDefinitions.RemoveAt(0);
+				this.RowDefinitions.RemoveAt(1);
 			}
 
 			var titleLabel = new Label

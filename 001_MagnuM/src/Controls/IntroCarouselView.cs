@@ -76,7 +76,7 @@ namespace MagnuM.Controls
                 FontFamily = Styles.FontMyriadProRegular,
                 IsEnabled = false
             };
-            _clickBtn.SetBinding(Button.CommandProperty, nameof(StartCommand));
+            _clickBtn.SetBinding(Button.CommandProperty, new Binding(nameof(StartCommand), source: this));
             _clickBtn.PropertyChanged += ClickBtn_PropertyChanged;
 
             // Added last so it sits above the touch layer and can be tapped. It starts hidden and

@@ -460,7 +460,7 @@ namespace MagnuM.Controls
 				VerticalOptions = LayoutOptions.Center
 			};
 
-			StackLayout timeLastUpdateSystemStackLayout = new StackLayout { Spacing = 5, Orientation = StackOrientation.Horizontal };
+			StackLayout timeLastUpdateSystemStackLayout = new StackLayout { BindingContext = this, Spacing = 5, Orientation = StackOrientation.Horizontal };
 			timeLastUpdateSystemStackLayout.Children.Add(lastUpdateSystemImage);
 			timeLastUpdateSystemStackLayout.Children.Add(timeLastUpdateSystemData);
 			// The time row is shown or hidden as a whole through IsLastUpdateSystemDataVisible,
@@ -508,8 +508,8 @@ namespace MagnuM.Controls
 			Grid sensorsStatusBar = new Grid();
 			// New signal-level views are made on every rebuild. The fields always point at the
 			// views from the latest build, and the size handler writes to these.
-			_gpsSignalLevel = new SignalLevel();
-			_gsmSignalLevel = new SignalLevel();
+			_gpsSignalLevel = new SignalLevel { BindingContext = this };
+			_gsmSignalLevel = new SignalLevel { BindingContext = this };
 
 			// Column i of the sensor grid matches index i in the list, so the list order is the
 			// display order.
@@ -695,10 +695,10 @@ namespace MagnuM.Controls
 					// Sizes of 1 or less are ignored, so the values reported before the first real
 					// layout are skipped.
 					if (imageElement.Width > 1 && imageElement.Height > 1) {
-						MinimumWidthRequest = imageElement.Width;
-						MinimumHeightRequest = imageElement.Height;
-						WidthRequest = imageElement.Width;
-						HeightRequest = imageElement.Height;
+						imageElement.MinimumWidthRequest = imageElement.Width;
+						imageElement.MinimumHeightRequest = imageElement.Height;
+						imageElement.WidthRequest = imageElement.Width;
+						imageElement.HeightRequest = imageElement.Height;
 					}
 				};
 
