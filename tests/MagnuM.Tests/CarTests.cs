@@ -36,6 +36,12 @@ namespace MagnuM.Tests
             world.See("Enter your PIN");
             world.EnterPin(world.New.Pin);
             world.See("== RootView");
+
+            world.New.Model = "iZ90-1";    // a model the app doesn't know: its alert, and no connection left
+            world.Do("tap navbar_menu_settings", "tap \"Log out\"");
+            world.EnterPin(world.New.Pin);
+            world.See("This system model is not supported");
+            Assert.False(world.Phone.OnUi(() => App.Resolve<ISystemManager>().ServerConnectionWasEstablished));
         }
 
         /// <summary>
@@ -294,8 +300,12 @@ namespace MagnuM.Tests
                 protocol.ForceStateUpdated += s => flags["Force"] = s;
                 protocol.EngineStateUpdated += s => flags["Engine"] = s;
 
-                var car = new CarInfo { IMEI = "861234050123457", SecretKey = "Ab12", ServerAddress = "127.0.0.1" };
+                var car = new CarInfo { IMEI = "861234050123457", SecretKey = "Ab12", ServerAddress = "127.0.0.2" };
+                Task<EServerConnectionResult> unreachable = world.Phone.OnUi(() => protocol.ConnectAsync(car, "4321"));
+                Assert.ThrowsAny<SocketException>(() => unreachable.GetAwaiter().GetResult());
+                car.ServerAddress = "127.0.0.1";    // the next try reaches the server
                 Task<EServerConnectionResult> connecting = world.Phone.OnUi(() => protocol.ConnectAsync(car, "4321"));
+                Assert.True(world.Phone.WaitUntil(() => listener.Pending(), 5000));
                 using var client = listener.AcceptTcpClient();
                 var stream = client.GetStream();
                 var reader = new StreamReader(stream, Encoding.ASCII);
@@ -310,6 +320,7 @@ namespace MagnuM.Tests
                 Assert.StartsWith("ID:DID:null;IMEI:861234050123457;", Read("1234567890AXYZ12"));
                 Send("1234567890AXYZ12", "REGISTER=R1x");
                 Send("1234567890AXYZ12", "CONNECT");
+                var firstCheck = DateTime.Now.AddSeconds(20);
                 Assert.Equal("CODE:4321", Read("123456R1x%%XYZ12"));
                 Assert.Equal("IMEI:861234050123457", Read("123456R1x%%XYZ12"));
                 Send("Ab12%%R1x%%XYZ12", "MODEL=iS80-1");
@@ -333,6 +344,52 @@ namespace MagnuM.Tests
                         Assert.Equal(on.OrderBy(n => n), flags.Where(f => true.Equals(f.Value)).Select(f => f.Key).OrderBy(n => n));
                     });
                 }
+
+                // A line that comes in two reads is taken whole.
+                world.Phone.OnUi(() => flags.Clear());
+                byte[] split = Encoding.ASCII.GetBytes(crypto.EncryptString("STATE=F", "Ab12%%R1x%%XYZ12") + "\n");
+                stream.Write(split, 0, 8);
+                Task.Delay(300).Wait();
+                stream.Write(split, 8, split.Length - 8);
+                Assert.True(world.Phone.WaitUntil(() => flags.ContainsKey("Force"), 5000));
+                Assert.Equal(EForceState.Forced, world.Phone.OnUi(() => flags["Force"]));
+
+                TcpClient Relogin()
+                {
+                    var next = listener.AcceptTcpClient();
+                    stream = next.GetStream();
+                    reader = new StreamReader(stream, Encoding.ASCII);
+                    Send("1234567890ABCDEF", "RDY=XYZ1234");
+                    Read("1234567890AXYZ12");
+                    Send("1234567890AXYZ12", "CONNECT");
+                    Read("123456R1x%%XYZ12");
+                    Read("123456R1x%%XYZ12");
+                    return next;
+                }
+
+                // The line drops: the pings find it down and log in again; that ends in WRONGCODE, and
+                // the ping then sends nothing and fails nowhere.
+                var errors = new StringWriter();
+                var stderr = Console.Error;
+                Console.SetError(errors);
+                client.Close();
+                Assert.True(world.Phone.WaitUntil(() => { protocol.PingImmediatelly(); return listener.Pending(); }, 5000));
+                using (Relogin())
+                {
+                    Send("Ab12%%R1x%%XYZ12", "WRONGCODE");
+                    Assert.True(world.Phone.WaitUntil(() => !protocol.ServerConnectionWasEstablished, 5000));
+                    Task.Delay(500).Wait();
+                }
+                Console.SetError(stderr);
+                Assert.DoesNotContain("Exception", errors.ToString());
+
+                // The first login's 20 s check doesn't end a later login still waiting for MODEL.
+                Task<EServerConnectionResult> later = world.Phone.OnUi(() => protocol.ConnectAsync(car, "4321"));
+                using var third = Relogin();
+                Task.Delay(firstCheck.AddSeconds(1) - DateTime.Now).Wait();
+                Send("Ab12%%R1x%%XYZ12", "MODEL=iS80-1");
+                Assert.True(world.Phone.WaitUntil(() => later.IsCompleted, 5000));
+                Assert.Equal(EServerConnectionResult.ConnectionSuccessfull, later.Result);
                 world.Phone.OnUi(() => protocol.Disconnect());
             }
             finally

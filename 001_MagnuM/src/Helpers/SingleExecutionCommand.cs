@@ -46,8 +46,8 @@ namespace MagnuM.Helpers
         }
         
         /// <summary>
-        /// async void: an exception from _func escapes to the synchronization context, and the flag
-        /// stays true, so later calls are ignored.
+        /// async void: an exception from _func escapes to the synchronization context once the flag
+        /// is reset.
         /// </summary>
         public async void Execute(object parameter)
         {
@@ -59,9 +59,14 @@ namespace MagnuM.Helpers
             }
             _isExecuting = true;
 
-            await _func(parameter);
-
-            _isExecuting = false;
+            try
+            {
+                await _func(parameter);
+            }
+            finally
+            {
+                _isExecuting = false;
+            }
         }
     }
 }

@@ -10,6 +10,7 @@ namespace MagnuM.Services.DataTransfering
         TcpClient _client;
         NetworkStream _networkStream;
         readonly byte[] _readBuff = new byte[1024];
+        string _incompleteMessage = string.Empty;
 
         System.Timers.Timer _listenTimer;
 
@@ -24,6 +25,7 @@ namespace MagnuM.Services.DataTransfering
         {
             if (Connected) return;
             _client = new TcpClient();
+            _incompleteMessage = string.Empty;
 
             _port = port;
             _hostName = hostName;
@@ -87,7 +89,9 @@ namespace MagnuM.Services.DataTransfering
 
         private void Listen(object sender, System.Timers.ElapsedEventArgs e)
         {
-            if (!Connected||!_networkStream.DataAvailable) return;
+            lock (_readBuff)
+            {
+                if (!Connected||!_networkStream.DataAvailable) return;
                 var messageBuilder = new StringBuilder();
                 var bytes = 0;
                 do
@@ -95,9 +99,10 @@ namespace MagnuM.Services.DataTransfering
                     bytes = _networkStream.Read(_readBuff, 0, _readBuff.Length);
                     messageBuilder.Append(Encoding.ASCII.GetString(_readBuff, 0, bytes));
                 } while (_networkStream.DataAvailable);
-                var message = messageBuilder.ToString();
+                var message = _incompleteMessage + messageBuilder.ToString();
+                _incompleteMessage = message.Substring(message.LastIndexOf('\n') + 1);
                 if (message.Contains("\n")){
-                    var messages = message.Split(SEPARATORS, StringSplitOptions.RemoveEmptyEntries);
+                    var messages = message.Remove(message.Length - _incompleteMessage.Length).Split(SEPARATORS, StringSplitOptions.RemoveEmptyEntries);
                     foreach (var mess in messages)
                     {
                         var messag = mess.Replace("Z:","").Replace("\n","");
@@ -105,6 +110,7 @@ namespace MagnuM.Services.DataTransfering
                     }
 
                 }
+            }
         }
     }
 }

@@ -251,7 +251,15 @@ namespace MagnuM.Services.Protocol
             }
 
 
-            await _dataTranfer.ConnectAsync(serverAddress, 8082);
+            try
+            {
+                await _dataTranfer.ConnectAsync(serverAddress, 8082);
+            }
+            catch (Exception)
+            {
+                Disconnect();
+                throw;
+            }
 
             var result = await _connectionTcs.Task;
 
@@ -471,7 +479,10 @@ namespace MagnuM.Services.Protocol
                     await ReconnectAsync();
                 }
 
-                SendMessage("PING");
+                if (ServerConnectionWasEstablished)
+                {
+                    SendMessage("PING");
+                }
             }
             catch (IOException) { }
             catch (SocketException) { }
@@ -651,6 +662,7 @@ namespace MagnuM.Services.Protocol
                         }
                         else
                         {
+                            Disconnect();
                             _connectionTcs?.TrySetResult(EServerConnectionResult.UnknownSystem);
                         }
                     }
@@ -832,7 +844,8 @@ namespace MagnuM.Services.Protocol
                 _unknownMessageReceived = false;
 
                 // Wait for modelname or an error
-                Task.Delay(20000).ContinueWith(CheckConnectionState);
+                var connectionTcs = _connectionTcs;
+                Task.Delay(20000).ContinueWith(t => CheckConnectionState(connectionTcs), TaskScheduler.FromCurrentSynchronizationContext());
 
                 _carConnectionState = ECarConnectionState.Connected;
                 _serverConnectionState = EServerConnectionState.Connected;
@@ -851,9 +864,9 @@ namespace MagnuM.Services.Protocol
             _dataTranfer.ReconnectAsync();
         }
 
-        private void CheckConnectionState(Task t)
+        private void CheckConnectionState(TaskCompletionSource<EServerConnectionResult> connectionTcs)
         {
-            if (_modelReceived || _wrongCodeReceived)
+            if (_modelReceived || _wrongCodeReceived || connectionTcs != _connectionTcs)
             {
                 return;
             }
