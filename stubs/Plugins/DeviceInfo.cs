@@ -1,4 +1,4 @@
-// Stand-in for Plugin.DeviceInfo: the stand-in phone's model name, the OS version and a per-machine id.
+// Stand-in for Plugin.DeviceInfo: the stand-in phone's manufacturer and model name (Host), the OS version and a per-machine id.
 using System;
 using System.IO;
 
@@ -11,6 +11,8 @@ namespace Plugin.DeviceInfo
 
     public class DeviceInfoImplementation
     {
+        public string Manufacturer => "Host";
+
         public string Model => "Host";
 
         public string Version => Environment.OSVersion.ToString();

@@ -5,6 +5,6 @@ namespace MagnuM.Services.ContactUs
         /// <summary>
         /// Synchronous; the bool result reports the outcome.
         /// </summary>
-        bool SendMessage(string email, string title, string message);
+        bool SendMessage(string title, string userEmail, string description);
     }
 }

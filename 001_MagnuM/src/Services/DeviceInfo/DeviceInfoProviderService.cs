@@ -5,7 +5,7 @@ namespace MagnuM.Services.DeviceInfo
 {
     public sealed class DeviceInfoProviderService : IDeviceInfoProviderService
     {
-        public string Manufacturer => Device.RuntimePlatform;
+        public string Manufacturer => CrossDeviceInfo.Current.Manufacturer;
 
         public string Model => CrossDeviceInfo.Current.Model;
 
