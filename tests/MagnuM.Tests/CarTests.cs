@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
+using MagnuM.Controls;
 using MagnuM.Enums;
 using MagnuM.Helpers;
 using MagnuM.Objects;
@@ -103,6 +106,7 @@ namespace MagnuM.Tests
         public void DashboardShowsTheValuesTheServerPushes()
         {
             using var world = new World();
+            world.New.State = "FD";
             world.AddCarAndLogin(world.New);
             world.See("] Disarm");
             world.Do("tap (more_options_pedal)");
@@ -114,6 +118,13 @@ namespace MagnuM.Tests
             MainViewModel main = world.Phone.OnUi(() => Find<MainView>(Application.Current.MainPage).BindingContext as MainViewModel);
             Assert.Equal((byte?)3, world.Phone.OnUi(() => main.VisibleGsmSignalLevel));
             Assert.Equal((byte?)3, world.Phone.OnUi(() => main.VisibleGpsSignalLevel));
+
+            // The running engine turns at 100 ms a frame (8 frames in 800 ms), whatever the 50 ms ticks.
+            int frames = 0;
+            var clock = world.Phone.OnUi(() => { Find<CarControl>(Application.Current.MainPage).NeedUpdate += () => frames++; return Stopwatch.StartNew(); });
+            Thread.Sleep(1500);
+            var (counted, ms) = world.Phone.OnUi(() => (frames, clock.ElapsedMilliseconds));
+            Assert.True(counted <= ms / 100 + 2, $"{counted} frames in {ms} ms");
         }
 
         /// <summary>
@@ -259,11 +270,14 @@ namespace MagnuM.Tests
             using var world = new World();
             world.AddCarAndLogin(world.New);
             world.See("== RootView");
+            var car = world.Phone.OnUi(() => new WeakReference(Find<CarControl>(Application.Current.MainPage)));
             world.RememberPin();
             world.See("button: Log out");    // the right menu is still open
 
             world.Do("tap \"Log out\"");
             world.See("== PinCodeView");
+            // The dashboard's car picture is let go, and its animation timer with it.
+            Assert.True(world.Phone.WaitUntil(() => { GC.Collect(); GC.WaitForPendingFinalizers(); return !car.IsAlive; }, 5000));
             Assert.Null(world.Phone.OnUi(() => App.Resolve<ICarSystemsSetupsService>().PinCode));
             Assert.False(world.Phone.OnUi(() => App.Resolve<ISystemManager>().ServerConnectionWasEstablished));
             Assert.Equal("", world.Phone.OnUi(() => PinPage().PinCode));

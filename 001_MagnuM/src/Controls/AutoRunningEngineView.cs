@@ -73,6 +73,11 @@ namespace MagnuM.Controls
                 // Until this runs, _stackAccordionSchedule is null and the engine animation has
                 // nothing to move; it must be set before either toggle changes.
                 var view = (AutoRunningEngineView) bindable;
+                if (view._stackAccordionSchedule != null)
+                {
+                    view._stackAccordionSchedule.Children.Clear();
+                    view._mainGrid.Children.Remove(view._stackAccordionSchedule);
+                }
                 var stackLayout = new StackLayout
                 {
                     Spacing = 0,
@@ -84,8 +89,7 @@ namespace MagnuM.Controls
                     }
                 };
 
-                // Each new AccordionContent value adds another stack to row 1; the earlier stack
-                // is never removed from _mainGrid.
+                // Each new AccordionContent value replaces the earlier stack in row 1.
                 view._stackAccordionSchedule = stackLayout;
 
                 ((AutoRunningEngineView) bindable)._mainGrid.Children.Add(

@@ -372,7 +372,10 @@ namespace MagnuM.Controls
                 OriginalPositionY = Y;
                 OriginalWidth = Width;
                 OriginalHeight = Height;
-                SizeChanged -= CarControlSizeChanged;
+                if (Width > 0 && Height > 0)
+                {
+                    SizeChanged -= CarControlSizeChanged;
+                }
             }
         }
 

@@ -100,9 +100,9 @@ namespace MagnuM.Controls
                 // included.
                 var cell = (TrackCalendarDayCell)_calendarDaysGrid.Children.First(x => ((TrackCalendarDayCell)x).Day == (DateTime)obj);
                 var mode = cell.CellMode;
-                // Adds one to the enum's integer value with no wrap, so tapping past the last
-                // declared mode yields an undefined enum value.
-                cell.CellMode = (ETrackCalendarCellMode)((int)mode + 1);
+                // Adds one to the enum's integer value and wraps past the last declared mode back
+                // to the first.
+                cell.CellMode = (ETrackCalendarCellMode)(((int)mode + 1) % Enum.GetValues(typeof(ETrackCalendarCellMode)).Length);
             });
             // Every grid child is cast to TrackCalendarDayCell; adding any other view type to the
             // grid breaks this cast and the lookup in the command.

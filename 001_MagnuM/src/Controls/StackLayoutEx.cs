@@ -13,7 +13,7 @@ namespace MagnuM.Controls
         {
             base.LayoutChildren(x, y, width, height);
 
-            var childrenWidth = Children.Sum(t => t.Width);
+            var childrenWidth = Children.Sum(t => t.Width) + Spacing * (Children.Count - 1) + Padding.HorizontalThickness;
             // Parent must be a View; any other parent type makes this null and throws.
             var parentWidth = (Parent as View).Width;
 

@@ -229,10 +229,10 @@ namespace MagnuM.ViewModels
         {
             var properties = _systemManager.GetProperty<IList<AutorunEngineScheduleItem>>("ScheduledList");
 
-            // Replacing the items does not raise CanAddNewScheduleItem.
             ScheduleItems.Clear();
             if (properties == null || !properties.Any())
             {
+                base.RaisePropertyChanged("CanAddNewScheduleItem");
                 IsOpenedScheduleState = false;
                 return;
             }
@@ -248,6 +248,7 @@ namespace MagnuM.ViewModels
                 };
                 ScheduleItems.Add(scheduled);
             }
+            base.RaisePropertyChanged("CanAddNewScheduleItem");
             IsOpenedScheduleState = true;
         }
 

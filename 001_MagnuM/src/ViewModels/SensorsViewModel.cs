@@ -158,8 +158,8 @@ namespace MagnuM.ViewModels
             // repeats this test.
             bool isGeofence = _systemModelSwitchService.GetIsModelFeature(_model, EModelFeature.GeofenceRadius) &&
                               _model.GetAvailableSensorTypes().Contains(ECarSensorType.Motion);
-            // When geofence applies, this entry takes the Motion type, so the Motion entry added
-            // further down may give a second item of that type, and Find returns only the first.
+            // When geofence applies, this entry takes the Motion type, so no second Motion entry is
+            // added further down.
             if (_model.GetAvailableSensorTypes().Contains(ECarSensorType.Movement) || isGeofence)
             {
                 // In geofence mode the range is 20 down to 0.2 in distance units with a single
@@ -194,7 +194,7 @@ namespace MagnuM.ViewModels
             }
 
             // A model with a Dimension sensor shows it in this slot; any other model gets a Motion
-            // entry here.
+            // entry here unless the geofence entry already has that type.
             if (_model.GetAvailableSensorTypes().Contains(ECarSensorType.Dimension))
             {
                 Sensors.Add(new SensorDetailViewModel(0, 100, 0)
@@ -208,7 +208,7 @@ namespace MagnuM.ViewModels
                     SensorSettingsCount = EAccordionElementCount.Three
                 });
             }
-            else
+            else if (!isGeofence)
             {
                 Sensors.Add(new SensorDetailViewModel(0, 100, 0)
                 {

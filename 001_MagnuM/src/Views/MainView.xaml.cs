@@ -52,9 +52,11 @@ namespace MagnuM.Views
             _rightMenuBar.TranslationY = -_absoluteLayout.Height;
 
             // Captures the car's bounds from the proportional XAML layout before any state change
-            // moves it. AnimateCarToOriginalStateAsync returns to these, so this must run before a
-            // state is applied below.
-            _originalLayout = new Rectangle(_car.X, _car.Y, _car.Width, _car.Height);
+            // moves it, and again on a resize only while no state has moved it.
+            // AnimateCarToOriginalStateAsync returns to these, so this must run before a state is
+            // applied below.
+            if (!_layoutSizeMeasured || MainViewState == EMainViewState.AllMenuClosed)
+                _originalLayout = new Rectangle(_car.X, _car.Y, _car.Width, _car.Height);
 
             _layoutSizeMeasured = true;
 

@@ -147,6 +147,8 @@ namespace MagnuM.Views
                         {
                             labeledSwitch.Label = General.WarningZoneSettings;
                             _settingslayout.SetBinding(OpacityProperty,
+                                new Binding("WarningZoneSettingsOn"));
+                            _settingslayout.SetBinding(HeightRequestProperty,
                                 new Binding("WarningZoneSettingsOn",
                                     converter: new BoolToHeightHiddenDetailViewContentConverter()));
                             _settingslayout.SetBinding(IsVisibleProperty,

@@ -92,12 +92,15 @@ namespace MagnuM.Controls.Accordion
         }
 
         /// <summary>
-        /// Items are appended to the existing entries; earlier entries are not cleared.
+        /// Earlier entries are cleared, so a new items collection replaces the shown rows.
         /// ItemDetailTemplate must be set before ItemsSource, because each item's detail view is
         /// created from it here.
         /// </summary>
         void SetItems()
         {
+            _entries.Clear();
+            _cellStackLayout.Children.Clear();
+
             if (ItemsSource == null)
             {
                 return;
@@ -193,8 +196,8 @@ namespace MagnuM.Controls.Accordion
             _cellStackLayout.Children.Add(entry.ViewCell);
             _cellStackLayout.Children.Add(entry.ViewDetail);
 
-            // Each handler captures its own index, which stays valid only while entries are
-            // appended and never removed.
+            // Each handler captures its own index, which stays valid while entries are appended
+            // and only cleared all together.
             var currentIndex = _entries.Count - 1;
             var tgr = new TapGestureRecognizer();
             // CellTouched is checked when the entry is added. A handler attached after ItemsSource

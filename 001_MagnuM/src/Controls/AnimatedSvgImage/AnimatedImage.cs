@@ -8,8 +8,8 @@ namespace MagnuM.Controls.AnimatedSvgImage
 	public class AnimatedImage : Image
 	{
 		/// <summary>
-		/// The timer starts here and, since the tick returns true, keeps firing every 50 ms while
-		/// the app runs.
+		/// The timer starts here and keeps firing every 50 ms; it holds the image only weakly and
+		/// stops once the image has been collected.
 		/// </summary>
 		public AnimatedImage()
 		{
@@ -35,7 +35,8 @@ namespace MagnuM.Controls.AnimatedSvgImage
 
 		private void PingUpdates()
 		{
-			Device.StartTimer(TimeSpan.FromMilliseconds(50), OnTimerTick);
+			var image = new WeakReference<AnimatedImage>(this);
+			Device.StartTimer(TimeSpan.FromMilliseconds(50), () => image.TryGetTarget(out var target) && target.OnTimerTick());
 		}
 
 		bool OnTimerTick()

@@ -34,8 +34,11 @@ namespace MagnuM.Controls.AnimatedSvgImage
 					throw new Exception(string.Format("Error retrieving {0} make sure Build Action is Embedded Resource", SvgPath));
 				}
 
-				var reader = new SvgReader(new StreamReader(stream), 160);
-				_graphics = reader.Graphic;
+				using (var streamReader = new StreamReader(stream))
+				{
+					var reader = new SvgReader(streamReader, 160);
+					_graphics = reader.Graphic;
+				}
 			}
 
 			return _graphics;

@@ -245,9 +245,9 @@ namespace MagnuM.Controls.Intro
                 CircleIcon.Layout(new Rectangle(offsetX, CircleIcon.Y, CircleIcon.Width, CircleIcon.Height));
             }
 
-            // At a full swipe the circle snaps onto the neighbour. The recursive call with percent
-            // 0 sets that icon to 1 and its index + 1 neighbour to 0.5.
-            if (Math.Abs(percent) == 100)
+            // At a full swipe the circle snaps onto the neighbour, if there is one. The recursive
+            // call with percent 0 sets that icon to 1 and its index + 1 neighbour to 0.5.
+            if (Math.Abs(percent) == 100 && (ListTopIcons.Count != another_index) && (another_index > -1))
             {
                 MoveCircle(another_index, 0);
             }

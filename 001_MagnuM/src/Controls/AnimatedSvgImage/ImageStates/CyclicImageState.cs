@@ -99,7 +99,7 @@ namespace MagnuM.Controls.AnimatedSvgImage.ImageStates
 			{
 				return false;
 			}
-			_mainTime -= milsec;
+			_mainTime -= (int)_singleFrameAnimationDuration;
 
 			_currentStateIndex++;
 			// The index wraps, so 3 frames run 0, 1, 2, 0 and so on.

@@ -122,6 +122,7 @@ namespace MagnuM.Controls.AnimatedSvgImage.ImageStates
 				{
 					return false;
 				}
+				_mainTime -= (int)_singleFrameAnimationDuration;
 
 				this._curFrame = this._frames[this._currentStateIndex];
 
@@ -144,6 +145,7 @@ namespace MagnuM.Controls.AnimatedSvgImage.ImageStates
 				{
 					return false;
 				}
+				_mainTime -= (int)_singleFrameAnimationDuration;
 
 				this._curFrame = this._frames[this._currentStateIndex - 1];
 
