@@ -320,7 +320,7 @@ namespace MagnuM.ViewModels
             }
 
             var mapTracks = new List<MapTrack>();
-            foreach (MapPointModel[] track in trackR.Result.Tracks)
+            foreach (MapPointModel[] track in trackR.Result.Tracks ?? new List<MapPointModel[]>())
             {
                 var polyLine = new TKPolyline
                 {
@@ -401,8 +401,8 @@ namespace MagnuM.ViewModels
             else
             {
                 TimeSpan duration = point.Duration.Value;
-                if (duration.Hours > 0)
-                    mainLine = string.Format(General.HoursMinutesSecondsFormat, duration.Hours, duration.Minutes,
+                if (duration.TotalHours >= 1)
+                    mainLine = string.Format(General.HoursMinutesSecondsFormat, (int)duration.TotalHours, duration.Minutes,
                         duration.Seconds);
                 else if (duration.Minutes > 0)
                     mainLine = string.Format(General.MinutesSecondsFormat, duration.Minutes, duration.Seconds);

@@ -782,6 +782,9 @@ namespace MagnuM.Services.SystemManager
             catch (SocketException)
             {
             }
+            catch (System.IO.IOException)
+            {
+            }
             catch (ObjectDisposedException)
             {
             }
@@ -1089,6 +1092,8 @@ namespace MagnuM.Services.SystemManager
                 TryCompleteTcs(ECarExecuteCommand.Unforce);
             }
 
+            // Any new force state stops the timer of an earlier UnforcedWithCancel.
+            _reforceCanelationTokenSource?.Cancel();
             if (state != EForceState.UnforcedWithCancel)
             {
                 return;
@@ -1096,8 +1101,6 @@ namespace MagnuM.Services.SystemManager
 
             SetProperty(nameof(CentralLockOpened), false);
 
-            // A new source replaces the old one without cancelling it, so only the latest timer
-            // can be stopped.
             _reforceCanelationTokenSource = new CancellationTokenSource();
             try
             {
@@ -1340,13 +1343,13 @@ namespace MagnuM.Services.SystemManager
         /// </summary>
         private bool TryCompleteTcs(string tcsKey)
         {
-            if (!SERVER_TASKS_COMPLETERS.ContainsKey(tcsKey))
+            if (!SERVER_TASKS_COMPLETERS.TryGetValue(tcsKey, out var tcs))
             {
                 return false;
             }
 
             // TrySetResult is used because the task may already have been cancelled by Disconnect.
-            SERVER_TASKS_COMPLETERS[tcsKey].TrySetResult(0);
+            tcs.TrySetResult(0);
             SERVER_TASKS_COMPLETERS.Remove(tcsKey);
             return true;
         }

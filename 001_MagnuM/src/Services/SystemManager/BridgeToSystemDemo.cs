@@ -36,6 +36,7 @@ namespace MagnuM.Services.SystemManager
 		private readonly IVibrationService _vibrationService;
 
 		private DemoMode _demoMode;
+		private int _simulationId;
 
 
 		static BridgeToSystemDemo()
@@ -124,13 +125,13 @@ namespace MagnuM.Services.SystemManager
 		/// <summary>
 		/// Fire-and-forget loop started by ConnectAsync. It runs until Disconnect sets Stopped and
 		/// only checks the mode every SIMULATION_DELAY, so a stop or pause takes effect up to five
-		/// seconds late. Calling ConnectAsync again while a loop is running starts a second loop
-		/// alongside the first.
+		/// seconds late. Calling ConnectAsync again ends a running loop at its next check.
 		/// </summary>
 		private async void SimulatDataChanges()
 		{
+			var simulationId = ++_simulationId;
 			await Task.Delay(SIMULATION_DELAY);
-			while (_demoMode != DemoMode.Stopped)
+			while (_demoMode != DemoMode.Stopped && simulationId == _simulationId)
 			{
 				// Paused keeps the loop alive without touching any property, so ResumeSystem only
 				// has to switch the mode back to Working.
@@ -179,14 +180,14 @@ namespace MagnuM.Services.SystemManager
 					new FuelValueModel { FuelValue = fuelValue, UnitMeasurement = EFuelUnitMeasurement.Liters }
 				);
 
-				// Door rotation: clear the previously opened part, put it at the back, open the
-				// part now at the front and remember it. With four names exactly one part is shown
+				// Door rotation: clear the previously opened part, open the part now at the front,
+				// remember it and put it at the back. With four names exactly one part is shown
 				// open per tick, cycling driver door, passenger door, hood, trunk. The queue is
 				// static, so every instance advances the same rotation.
 				SetProperty(_prevPartName, false);
-				CAR_PART_NAMES.Enqueue(_prevPartName);
 				SetProperty(CAR_PART_NAMES.Peek(), true);
 				_prevPartName = CAR_PART_NAMES.Dequeue();
+				CAR_PART_NAMES.Enqueue(_prevPartName);
 
 				await Task.Delay(SIMULATION_DELAY);
 			}
@@ -230,7 +231,7 @@ namespace MagnuM.Services.SystemManager
 					DateTime.Now.AddDays(-9),
 					DateTime.Now.AddDays(-11),
 					DateTime.Now.AddDays(-12),
-					DateTime.Now.AddDays(13)
+					DateTime.Now.AddDays(-13)
 				}
 			);
 			return result;
@@ -470,12 +471,13 @@ namespace MagnuM.Services.SystemManager
 
 		/// <summary>
 		/// Leaves the car UnforcedWithCancel and schedules a return to Forced after 30 seconds
-		/// unless CancelReforce runs first. A second Unforce replaces the token source, so the
-		/// earlier delay can no longer be cancelled and will still re-force.
+		/// unless CancelReforce runs first. A second Unforce cancels the earlier delay before
+		/// replacing the token source.
 		/// </summary>
 		private void Unforce()
 		{
 			SetProperty<EForceState>("StateForce", EForceState.UnforcedWithCancel);
+			_reforceCanelationTokenSource?.Cancel();
 			_reforceCanelationTokenSource = new CancellationTokenSource();
 			Task.Delay(30_000, _reforceCanelationTokenSource.Token).ContinueWith(task =>
 			{

@@ -325,25 +325,28 @@ namespace MagnuM.Services.Tracking
 
                 FilterStoppingNodes(track, stoppingNodes);
 
-                // When the second point is a marker, the first point is dropped and the marker
-                // becomes the start; the track keeps at least two points here, so at least one
-                // remains.
+                if (track.Count == 1)
+                {
+                    rawTracks.Remove(track);
+                    continue;
+                }
+
+                // When the second point is a marker and a third point follows, the first point is
+                // dropped and the marker becomes the start; the track keeps at least two points.
                 var firstNode = track.First;
-                if (firstNode.Next != null && firstNode.Next.Value.PointType != EMapPointType.Track)
+                if (track.Count > 2 && firstNode.Next.Value.PointType != EMapPointType.Track)
                 {
                     firstNode = firstNode.Next;
                     track.RemoveFirst();
                 }
 
                 var lastNode = track.Last;
-                if (lastNode.Previous != null && lastNode.Previous.Value.PointType != EMapPointType.Track)
+                if (track.Count > 2 && lastNode.Previous.Value.PointType != EMapPointType.Track)
                 {
                     lastNode = lastNode.Previous;
                     track.RemoveLast();
                 }
 
-                // With two points left and both ends trimmed, firstNode and lastNode can be the
-                // same node, and it ends up marked Finish.
                 firstNode.Value.PointType = EMapPointType.Start;
                 lastNode.Value.PointType = EMapPointType.Finish;
 
@@ -360,7 +363,7 @@ namespace MagnuM.Services.Tracking
                 });
             }
             else
-                result.SetSuccess(new RawTracksInfo {ParkingPoint = BuildlMapPointModel(response.Result.Last())});
+                result.SetSuccess(new RawTracksInfo {ParkingPoint = response.Result.Any() ? BuildlMapPointModel(response.Result.Last()) : null});
 
             return result;
         }
@@ -540,15 +543,15 @@ namespace MagnuM.Services.Tracking
 
         private void FilterParkingNodes(LinkedList<MapPointModel> track, IList<LinkedListNode<MapPointModel>> parkingNodes, IList<LinkedListNode<MapPointModel>> stoppingNodes)
         {
-            for (var i = 0; i < parkingNodes.Count - 1; i++)
+            for (var i = 0; i < parkingNodes.Count; i++)
             {
                 var node = parkingNodes[i];
-                var nextNode = parkingNodes[i + 1];
+                var nextNode = parkingNodes.ElementAtOrDefault(i + 1);
 
                 // Two parking points with exactly one point between them are merged: the first
                 // takes the whole span, and the middle point and the second parking point are
                 // removed.
-                if (node.Next == nextNode.Previous && node.Next != null)
+                if (node.Next == nextNode?.Previous && node.Next != null)
                 {
                     node.Value.Duration = nextNode.Value.Time - node.Value.Time;
 

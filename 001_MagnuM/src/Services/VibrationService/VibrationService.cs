@@ -11,6 +11,7 @@ namespace MagnuM.Services.VibrationService
         private const int DELAY = 700;
 
         bool _isVibrating = false;
+        int _vibrationId = 0;
 
         public async void StartVibrate()
         {
@@ -20,10 +21,11 @@ namespace MagnuM.Services.VibrationService
             }
 
             _isVibrating = true;
+            var vibrationId = ++_vibrationId;
 
             IVibrate vibrator = CrossVibrate.Current;
 
-            while(_isVibrating)
+            while(_isVibrating && vibrationId == _vibrationId)
             {
                 vibrator.Vibration();
                 await Task.Delay(DELAY);
