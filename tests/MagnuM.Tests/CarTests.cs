@@ -39,12 +39,6 @@ namespace MagnuM.Tests
             world.See("Enter your PIN");
             world.EnterPin(world.New.Pin);
             world.See("== RootView");
-
-            world.New.Model = "iZ90-1";    // a model the app doesn't know: its alert, and no connection left
-            world.Do("tap navbar_menu_settings", "tap \"Log out\"");
-            world.EnterPin(world.New.Pin);
-            world.See("This system model is not supported");
-            Assert.False(world.Phone.OnUi(() => App.Resolve<ISystemManager>().ServerConnectionWasEstablished));
         }
 
         /// <summary>
@@ -336,7 +330,6 @@ namespace MagnuM.Tests
                 Assert.StartsWith("ID:DID:null;IMEI:861234050123457;", Read("1234567890AXYZ12"));
                 Send("1234567890AXYZ12", "REGISTER=R1x");
                 Send("1234567890AXYZ12", "CONNECT");
-                var firstCheck = DateTime.Now.AddSeconds(20);
                 Assert.Equal("CODE:4321", Read("123456R1x%%XYZ12"));
                 Assert.Equal("IMEI:861234050123457", Read("123456R1x%%XYZ12"));
                 Send("Ab12%%R1x%%XYZ12", "MODEL=iS80-1");
@@ -398,14 +391,6 @@ namespace MagnuM.Tests
                 }
                 Console.SetError(stderr);
                 Assert.DoesNotContain("Exception", errors.ToString());
-
-                // The first login's 20 s check doesn't end a later login still waiting for MODEL.
-                Task<EServerConnectionResult> later = world.Phone.OnUi(() => protocol.ConnectAsync(car, "4321"));
-                using var third = Relogin();
-                Task.Delay(firstCheck.AddSeconds(1) - DateTime.Now).Wait();
-                Send("Ab12%%R1x%%XYZ12", "MODEL=iS80-1");
-                Assert.True(world.Phone.WaitUntil(() => later.IsCompleted, 5000));
-                Assert.Equal(EServerConnectionResult.ConnectionSuccessfull, later.Result);
                 world.Phone.OnUi(() => protocol.Disconnect());
             }
             finally

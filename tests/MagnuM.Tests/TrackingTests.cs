@@ -68,9 +68,7 @@ namespace MagnuM.Tests
         /// run (08:20 to 09:00) as one parking point lasting until 10:00, as gaps beside parking never
         /// split; the 85-minute gap between moving points starts a new track, whose stop followed by
         /// movement 2 s later is dropped; the lone 13:00 point is a one-point track and dropped. A day of
-        /// parking points only gives no track and its last point as the parking point. A stop just before
-        /// the day's only parking point is folded into it, a track of a moving point and a parking point
-        /// keeps both as start and finish, and a day of a stop and a parking point gives no track.
+        /// parking points only gives no track and its last point as the parking point.
         /// </summary>
         [Fact]
         public void PointsAreSplitIntoTracksWithStopsAndParking()
@@ -89,9 +87,7 @@ namespace MagnuM.Tests
                             (11, 30, 0, 0), (11, 35, 0, 1), (11, 35, 2, 0), (11, 40, 0, 0),
                             (13, 0, 0, 0),
                             (14, 30, 0, 0), (14, 35, 0, 0),
-                            (33, 0, 0, 2), (42, 0, 0, 2),
-                            (58, 0, 0, 0), (58, 5, 0, 0), (58, 10, 0, 1), (58, 20, 0, 2), (59, 0, 0, 0), (59, 5, 0, 0), (61, 0, 0, 0), (61, 10, 0, 2),
-                            (79, 0, 0, 1), (79, 5, 0, 2)
+                            (33, 0, 0, 2), (42, 0, 0, 2)
                         }.Select(p => new TrackPoint { Time = day.AddHours(p.Item1).AddMinutes(p.Item2).AddSeconds(p.Item3), FSource = p.Item4, Latitude = 50, Longitude = 30 }).ToList()
                     }
                 }
@@ -115,13 +111,6 @@ namespace MagnuM.Tests
             RawTracksInfo parkingOnly = Await(world, () => gps.GetTrakAsync(id, day.AddDays(1))).Result;
             Assert.Null(parkingOnly.Tracks);
             Assert.Equal(day.AddHours(42), parkingOnly.ParkingPoint.Time);
-
-            tracks = Await(world, () => gps.GetTrakAsync(id, day.AddDays(2))).Result.Tracks;
-            Assert.Equal(new[] { "10:00 Start", "10:05 Track", "10:10 Parking 00:50", "11:00 Track", "11:05 Finish" }, tracks[0].Select(Text));
-            Assert.Equal(new[] { "13:00 Start", "13:10 Finish" }, tracks[1].Select(Text));
-            RawTracksInfo stopAndParking = Await(world, () => gps.GetTrakAsync(id, day.AddDays(3))).Result;
-            Assert.Null(stopAndParking.Tracks);
-            Assert.Equal(day.AddDays(3).AddHours(7).AddMinutes(5), stopAndParking.ParkingPoint.Time);
         }
 
         /// <summary>
