@@ -359,7 +359,7 @@ namespace MagnuM.ViewModels
             if ((bool)new SecretKeyToErrorLabelVisibleConverter().Convert(SecretKey, GetType(), null, null))
             {
                 if (str != "") str += ", ";
-                str += " " + MagnuM.Resources.Strings.General.SeсretKey;
+                str += " " + MagnuM.Resources.Strings.General.SecretKey;
             }
 
             // Hidden additional settings are never validated, matching CheckEmptyFields.

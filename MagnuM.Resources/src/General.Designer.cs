@@ -129,9 +129,9 @@ namespace MagnuM.Resources.Strings {
             }
         }
         
-        public static string SeсretKey {
+        public static string SecretKey {
             get {
-                return ResourceManager.GetString("SeсretKey", resourceCulture);
+                return ResourceManager.GetString("SecretKey", resourceCulture);
             }
         }
         
