@@ -10,11 +10,7 @@ namespace MagnuM.Controls
     /// </summary>
     public class MainButtonBorderContentView : RoundedContentView
     {
-        /// <summary>
-        /// The registered name is "ButtonSide", which matches the CLR property, so bindings and
-        /// styles must use ButtonSide and not the field's name.
-        /// </summary>
-        public static readonly BindableProperty CornersProperty = BindableProperty.Create("ButtonSide",
+        public static readonly BindableProperty ButtonSideProperty = BindableProperty.Create("ButtonSide",
                                                                    typeof(EMainButtonSide),
                                                                    typeof(MainButtonBorderContentView),
                                                                    EMainButtonSide.LeftButton,
@@ -22,8 +18,8 @@ namespace MagnuM.Controls
 
         public EMainButtonSide ButtonSide
         {
-            get { return (EMainButtonSide)GetValue(CornersProperty); }
-            set { SetValue(CornersProperty, value); }
+            get { return (EMainButtonSide)GetValue(ButtonSideProperty); }
+            set { SetValue(ButtonSideProperty, value); }
         }
 
         public MainButtonBorderContentView()

@@ -5,11 +5,7 @@ namespace MagnuM.Controls
 {
 	public class RoundedContentView : ContentView
 	{
-		/// <summary>
-		/// The field is named CornersProperty but registers under the name CornerRadius, which
-		/// bindings and styles must use.
-		/// </summary>
-		public static readonly BindableProperty CornersProperty =
+		public static readonly BindableProperty CornerRadiusProperty =
 			BindableProperty.Create (
 				propertyName: nameof (CornerRadius),
 				returnType: typeof (Int32),
@@ -21,8 +17,8 @@ namespace MagnuM.Controls
 		/// </summary>
 		public Int32 CornerRadius
 		{
-			get { return (int)GetValue (CornersProperty); }
-			set { SetValue (CornersProperty, value); }
+			get { return (int)GetValue (CornerRadiusProperty); }
+			set { SetValue (CornerRadiusProperty, value); }
 		}
 
 		public static readonly BindableProperty BorderColorProperty =
