@@ -28,6 +28,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Acr.UserDialogs;
 using MagnuM.Executors.Logout;
+using MagnuM.ProjConstants;
 using MagnuM.Services.SystemManager;
 using MagnuM.Services.SystemSetup;
 
@@ -179,7 +180,7 @@ namespace MagnuM
             // there is nothing to drop on resume.
             if (_prevServerConnectionWasEstablished)
             {
-                _backgroundDisconnectService.DisconnectAfterDelay(3, _cts.Token);
+                _backgroundDisconnectService.DisconnectAfterDelay(AppConstants.DISCONNECTION_MINUTES_DELAY, _cts.Token);
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using MagnuM.ProjConstants;
 using Xamarin.Forms;
 
 namespace MagnuM.Actions
@@ -10,8 +11,8 @@ namespace MagnuM.Actions
 		/// </summary>
 		protected override async void Invoke(VisualElement sender)
 		{
-			await sender.FadeTo(0.5, 150u);
-			await sender.FadeTo(0.05, 150u);
+			await sender.FadeTo(0.5, AppConstants.ANIMATION_DURATION);
+			await sender.FadeTo(0.05, AppConstants.ANIMATION_DURATION);
 		}
 	}
 }

@@ -7,6 +7,7 @@ using MagnuM.ViewModels;
 using MagnuM.Helpers;
 using MagnuM.Controls.Accordion;
 using MagnuM.Converters;
+using MagnuM.ProjConstants;
 
 namespace MagnuM.Controls
 {
@@ -360,12 +361,12 @@ namespace MagnuM.Controls
             {
                 // The margin is set after the slide so layout reserves room for the shifted block;
                 // setting it first would push the block down twice.
-                await _stackAccordionSchedule.TranslateTo(0, _settingsEngineLayout.Height, 150);
+                await _stackAccordionSchedule.TranslateTo(0, _settingsEngineLayout.Height, AppConstants.ANIMATION_DURATION);
                 _stackAccordionSchedule.Margin = new Thickness(0, 0, 0, _settingsEngineLayout.Height);
             }
             else
             {
-                await _stackAccordionSchedule.TranslateTo(0, 0, 150);
+                await _stackAccordionSchedule.TranslateTo(0, 0, AppConstants.ANIMATION_DURATION);
                 _stackAccordionSchedule.Margin = new Thickness(0, 0, 0, 0);
             }
         }
@@ -376,13 +377,13 @@ namespace MagnuM.Controls
             {
                 // The box is hidden only after it has slid off, so the settings appear as it moves
                 // away.
-                await _scheduleHideBox.TranslateTo(0, _settingsScheduleLayout.Height, 150);
+                await _scheduleHideBox.TranslateTo(0, _settingsScheduleLayout.Height, AppConstants.ANIMATION_DURATION);
                 _scheduleHideBox.Margin = new Thickness(0, 0, 0, _settingsScheduleLayout.Height);
                 _scheduleHideBox.IsVisible = false;
             }
             else
             {
-                await _scheduleHideBox.TranslateTo(0, 0, 150);
+                await _scheduleHideBox.TranslateTo(0, 0, AppConstants.ANIMATION_DURATION);
                 _scheduleHideBox.Margin = new Thickness(0, 0, 0, 0);
                 // Height is refreshed when closing because the settings layout may have grown or
                 // shrunk with schedule items.

@@ -6,6 +6,7 @@ using MagnuM.Converters;
 using MagnuM.Enums;
 using MagnuM.Helpers;
 using MagnuM.Models;
+using MagnuM.ProjConstants;
 
 namespace MagnuM.Controls
 {
@@ -361,9 +362,9 @@ namespace MagnuM.Controls
 
 			// The three fixed rows are 123, 61 and 22 units high. They hold the top bar, the
 			// bottom bar and the tap strip. A null list leaves its row empty but keeps its height.
-			_stateBar.RowDefinitions.Add(new RowDefinition { Height = new GridLength(123) });
-			_stateBar.RowDefinitions.Add(new RowDefinition { Height = new GridLength(61) });
-			_stateBar.RowDefinitions.Add(new RowDefinition { Height = new GridLength(22) });
+			_stateBar.RowDefinitions.Add(new RowDefinition { Height = new GridLength(AppConstants.TOP_ROW_HEIGHT) });
+			_stateBar.RowDefinitions.Add(new RowDefinition { Height = new GridLength(AppConstants.CENTER_ROW_HEIGHT) });
+			_stateBar.RowDefinitions.Add(new RowDefinition { Height = new GridLength(AppConstants.BOTTOM_ROW_HEIGHT) });
 
 			if (ItemsSourceForTopIndicatorsStatusBar != null) {
 				Grid topStateBar = CreateTopIndicatorsStatusBar();

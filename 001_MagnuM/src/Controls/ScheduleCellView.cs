@@ -5,6 +5,7 @@ using System.Windows.Input;
 using MagnuM.Converters;
 using MagnuM.Enums;
 using MagnuM.Helpers;
+using MagnuM.ProjConstants;
 using Xamarin.Forms;
 
 namespace MagnuM.Controls
@@ -36,8 +37,8 @@ namespace MagnuM.Controls
 		{
 			// Slides by the label's measured width, so the label is fully shown only after layout
 			// has given it a size.
-			_horzDeleteActionStack.TranslateTo(-_deleteLebel.Width, 0, 150);
-			_boxTransparent.TranslateTo(-_deleteLebel.Width, 0, 150);
+			_horzDeleteActionStack.TranslateTo(-_deleteLebel.Width, 0, AppConstants.ANIMATION_DURATION);
+			_boxTransparent.TranslateTo(-_deleteLebel.Width, 0, AppConstants.ANIMATION_DURATION);
 			// While the row is shifted, the transparent box catches taps so a tap anywhere on the
 			// row cancels the delete instead of reaching the pickers.
 			_boxTransparent.InputTransparent = false;
@@ -45,8 +46,8 @@ namespace MagnuM.Controls
 
 		void OnCancelDeleteCommand()
 		{
-			_horzDeleteActionStack.TranslateTo(0, 0, 150);
-			_boxTransparent.TranslateTo(0, 0, 150);
+			_horzDeleteActionStack.TranslateTo(0, 0, AppConstants.ANIMATION_DURATION);
+			_boxTransparent.TranslateTo(0, 0, AppConstants.ANIMATION_DURATION);
 
 			// Once the row is back in place, the box stops catching taps so the pickers and delete
 			// icon get input again.

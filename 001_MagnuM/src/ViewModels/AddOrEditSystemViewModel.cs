@@ -241,7 +241,7 @@ namespace MagnuM.ViewModels
                 result = await _carSystemsSetupsService.AddSystemAsync(new CarInfo { CarName = Name, IMEI = Imei, SecretKey = SecretKey, ServerAddress = AdditionalSettings });
             }
             // Zero is treated as success; any other result shows an error and stays on this page.
-            if (result == 0)
+            if (result == ECarChangesResult.Success)
             {
                 await NavigateToPinCodeCorrectlyAsync(_carSystemsSetupsService.LastCar, isAvailableSystem);
             }
@@ -288,7 +288,7 @@ namespace MagnuM.ViewModels
                 result = await _carSystemsSetupsService.EditSystemAsync(_editingCarId, Name, Imei, SecretKey, AdditionalSettings);
             }
 
-            if (result == 0)
+            if (result == ECarChangesResult.Success)
             {
                 // First throws if the edited id is no longer in Cars. The flag is inverted because
                 // a back-navigated edit needs a new PinCodeView.

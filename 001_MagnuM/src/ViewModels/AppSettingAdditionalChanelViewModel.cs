@@ -4,6 +4,7 @@ using Acr.UserDialogs;
 using MagnuM.Enums;
 using MagnuM.Helpers;
 using MagnuM.Models;
+using MagnuM.ProjConstants;
 using MagnuM.Resources;
 using Strings = MagnuM.Resources.Strings;
 using MagnuM.Services.SystemManager;
@@ -163,11 +164,11 @@ namespace MagnuM.ViewModels
         {
             var message = string.Empty;
             // Null names pass because the null-conditional comparison yields false.
-            if (AdditionalChanelOne?.Length > 8)
+            if (AdditionalChanelOne?.Length > AppConstants.ADDITIONAL_CHANNEL_LENGTH)
             {
                 message += Strings.General.AdditionalChanelOne;
             }
-            if (AdditionalChanelTwo?.Length > 8)
+            if (AdditionalChanelTwo?.Length > AppConstants.ADDITIONAL_CHANNEL_LENGTH)
             {
                 if (string.IsNullOrEmpty(message) == false)
                 {
@@ -176,7 +177,7 @@ namespace MagnuM.ViewModels
 
                 message += Strings.General.AdditionalChanelTwo;
             }
-            if (AdditionalChanelThree?.Length > 8)
+            if (AdditionalChanelThree?.Length > AppConstants.ADDITIONAL_CHANNEL_LENGTH)
             {
                 if (string.IsNullOrEmpty(message) == false)
                 {

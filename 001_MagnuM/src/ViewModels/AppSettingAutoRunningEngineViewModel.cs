@@ -6,6 +6,7 @@ using System.Windows.Input;
 using MagnuM.Enums;
 using MagnuM.Helpers;
 using MagnuM.Models.AutomaticEngineStart;
+using MagnuM.ProjConstants;
 using MagnuM.Resources;
 using Strings = MagnuM.Resources.Strings;
 using MagnuM.Services.SystemManager;
@@ -105,7 +106,7 @@ namespace MagnuM.ViewModels
         /// At most 14 schedule entries are allowed; this must be raised manually after every add or
         /// remove because it is computed.
         /// </summary>
-        public bool CanAddNewScheduleItem => ScheduleItems.Count < 14;
+        public bool CanAddNewScheduleItem => ScheduleItems.Count < AppConstants.MAX_SCHEDULE_LENGTH;
 
         public ObservableCollection<ScheduleCellViewModel> ScheduleItems
         {

@@ -12,6 +12,7 @@ using MagnuM.Helpers;
 using MagnuM.Interfaces;
 using MagnuM.Models;
 using MagnuM.Objects;
+using MagnuM.ProjConstants;
 using Strings = MagnuM.Resources.Strings;
 using MagnuM.Services.SystemManager;
 using MagnuM.Services.SystemModelSwitch;
@@ -652,49 +653,49 @@ namespace MagnuM.ViewModels
 
                 switch (prop.Val)
                 {
-                    case 1:
+                    case AppConstants.EngineStartFailCodes.SYSTEM_IS_NOT_FORCED:
                         result = Strings.General.SystemIsNotForcedMessage;
                         break;
-                    case 2:
+                    case AppConstants.EngineStartFailCodes.SERVICE_MODE_IS_ON:
                         result = Strings.General.ServiceModeIsOnMessage;
                         break;
-                    case 3:
+                    case AppConstants.EngineStartFailCodes.NO_RESERVATION:
                         result = Strings.General.NoReservationMessage;
                         break;
-                    case 4:
+                    case AppConstants.EngineStartFailCodes.DRIVER_DOOR_IS_OPEN:
                         result = Strings.General.DriverDoorIsOpenMessage;
                         break;
-                    case 5:
+                    case AppConstants.EngineStartFailCodes.DOORS_ARE_OPEN:
                         result = Strings.General.DoorsAreOpenMessage;
                         break;
-                    case 6:
+                    case AppConstants.EngineStartFailCodes.HOOD_IS_OPEN:
                         result = Strings.General.HoodIsOpenMessage;
                         break;
-                    case 7:
+                    case AppConstants.EngineStartFailCodes.TRUNK_IS_OPEN:
                         result = Strings.General.TrunkIsOpenMessage;
                         break;
-                    case 8:
+                    case AppConstants.EngineStartFailCodes.ENGINE_BLOKED:
                         result = Strings.General.EngineBlokedMessage;
                         break;
-                    case 9:
+                    case AppConstants.EngineStartFailCodes.ENGINE_HAS_ALLREADY_WORKED:
                         result = Strings.General.EngineHasAllreadyWorkedMessage;
                         break;
-                    case 10:
+                    case AppConstants.EngineStartFailCodes.PARKING_OFF:
                         result = Strings.General.ParkingOffMessage;
                         break;
-                    case 11:
+                    case AppConstants.EngineStartFailCodes.CHANEL_PROBLEMS:
                         result = Strings.General.ChanelProblemsMessage;
                         break;
-                    case 15:
+                    case AppConstants.EngineStartFailCodes.PARKING_RESET:
                         result = Strings.General.ParkingResetMessage;
                         break;
-                    case 16:
+                    case AppConstants.EngineStartFailCodes.IGNITION_LOST:
                         result = Strings.General.IgnitionLostMessage;
                         break;
-                    case 17:
+                    case AppConstants.EngineStartFailCodes.NO_OIL_PRESSURE:
                         result = Strings.General.NoOilPressureMessage;
                         break;
-                    case 19:
+                    case AppConstants.EngineStartFailCodes.VIOLATED_SECURITY_PERIMETER:
                         result = Strings.General.ViolatedSecurityPerimeterMessage;
                         break;
                 }

@@ -10,6 +10,7 @@ using MagnuM.Events;
 using MagnuM.Extensions.Weak;
 using MagnuM.Helpers;
 using MagnuM.Models;
+using MagnuM.ProjConstants;
 using MagnuM.Resources.Strings;
 using MagnuM.Services.SystemManager;
 using MagnuM.Services.SystemModelSwitch;
@@ -60,7 +61,7 @@ namespace MagnuM.ViewModels
         /// Initial span around position (0,0); it is replaced once the view becomes active and a
         /// valid car position is known.
         /// </summary>
-        private MapSpan _mapRegion = new MapSpan(new Position(), 0.005, 0.005);
+        private MapSpan _mapRegion = new MapSpan(new Position(), AppConstants.DEFAULT_MAP_REGION_SIZE, AppConstants.DEFAULT_MAP_REGION_SIZE);
         private ObservableCollection<TKCustomMapPin> _pins = new ObservableCollection<TKCustomMapPin>();
 
         private bool _isMapViewActive;
@@ -439,7 +440,7 @@ namespace MagnuM.ViewModels
             {
                 ClearMap();
                 if (CarPosition != default)
-                    MapRegion = new MapSpan(CarPosition, 0.005, 0.005);
+                    MapRegion = new MapSpan(CarPosition, AppConstants.DEFAULT_MAP_REGION_SIZE, AppConstants.DEFAULT_MAP_REGION_SIZE);
             }
             else if (_mapTracks != null)
             {
@@ -509,7 +510,7 @@ namespace MagnuM.ViewModels
             // Restores the region saved when the user last left the view, falling back to a tight
             // span around the car.
             MapRegion = _systemManager.MapRegion == null
-                ? new MapSpan(CarPosition, 0.005, 0.005)
+                ? new MapSpan(CarPosition, AppConstants.DEFAULT_MAP_REGION_SIZE, AppConstants.DEFAULT_MAP_REGION_SIZE)
                 : _systemManager.MapRegion;
         }
 

@@ -1,5 +1,6 @@
 using MagnuM.Converters;
 using MagnuM.Enums;
+using MagnuM.ProjConstants;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -136,7 +137,7 @@ namespace MagnuM.Views
                         );
                     else await Task.WhenAll(
                             AnimateCarRotateAsync(0),
-                            AnimateStatusBarAsync(-184),
+                            AnimateStatusBarAsync(AppConstants.STATEBAR_START_POSITION_Y),
                             AnimateCarToOriginalStateAsync(),
                             RunAppearAnimation(),
                             _fadeStack.FadeTo(1, 190, Easing.CubicIn)
@@ -172,7 +173,7 @@ namespace MagnuM.Views
                     if (oldValue == EMainViewState.StateBarOpen)
                         await Task.WhenAll(
                             AnimateCarRotateAsync(0),
-                            AnimateStatusBarAsync(-184),
+                            AnimateStatusBarAsync(AppConstants.STATEBAR_START_POSITION_Y),
                             AnimateSidebarAsync(_leftMenuBar, 0),
                             AnimateCarForLeftSideBarAsync(),
                             RunDisappearAnimation(),
@@ -195,7 +196,7 @@ namespace MagnuM.Views
                     if (oldValue == EMainViewState.StateBarOpen)
                         await Task.WhenAll(
                             AnimateCarRotateAsync(0),
-                            AnimateStatusBarAsync(-184),
+                            AnimateStatusBarAsync(AppConstants.STATEBAR_START_POSITION_Y),
                             AnimateSidebarAsync(_rightMenuBar, 0),
                             AnimateCarForRightSideBarAsync(),
                             RunDisappearAnimation(),
@@ -213,13 +214,13 @@ namespace MagnuM.Views
 
         private Task RunAppearAnimation()
         {
-            return _buttons.TranslateTo(0, 0, 150, Easing.Linear);
+            return _buttons.TranslateTo(0, 0, AppConstants.ANIMATION_DURATION, Easing.Linear);
         }
         private Task RunDisappearAnimation()
         {
             // Slides the buttons down by their own height, moving them out of view below the
             // layout.
-            return _buttons.TranslateTo(0, _buttons.Height, 150, Easing.Linear);
+            return _buttons.TranslateTo(0, _buttons.Height, AppConstants.ANIMATION_DURATION, Easing.Linear);
         }
 
         private async Task AnimateCarToOriginalStateAsync()
@@ -235,7 +236,7 @@ namespace MagnuM.Views
             // Car is rotated -90 in this state, so its on-screen height equals this width: the
             // layout height less 206 and the buttons' height. E.g. layout 600, buttons 144 gives
             // 250.
-            var newWidth = _absoluteLayout.Height - 206 - _buttons.Height;
+            var newWidth = _absoluteLayout.Height - AppConstants.STATEBAR_HEIGHT - _buttons.Height;
             var x = (_absoluteLayout.Width - newWidth) / 2;
             // Centres the box vertically after rotation: the box is laid out at full layout width,
             // and rotating about its centre shifts it by (width - newWidth)/2. That shift is
@@ -251,8 +252,8 @@ namespace MagnuM.Views
         {
             // The 22 top offset keeps the car below the top of the layout while a side bar takes
             // the left part of its width.
-            return new Rectangle(_leftMenuBar.Width, 22, _absoluteLayout.Width - _leftMenuBar.Width,
-                _absoluteLayout.Height - 22);
+            return new Rectangle(_leftMenuBar.Width, AppConstants.BOTTOM_ROW_HEIGHT, _absoluteLayout.Width - _leftMenuBar.Width,
+                _absoluteLayout.Height - AppConstants.BOTTOM_ROW_HEIGHT);
         }
         private Task AnimateCarForRightSideBarAsync()
         {
@@ -260,13 +261,13 @@ namespace MagnuM.Views
         }
         private Rectangle CalcCarForRightSideBarBounds()
         {
-            return new Rectangle(0, 22, _absoluteLayout.Width - _rightMenuBar.Width,
-                _absoluteLayout.Height - 22);
+            return new Rectangle(0, AppConstants.BOTTOM_ROW_HEIGHT, _absoluteLayout.Width - _rightMenuBar.Width,
+                _absoluteLayout.Height - AppConstants.BOTTOM_ROW_HEIGHT);
         }
 
         private Task AnimateCarRotateAsync(double angle)
         {
-            return _car.RotateTo(angle, 250);
+            return _car.RotateTo(angle, AppConstants.CAR_ROTATION_DURATION);
         }
         /// <summary>
         /// LayoutTo only animates the current frame. Writing the bounds with flags None afterwards
@@ -274,7 +275,7 @@ namespace MagnuM.Views
         /// </summary>
         private async Task AnimateCarAsync(Rectangle bounds)
         {
-            await _car.LayoutTo(bounds, 150, Easing.Linear);
+            await _car.LayoutTo(bounds, AppConstants.ANIMATION_DURATION, Easing.Linear);
             AbsoluteLayout.SetLayoutBounds(_car, bounds);
             AbsoluteLayout.SetLayoutFlags(_car, AbsoluteLayoutFlags.None);
         }
@@ -283,7 +284,7 @@ namespace MagnuM.Views
             // Made visible before sliding. Nothing in this view sets it back to false, so hidden
             // bars stay visible but translated away.
             sideBar.IsVisible = true;
-            return sideBar.TranslateTo(0, translationY, 150, Easing.Linear);
+            return sideBar.TranslateTo(0, translationY, AppConstants.ANIMATION_DURATION, Easing.Linear);
         }
 
         /// <summary>
@@ -291,7 +292,7 @@ namespace MagnuM.Views
         /// </summary>
         private Task AnimateStatusBarAsync(double translationY)
         {
-            return _stateBar.TranslateTo(0, translationY, 150, Easing.Linear);
+            return _stateBar.TranslateTo(0, translationY, AppConstants.ANIMATION_DURATION, Easing.Linear);
         }
 
         #endregion

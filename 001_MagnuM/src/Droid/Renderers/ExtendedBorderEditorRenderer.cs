@@ -55,7 +55,7 @@ namespace MagnuM.Droid.Renderers
 
             // Below API 29 TextView has no public cursor drawable setter. The private field
             // mCursorDrawableRes is written through JNI with the editor_cursor drawable's id instead.
-            if ((int)Build.VERSION.SdkInt < 29)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.Q)
             {
                 IntPtr textViewClass = JNIEnv.FindClass(typeof(Android.Widget.TextView));
                 IntPtr mCursorDrawableResProperty = JNIEnv.GetFieldID(textViewClass, "mCursorDrawableRes", "I");

@@ -25,6 +25,7 @@ namespace MagnuM.Services.Protocol
     using Helpers;
     using Newtonsoft.Json;
     using TK.CustomMap;
+    using MagnuM.ProjConstants;
 
     /// <summary>
     /// Protocol for Magnum 8.1 System.
@@ -253,7 +254,7 @@ namespace MagnuM.Services.Protocol
 
             try
             {
-                await _dataTranfer.ConnectAsync(serverAddress, 8082);
+                await _dataTranfer.ConnectAsync(serverAddress, AppConstants.MAGNUM_M8_PORT);
             }
             catch (Exception)
             {
@@ -424,7 +425,7 @@ namespace MagnuM.Services.Protocol
                 return;
             }
 
-            _pingTimer = new Timer(30000)
+            _pingTimer = new Timer(AppConstants.PING_CONNECTION_INTERVAL)
             {
                 AutoReset = true
             };
@@ -845,7 +846,7 @@ namespace MagnuM.Services.Protocol
 
                 // Wait for modelname or an error
                 var connectionTcs = _connectionTcs;
-                Task.Delay(20000).ContinueWith(t => CheckConnectionState(connectionTcs), TaskScheduler.FromCurrentSynchronizationContext());
+                Task.Delay(AppConstants.AUTH_LIMITATION_TIMEOUT).ContinueWith(t => CheckConnectionState(connectionTcs), TaskScheduler.FromCurrentSynchronizationContext());
 
                 _carConnectionState = ECarConnectionState.Connected;
                 _serverConnectionState = EServerConnectionState.Connected;

@@ -444,7 +444,7 @@ namespace MagnuM.Services.SystemManager
                 var commandKey = command.ToString();
                 if (SERVER_TASKS_COMPLETERS.ContainsKey(commandKey))
                 {
-                    return Task.FromResult(-1); // Did not wait for previous command
+                    return Task.FromResult(AppConstants.ServerErrorCodes.OPERATION_IS_EXECUTING); // Did not wait for previous command
                 }
 
                 // Cancelling the 30 s re-force timer started in OnForceStateUpdated stops
@@ -531,7 +531,7 @@ namespace MagnuM.Services.SystemManager
                 // sends never share completers.
                 if (tcsKeys.Intersect(SERVER_TASKS_COMPLETERS.Keys).Any())
                 {
-                    return -1; // Did not wait for previous command
+                    return AppConstants.ServerErrorCodes.OPERATION_IS_EXECUTING; // Did not wait for previous command
                 }
 
                 _protocol.SendSensors(sensors);
@@ -549,12 +549,12 @@ namespace MagnuM.Services.SystemManager
                 var result = await Task.WhenAll(waitingTasks);
                 foreach (var r in result)
                 {
-                    if (r != 0)
+                    if (r != AppConstants.ALL_OK)
                     {
                         return r;
                     }
                 }
-                return 0;
+                return AppConstants.ALL_OK;
             }, nameof(SendSensorsAsync), tcsKeys.ToArray());
         }
 
@@ -578,7 +578,7 @@ namespace MagnuM.Services.SystemManager
             {
                 if (tcsKeys.Intersect(SERVER_TASKS_COMPLETERS.Keys).Any())
                 {
-                    return -1; // Did not wait for previous command
+                    return AppConstants.ServerErrorCodes.OPERATION_IS_EXECUTING; // Did not wait for previous command
                 }
 
                 _protocol.SendAutomaticEngineStartSettings(eWorkDuration, eWarmUpAutorunSetting,
@@ -595,12 +595,12 @@ namespace MagnuM.Services.SystemManager
                 var result = await Task.WhenAll(waitingTasks);
                 foreach (var r in result)
                 {
-                    if (r != 0)
+                    if (r != AppConstants.ALL_OK)
                     {
                         return r;
                     }
                 }
-                return 0;
+                return AppConstants.ALL_OK;
             }, nameof(SendAutomaticEngineStartSettingsAsync), tcsKeys);
         }
 
@@ -622,7 +622,7 @@ namespace MagnuM.Services.SystemManager
             {
                 if (tcsKeys.Intersect(SERVER_TASKS_COMPLETERS.Keys).Any())
                 {
-                    return -1; // Did not wait for previous command
+                    return AppConstants.ServerErrorCodes.OPERATION_IS_EXECUTING; // Did not wait for previous command
                 }
 
                 _protocol.SendNotificationSettings(callNotificationSettings, disarmingNotifyCallDelay, smsNotificationSettings, lowBalanceNotifyValue);
@@ -638,12 +638,12 @@ namespace MagnuM.Services.SystemManager
                 var result = await Task.WhenAll(waitingTasks);
                 foreach (var r in result)
                 {
-                    if (r != 0)
+                    if (r != AppConstants.ALL_OK)
                     {
                         return r;
                     }
                 }
-                return 0;
+                return AppConstants.ALL_OK;
             }, nameof(SendNotificationSettingsAsync), tcsKeys);
         }
 
@@ -710,13 +710,13 @@ namespace MagnuM.Services.SystemManager
                 // the result is TIMEOUT, and the keys are removed below so
                 // the next request is not rejected as busy.
                 var checkedReuslt = await Task.WhenAny(
-                    Task.Delay(20000).ContinueWith(t => AppConstants.ServerErrorCodes.TIMEOUT),
+                    Task.Delay(AppConstants.SERVER_RESPONCE_TO_MESSAGE_TIMEOUT).ContinueWith(t => AppConstants.ServerErrorCodes.TIMEOUT),
                     sendMessageTaskFunc());
 
                 var execResult = await checkedReuslt;
-                if (execResult == 0)
+                if (execResult == AppConstants.ALL_OK)
                 {
-                    result.SetSuccess(0);
+                    result.SetSuccess(AppConstants.ALL_OK);
                 }
                 else
                 {
@@ -799,7 +799,7 @@ namespace MagnuM.Services.SystemManager
             SetProperty(nameof(CentralLockOpened), state);
             return Task.FromResult(
                 _protocol.CarConnectionEstablished
-                    ? 0
+                    ? AppConstants.ALL_OK
                     : AppConstants.ServerErrorCodes.CAR_DISCONNECTED
             );
         }
@@ -1104,7 +1104,7 @@ namespace MagnuM.Services.SystemManager
             _reforceCanelationTokenSource = new CancellationTokenSource();
             try
             {
-                await Task.Delay(30000, _reforceCanelationTokenSource.Token);
+                await Task.Delay(AppConstants.REFORCE_TIME, _reforceCanelationTokenSource.Token);
                 SetProperty(nameof(StateForce), EForceState.Forced);
             }
             catch (OperationCanceledException)
@@ -1349,7 +1349,7 @@ namespace MagnuM.Services.SystemManager
             }
 
             // TrySetResult is used because the task may already have been cancelled by Disconnect.
-            tcs.TrySetResult(0);
+            tcs.TrySetResult(AppConstants.ALL_OK);
             SERVER_TASKS_COMPLETERS.Remove(tcsKey);
             return true;
         }

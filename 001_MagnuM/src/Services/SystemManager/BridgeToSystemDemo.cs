@@ -11,6 +11,7 @@ using MagnuM.Resources.Strings;
 using MagnuM.ViewModels;
 using MagnuM.Services.Vibration;
 using MagnuM.Objects;
+using MagnuM.ProjConstants;
 using MagnuM.Services.SystemModelSwitch;
 using TK.CustomMap;
 
@@ -408,7 +409,7 @@ namespace MagnuM.Services.SystemManager
 			}
 
 			var result = new AOResult<int>();
-			result.SetSuccess(0);
+			result.SetSuccess(AppConstants.ALL_OK);
 			return result;
 		}
 
@@ -422,7 +423,7 @@ namespace MagnuM.Services.SystemManager
 				SetProperty(SP.SENSOR_TYPE_NAMES[sensor.Type], sensor);
 
 			var result = new AOResult<int>();
-			result.SetSuccess(0);
+			result.SetSuccess(AppConstants.ALL_OK);
 			return result;
 		}
 
@@ -445,7 +446,7 @@ namespace MagnuM.Services.SystemManager
 			SetProperty("ScheduledList", eAutorunSchedule);
 
 			var result = new AOResult<int>();
-			result.SetSuccess(0);
+			result.SetSuccess(AppConstants.ALL_OK);
 			return result;
 		}
 
@@ -465,7 +466,7 @@ namespace MagnuM.Services.SystemManager
 			SetProperty("NotificationAlertCriticalBalance", lowBalanceNotifyValue);
 
 			var result = new AOResult<int>();
-			result.SetSuccess(0);
+			result.SetSuccess(AppConstants.ALL_OK);
 			return result;
 		}
 
@@ -479,7 +480,7 @@ namespace MagnuM.Services.SystemManager
 			SetProperty<EForceState>("StateForce", EForceState.UnforcedWithCancel);
 			_reforceCanelationTokenSource?.Cancel();
 			_reforceCanelationTokenSource = new CancellationTokenSource();
-			Task.Delay(30_000, _reforceCanelationTokenSource.Token).ContinueWith(task =>
+			Task.Delay(AppConstants.REFORCE_TIME, _reforceCanelationTokenSource.Token).ContinueWith(task =>
 			{
 				// The continuation runs on a thread-pool thread, so SetProperty is called off the
 				// UI thread here.

@@ -12,6 +12,7 @@ using MagnuM.Models;
 using MagnuM.Models.AutomaticEngineStart;
 using MagnuM.Models.Notifications;
 using MagnuM.Objects;
+using MagnuM.ProjConstants;
 using Strings = MagnuM.Resources.Strings;
 using MagnuM.Services.SystemModelSwitch;
 using MagnuM.Services.SystemSetup;
@@ -337,20 +338,20 @@ namespace MagnuM.Services.SystemManager
                 // server-unavailable message; any other code keeps the generic failure text.
                 switch (GetErrorCode(aoResult))
                 {
-                    case -1:
+                    case AppConstants.ServerErrorCodes.OPERATION_IS_EXECUTING:
                         errorMessage = Strings.General.OperationIsExecutingMessage;
                         // The "is executing" toast stays up only 500 ms, while all other toasts
                         // use the dialog library's default duration.
                         timeSpan = TimeSpan.FromMilliseconds(IS_EXECUTING_MESSAGE_TIME);
                         break;
-                    case -2:
+                    case AppConstants.ServerErrorCodes.TIMEOUT:
                         errorMessage = Strings.General.OperationTimeoutFailedMessage;
                         break;
-                    case -4:
+                    case AppConstants.ServerErrorCodes.UNEXPECTRED_DISCONNECTION:
                     case (int)SocketError.HostNotFound:
                         errorMessage = Strings.General.ServerUnavailableMessage;
                         break;
-                    case -3:
+                    case AppConstants.ServerErrorCodes.CAR_DISCONNECTED:
                         errorMessage = Strings.General.CarDisconnectedMessage;
                         break;
                 }
