@@ -94,7 +94,6 @@ namespace MagnuM.Cells
             double y = (rect.Height - size) / 2;
 
             Rect rec = new Rect(x, y, size, size);
-            Color borderColor = Color.Transparent;
             Pen borderPen = null;
 
             // In Default mode the ellipse is drawn fully transparent, so a cell returning to

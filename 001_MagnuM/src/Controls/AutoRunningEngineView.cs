@@ -85,16 +85,16 @@ namespace MagnuM.Controls
                     VerticalOptions = LayoutOptions.Start,
                     Children =
                     {
-                        ((AutoRunningEngineView) bindable).AccordionContent,
-                        ((AutoRunningEngineView) bindable)._scheduleGrid,
+                        view.AccordionContent,
+                        view._scheduleGrid,
                     }
                 };
 
                 // Each new AccordionContent value replaces the earlier stack in row 1.
                 view._stackAccordionSchedule = stackLayout;
 
-                ((AutoRunningEngineView) bindable)._mainGrid.Children.Add(
-                    ((AutoRunningEngineView) bindable)._stackAccordionSchedule,
+                view._mainGrid.Children.Add(
+                    view._stackAccordionSchedule,
                     0, 1, 1, 2);
             });
 

@@ -153,7 +153,7 @@ namespace MagnuM.Controls
             var grid = new Grid();
 
             // InputTransparent lets taps pass through the visible row to whatever lies beneath it.
-            var boxView = new StackLayout
+            var rowLayout = new StackLayout
             {
                 BackgroundColor = StyleManager.GetAppResource<Color>(Theme.Colors.dark.ToString()),
                 Padding = new Thickness(5),
@@ -162,7 +162,7 @@ namespace MagnuM.Controls
                 Children = { labelButton, image },
                 InputTransparent = true
             };
-            grid.Children.Add(boxView, 0, 0);
+            grid.Children.Add(rowLayout, 0, 0);
 
             GestureRecognizers.Add(viewTapReconizer);
 

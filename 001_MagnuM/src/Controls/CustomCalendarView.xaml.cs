@@ -93,21 +93,20 @@ namespace MagnuM.Controls
                 labels[i].Text = dayNames[(int)calenderDayPosition];
                 calenderDayPosition = (DayOfWeek)(((int)calenderDayPosition + 1) % dayNames.Length);
             }
-            CellTapCommand = new Command(obj =>
+            CellTapCommand = new Command(tappedDay =>
             {
                 // First() throws if no grid cell's Day equals the tapped date, so the command
                 // parameter must be a DateTime matching a cell's Day exactly, time of day
                 // included.
-                var cell = (TrackCalendarDayCell)_calendarDaysGrid.Children.First(x => ((TrackCalendarDayCell)x).Day == (DateTime)obj);
-                var mode = cell.CellMode;
+                var cell = (TrackCalendarDayCell)_calendarDaysGrid.Children.First(x => ((TrackCalendarDayCell)x).Day == (DateTime)tappedDay);
                 // Adds one to the enum's integer value and wraps past the last declared mode back
                 // to the first.
-                cell.CellMode = (ETrackCalendarCellMode)(((int)mode + 1) % Enum.GetValues(typeof(ETrackCalendarCellMode)).Length);
+                cell.CellMode = (ETrackCalendarCellMode)(((int)cell.CellMode + 1) % Enum.GetValues(typeof(ETrackCalendarCellMode)).Length);
             });
             // Every grid child is cast to TrackCalendarDayCell; adding any other view type to the
             // grid breaks this cast and the lookup in the command.
-            foreach (var x in _calendarDaysGrid.Children.Select(x => (TrackCalendarDayCell)x)) {
-                x.CellTapCommand = CellTapCommand;
+            foreach (var dayCell in _calendarDaysGrid.Children.Select(x => (TrackCalendarDayCell)x)) {
+                dayCell.CellTapCommand = CellTapCommand;
             }
             // Runs after the command is wired; the CurrentDate change handler also sets
             // CurrentMonth, which the header label binds to.

@@ -152,7 +152,7 @@ namespace MagnuM.Controls
 			return car.CarName;
 		}
 
-		private void AddItemToList(CarInfo type, int row)
+		private void AddItemToList(CarInfo car, int row)
 		{
 			try
 			{
@@ -163,7 +163,7 @@ namespace MagnuM.Controls
 					Content = new Label
 					{
 						TextColor = StyleManager.GetAppResource<Color>("darktwo"),
-						Text = GetTitleByCarName(type),
+						Text = GetTitleByCarName(car),
 						FontSize = StyleManager.GetAppResource<double>("FontSize_14"),
 						HorizontalOptions = LayoutOptions.CenterAndExpand,
 						VerticalOptions = LayoutOptions.CenterAndExpand,
@@ -177,7 +177,7 @@ namespace MagnuM.Controls
 					BackgroundColor = Color.Transparent
 				};
 				reportBtn.SetBinding(Button.CommandProperty, "SelectedCarCommand");
-				reportBtn.CommandParameter = type;
+				reportBtn.CommandParameter = car;
 				// On Android the command is also run on Released, in addition to the command
 				// binding on the button.
 				reportBtn.Released += (sender, args) =>
@@ -197,7 +197,7 @@ namespace MagnuM.Controls
 				};
 				// The converter gets this row's car as its parameter, so the check mark shows only
 				// on the row whose car equals SelectedCar.
-				checkMark.SetBinding(IsVisibleProperty, new Binding("SelectedCar", BindingMode.Default, new SelectedCarFilterToIconVisibleConverter(), type));
+				checkMark.SetBinding(IsVisibleProperty, new Binding("SelectedCar", BindingMode.Default, new SelectedCarFilterToIconVisibleConverter(), car));
 
 				Children.Add(numberText, 0, 2, row, row + 1);
 				Children.Add(checkMark, 1, 2, row, row + 1);

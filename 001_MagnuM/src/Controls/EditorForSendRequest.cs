@@ -57,7 +57,7 @@ namespace MagnuM.Controls
             // Text is also copied back in the handler, so Text follows the editor even when the
             // binding above does not resolve.
             _emptyEditor.TextChanged += EmptyEditorTextChanged;
-            var stackLayout = new Grid();
+            var grid = new Grid();
             _label = new Label
             {
                 VerticalOptions = LayoutOptions.StartAndExpand,
@@ -69,9 +69,9 @@ namespace MagnuM.Controls
                 TranslationY=8
             };
             _label.SetBinding(Label.TextProperty, nameof(PlaceHolder));
-            stackLayout.Children.Add(_emptyEditor);
-            stackLayout.Children.Add(_label);
-            Content = stackLayout;
+            grid.Children.Add(_emptyEditor);
+            grid.Children.Add(_label);
+            Content = grid;
         }
 
         protected override void OnPropertyChanged(string propertyName = null)

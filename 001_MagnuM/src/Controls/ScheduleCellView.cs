@@ -98,7 +98,7 @@ namespace MagnuM.Controls
 
 				var weekDayPicker = new ButtonWithArrowForPicker(new DayOfWeekConverter { Abbreviated = true }, DayOfWeek.Sunday)
 				{
-					Title = global::MagnuM.Resources.Strings.General.Schedule,
+					Title = MagnuM.Resources.Strings.General.Schedule,
 					WidthRequest = 40,
 					ItemsSource = days.ToArray(),
 					HorizontalOptions = LayoutOptions.EndAndExpand,
@@ -136,7 +136,7 @@ namespace MagnuM.Controls
 
 				_deleteLebel = new Label
 				{
-					Text = global::MagnuM.Resources.Strings.General.Delete,
+					Text = MagnuM.Resources.Strings.General.Delete,
 					TextColor = StyleManager.GetAppResource<Color>("white"),
 					FontSize = StyleManager.GetAppResource<double>("FontSize_15"),
 					BackgroundColor = StyleManager.GetAppResource<Color>("tomato"),

@@ -22,12 +22,12 @@ namespace MagnuM.Controls
                 // Each child grows by an equal share and shifts by the total added before it; 3
                 // children in 30 spare units become 10 wider each and move right by 0, 10 and 20.
                 var differentSize = (parentWidth - childrenWidth) / Children.Count;
-                var startIndex = 0.0;
+                var shift = 0.0;
 
                 foreach (var child in Children)
                 {
-                    child.Layout(new Rectangle(child.X + startIndex, child.Y, child.Width + differentSize, child.Height));
-                    startIndex = startIndex + differentSize;
+                    child.Layout(new Rectangle(child.X + shift, child.Y, child.Width + differentSize, child.Height));
+                    shift = shift + differentSize;
                 }
             }
         }

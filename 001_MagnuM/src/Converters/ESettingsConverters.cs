@@ -4,7 +4,7 @@ namespace MagnuM.Converters
     using System.Globalization;
 
     using MagnuM.Enums;
-    using Strings = global::MagnuM.Resources.Strings;
+    using Strings = MagnuM.Resources.Strings;
 
     using Xamarin.Forms;
 

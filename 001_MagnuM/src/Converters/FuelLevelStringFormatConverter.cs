@@ -3,10 +3,10 @@ namespace MagnuM.Converters
     using System;
     using System.Globalization;
 
-    using global::MagnuM.Enums;
-    using global::MagnuM.Models;
-    using global::MagnuM.ProjConstants;
-    using Strings = global::MagnuM.Resources.Strings;
+    using MagnuM.Enums;
+    using MagnuM.Models;
+    using MagnuM.ProjConstants;
+    using Strings = MagnuM.Resources.Strings;
 
     using Xamarin.Forms;
 

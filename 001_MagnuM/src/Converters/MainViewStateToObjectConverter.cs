@@ -3,7 +3,7 @@ namespace MagnuM.Converters
     using System;
     using System.Globalization;
 
-    using global::MagnuM.Enums;
+    using MagnuM.Enums;
 
     using Xamarin.Forms;
 

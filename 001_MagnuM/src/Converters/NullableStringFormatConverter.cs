@@ -3,7 +3,7 @@ namespace MagnuM.Converters
     using System;
     using System.Globalization;
 
-    using global::MagnuM.ProjConstants;
+    using MagnuM.ProjConstants;
 
     using Xamarin.Forms;
 

@@ -3,7 +3,7 @@ namespace MagnuM.Converters
     using System;
     using System.Globalization;
 
-    using global::MagnuM.Objects;
+    using MagnuM.Objects;
 
     using Xamarin.Forms;
 

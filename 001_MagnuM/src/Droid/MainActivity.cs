@@ -89,8 +89,7 @@ namespace MagnuM.Droid
 
             // Resolved through App, so it relies on LoadApplication having already run in
             // OnCreate.
-            var systemManager = App.Resolve<ISystemManager>();
-            systemManager.Disconnect();
+            App.Resolve<ISystemManager>().Disconnect();
         }
 
         /// <summary>

@@ -47,12 +47,12 @@ namespace MagnuM.Extensions
                     double middleDistance = dist - remainsOfMiddle;
                     double dy = y2 - y1;
                     double dx = x2 - x1;
-                    double cu = Math.Sqrt(dx * dx + dy * dy) * (middleDistance / dist);
+                    double arrowOffset = Math.Sqrt(dx * dx + dy * dy) * (middleDistance / dist);
                     // The heading in degrees becomes the pin rotation so the arrow points along
                     // the track.
                     double rad = Math.Atan2(dy, dx);
 
-                    var arrowPos = new Position(x1 +  Math.Cos(rad) * cu, y1 + Math.Sin(rad) * cu);
+                    var arrowPos = new Position(x1 +  Math.Cos(rad) * arrowOffset, y1 + Math.Sin(rad) * arrowOffset);
                     
                     // A continue in a do-while still checks the loop condition, so later arrows on
                     // the segment are still placed.

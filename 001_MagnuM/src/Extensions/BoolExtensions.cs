@@ -15,6 +15,6 @@ namespace MagnuM.Extensions
 		///  false => '0'
 		/// </summary>
 		/// <param name="b">true или false</param>
-		public static char ToChar(this bool b) => (!b is false) ? '1' : '0';
+		public static char ToChar(this bool b) => b ? '1' : '0';
 	}
 }

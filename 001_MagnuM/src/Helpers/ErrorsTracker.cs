@@ -40,8 +40,7 @@ namespace MagnuM.Helpers
             // last, so it overrides an "ExceptionType" entry from dict.
             if (Ex != null)
             {
-                var exType = Ex.GetType();
-                data["ExceptionType"] = exType.Name;
+                data["ExceptionType"] = Ex.GetType().Name;
             }
 
             analyticsService.TransferCustomEvent("ErrorMessage", data);

@@ -18,12 +18,10 @@ namespace MagnuM.Helpers
 
         public static SingleExecutionCommand FromAsyncFunc(Func<Task> func)
         {
-            var command = new SingleExecutionCommand
+            return new SingleExecutionCommand
             {
                 _func = obj => func()
             };
-
-            return command;
         }
 
         public static SingleExecutionCommand FromAsyncFunc(Func<object, Task> func)

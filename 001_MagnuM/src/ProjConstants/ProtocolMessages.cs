@@ -1,6 +1,6 @@
 namespace MagnuM.ProjConstants
 {
-    using global::MagnuM.Enums;
+    using MagnuM.Enums;
     using System.Collections.Generic;
 
     /// <summary>

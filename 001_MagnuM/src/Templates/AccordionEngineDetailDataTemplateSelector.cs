@@ -17,8 +17,8 @@ namespace MagnuM.Templates
             DataTemplate template = null;
             if (itemType == typeof(EngineDetailViewModel))
             {
-                var buff = item as EngineDetailViewModel;
-                bool isHidden = buff.IsHiddenContent;
+                var viewModel = item as EngineDetailViewModel;
+                bool isHidden = viewModel.IsHiddenContent;
                 template = new DataTemplate(() => {
                     return new EngineDetailView(isHidden);
                 });

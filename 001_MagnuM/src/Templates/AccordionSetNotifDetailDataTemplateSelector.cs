@@ -17,17 +17,17 @@ namespace MagnuM.Templates
             DataTemplate template = null;
             if (itemType == typeof(SettingsNotificationsDetailViewModel))
             {
-                var buff = item as SettingsNotificationsDetailViewModel;
-                var type = buff.NotificationSettingsCount;
+                var viewModel = item as SettingsNotificationsDetailViewModel;
+                var type = viewModel.NotificationSettingsCount;
                 switch (type)
                 {
                     case EAccordionElementCount.Four:
                         {
                             // The values are copied into locals, so views built later get the
                             // values from when the template was chosen.
-                            var count = buff.NotificationSettingsCount;
-                            var units = buff.NotificationUnits;
-                            var notificationType = buff.NotificationType;
+                            var count = viewModel.NotificationSettingsCount;
+                            var units = viewModel.NotificationUnits;
+                            var notificationType = viewModel.NotificationType;
                             template = new DataTemplate(() => {
                                 return new NotificationsSettingsDetailView(count,
                                                                             units,
@@ -38,9 +38,9 @@ namespace MagnuM.Templates
                     // Six gets the same view as Four; the count passed in makes the difference.
                     case EAccordionElementCount.Six:
                         {
-                            var count = buff.NotificationSettingsCount;
-                            var units = buff.NotificationUnits;
-                            var notificationType = buff.NotificationType;
+                            var count = viewModel.NotificationSettingsCount;
+                            var units = viewModel.NotificationUnits;
+                            var notificationType = viewModel.NotificationType;
                             template = new DataTemplate(() => {
                                 return new NotificationsSettingsDetailView(count,
                                                                             units,

@@ -343,33 +343,33 @@ namespace MagnuM.ViewModels
         /// </summary>
         private string CheckValidateFields()
         {
-            string str = "";
+            string invalidFields = "";
 
             if ((bool)new NameToErrorLabelVisibleConverter().Convert(Name, GetType(), null, null))
             {
-                str += " " + MagnuM.Resources.Strings.General.Name;
+                invalidFields += " " + MagnuM.Resources.Strings.General.Name;
             }
 
             if ((bool)new ImeiToErrorLabelVisibleConverter().Convert(Imei, GetType(), null, null))
             {
-                if (str != "") str += ", ";
-                str += " " + MagnuM.Resources.Strings.General.Imei;
+                if (invalidFields != "") invalidFields += ", ";
+                invalidFields += " " + MagnuM.Resources.Strings.General.Imei;
             }
 
             if ((bool)new SecretKeyToErrorLabelVisibleConverter().Convert(SecretKey, GetType(), null, null))
             {
-                if (str != "") str += ", ";
-                str += " " + MagnuM.Resources.Strings.General.SecretKey;
+                if (invalidFields != "") invalidFields += ", ";
+                invalidFields += " " + MagnuM.Resources.Strings.General.SecretKey;
             }
 
             // Hidden additional settings are never validated, matching CheckEmptyFields.
             if (IsShowAdditionalSettings && (bool)new AdresServerToErrorLabelVisibleConverter().Convert(AdditionalSettings, GetType(), null, null))
             {
-                if (str != "") str += ", ";
-                str += " " + MagnuM.Resources.Strings.General.ServerAdress;
+                if (invalidFields != "") invalidFields += ", ";
+                invalidFields += " " + MagnuM.Resources.Strings.General.ServerAdress;
             }
 
-            return str;
+            return invalidFields;
         }
 
         /// <summary>

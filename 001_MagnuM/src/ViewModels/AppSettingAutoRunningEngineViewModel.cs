@@ -192,14 +192,13 @@ namespace MagnuM.ViewModels
 
         private EngineRunRangedSetting CreateEngineControlInstanse(EngineDetailViewModel vm)
         {
-            var result = new EngineRunRangedSetting
+            return new EngineRunRangedSetting
             {
                 IsOnRangeActive = vm.IsAutorunEnabled,
                 OnRangeValue = vm.AutorunValue,
                 IsOffRangeActive = vm.IsAutostopEnabled,
                 OffRangeValue = vm.AutostopValue
             };
-            return result;
         }
 
         private Task OnBackCommand()

@@ -788,8 +788,7 @@ namespace MagnuM.ViewModels
             var viewState = new List<MenuSourceItem>();
             for (int i = 0; i < menu.Count; i++)
             {
-                var f = _systemModelSwitchService.GetIsModelFeature(_modelSystem, menu[i].Feature);
-                if (f)
+                if (_systemModelSwitchService.GetIsModelFeature(_modelSystem, menu[i].Feature))
                     viewState.Add(menu[i]);
             }
 
@@ -814,8 +813,7 @@ namespace MagnuM.ViewModels
             var viewState = new List<EModelFeature>();
             for (int i = 0; i < menu.Count; i++)
             {
-                var f = _systemModelSwitchService.GetIsModelFeature(_modelSystem, menu[i]);
-                if (f)
+                if (_systemModelSwitchService.GetIsModelFeature(_modelSystem, menu[i]))
                     viewState.Add(menu[i]);
             }
 
@@ -842,8 +840,7 @@ namespace MagnuM.ViewModels
             var viewState = new List<EModelFeature>();
             for (int i = 0; i < menu.Count; i++)
             {
-                var f = _systemModelSwitchService.GetIsModelFeature(_modelSystem, menu[i]);
-                if (f)
+                if (_systemModelSwitchService.GetIsModelFeature(_modelSystem, menu[i]))
                     viewState.Add(menu[i]);
             }
 

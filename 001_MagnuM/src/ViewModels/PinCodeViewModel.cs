@@ -120,7 +120,7 @@ namespace MagnuM.ViewModels
 		}
 		public ICommand ButtonCommand
 		{
-			get { return _ButtonCommand ?? (_ButtonCommand = SingleExecutionCommand.FromAsyncFunc(new Func<object, Task>(OnButtonCommand))); }
+			get { return _ButtonCommand ?? (_ButtonCommand = SingleExecutionCommand.FromAsyncFunc(OnButtonCommand)); }
 		}
 		public ICommand EditSystemCommand
 		{

@@ -73,9 +73,8 @@ namespace MagnuM.ViewModels
             return result;
        }
 
-       private void OnAvailableSysFunctionChanged(EAvailableSysFunction prop)
+       private void OnAvailableSysFunctionChanged(EAvailableSysFunction availableSysFunction)
        {
-           var availableSysFunction = prop;
            var options = new List<Option>();
            var values = Enum.GetValues(typeof(EAvailableSysFunction));
            foreach (EAvailableSysFunction val in values)

@@ -65,7 +65,7 @@ namespace MagnuM.ViewModels
 
                 DateTimeFormatInfo dayTimeFormat = CultureInfo.CurrentCulture.DateTimeFormat;
                 // The week length is taken from the culture's day names, normally 7.
-                int weekDead = dayTimeFormat.DayNames.Length;
+                int daysInWeek = dayTimeFormat.DayNames.Length;
 
                 DateTime firstDayInMonth = GetFirstDayInMonth(ShowedMonth);
                 DateTime lastDayInMonth = GetLastDayInMonth(ShowedMonth);
@@ -73,24 +73,24 @@ namespace MagnuM.ViewModels
                 DayOfWeek firstDayOfWeek = dayTimeFormat.FirstDayOfWeek;
                 // The day before the culture's first weekday, wrapping: with Monday(1) first,
                 // (1-1+7)%7 = 0, Sunday.
-                DayOfWeek lastDayOfWeek = (DayOfWeek)(((int)dayTimeFormat.FirstDayOfWeek - 1 + weekDead) % weekDead);
+                DayOfWeek lastDayOfWeek = (DayOfWeek)(((int)dayTimeFormat.FirstDayOfWeek - 1 + daysInWeek) % daysInWeek);
 
                 DateTime firstCell;
                 // When a month fills exact whole weeks, a full week of the previous month is shown
                 // first, so the grid never starts on the 1st and has a trailing gap.
                 if (firstDayInMonth.DayOfWeek == firstDayOfWeek && lastDayInMonth.DayOfWeek == lastDayOfWeek)
                 {
-                    firstCell = firstDayInMonth.AddDays(-weekDead);
+                    firstCell = firstDayInMonth.AddDays(-daysInWeek);
                 }
                 else
                 {
                     // Step back to the culture's week start: a month beginning on Wednesday(3)
                     // with Monday(1) first goes back (3-1+7)%7 = 2 days.
-                    firstCell = firstDayInMonth.AddDays(-(((int)firstDayInMonth.DayOfWeek - (int)firstDayOfWeek + weekDead) % weekDead));
+                    firstCell = firstDayInMonth.AddDays(-(((int)firstDayInMonth.DayOfWeek - (int)firstDayOfWeek + daysInWeek) % daysInWeek));
                 }
 
-                var monthSource = new List<TrackDayInfoViewModel>(weekDead * ROW_NUMBER_IN_DAYS_TABLE);
-                for (int i = 0; i < weekDead * ROW_NUMBER_IN_DAYS_TABLE; i++)
+                var monthSource = new List<TrackDayInfoViewModel>(daysInWeek * ROW_NUMBER_IN_DAYS_TABLE);
+                for (int i = 0; i < daysInWeek * ROW_NUMBER_IN_DAYS_TABLE; i++)
                 {
                     DateTime day = firstCell.AddDays(i);
                     // Active and current flags compare dates only, so times of day in the inputs

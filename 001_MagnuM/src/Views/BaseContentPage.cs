@@ -29,8 +29,8 @@ namespace MagnuM.Views
             base.OnAppearing();
             if (BindingContext is IPageAction)
             {
-                var tmp = BindingContext as IPageAction;
-                tmp.OnAppearing();
+                var pageAction = BindingContext as IPageAction;
+                pageAction.OnAppearing();
                 
             }
 
@@ -42,8 +42,8 @@ namespace MagnuM.Views
             base.OnDisappearing();
             if (BindingContext is IPageAction)
             {
-                var tmp = BindingContext as IPageAction;
-                tmp.OnDisappearing();
+                var pageAction = BindingContext as IPageAction;
+                pageAction.OnDisappearing();
                 
             }
 

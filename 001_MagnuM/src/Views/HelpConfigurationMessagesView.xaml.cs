@@ -1,6 +1,6 @@
 namespace MagnuM.Views
 {
-	public partial class HelpConfigurationMessagesView : global::MagnuM.Views.BaseContentPage
+	public partial class HelpConfigurationMessagesView : BaseContentPage
 	{
 		/// <summary>
 		/// Parameterless constructor; the XAML page's layout and bindings come from

@@ -22,7 +22,7 @@ namespace MagnuM.Controls.Accordion
         private ScrollView _scrollView;
         private StackLayout _cellStackLayout;
 
-        private bool isForceLayout;
+        private bool _isCellTouched;
 
         public AccordionLayout()
         {
@@ -76,9 +76,9 @@ namespace MagnuM.Controls.Accordion
                 // the child count tells whether every entry has been added.
                 hasAllElementsBeenDrawn = (_entries.Count == (_cellStackLayout.Children.Count / 2));
 
-                // Layout is forced only until the first tap sets isForceLayout, after which the
+                // Layout is forced only until the first tap sets _isCellTouched, after which the
                 // open and close animations drive the heights.
-                if ( width > 0 && height > 0 && _cellStackLayout != null && hasAllElementsBeenDrawn && !isForceLayout)
+                if ( width > 0 && height > 0 && _cellStackLayout != null && hasAllElementsBeenDrawn && !_isCellTouched)
                 {
                     _cellStackLayout.ForceLayout();
                 }
@@ -106,9 +106,7 @@ namespace MagnuM.Controls.Accordion
                 return;
             }
 
-            IEnumerable items = ItemsSource;
-
-            foreach (var item in items)
+            foreach (var item in ItemsSource)
             {
                 var cell = new AccordionCell();
                 // The selected template must produce an AccordionView; anything else throws.
@@ -216,7 +214,7 @@ namespace MagnuM.Controls.Accordion
 
         void OnCellTouchUpInside(int cellIndex)
         {
-            isForceLayout = true;
+            _isCellTouched = true;
 
             var view = _entries[cellIndex];
             // The state is read once, so only one of the two branches below runs and each tap
@@ -265,7 +263,7 @@ namespace MagnuM.Controls.Accordion
 
             // The natural height is stored in the content's resources under the "hr" key and read
             // back by GetHiddenViewHeight.
-            item.Resources["hr"] = (object)height;
+            item.Resources["hr"] = height;
         }
 
         double GetHiddenViewHeight(AccordionEntry view)
@@ -328,11 +326,11 @@ namespace MagnuM.Controls.Accordion
 
         void ExpandRoundMarker(AccordionEntry entry)
         {
-            var colapseTo = this.GetHiddenViewHeight(entry);
+            var expandTo = this.GetHiddenViewHeight(entry);
             var marker = GetRoundMarkerElement(entry);
             // The marker grows to one circle diameter plus the detail height, so it stretches
             // along the opened panel.
-            marker.LayoutTo(new Rectangle(marker.X, marker.Y, marker.CircleDiameter, colapseTo + marker.CircleDiameter), length: AnimationDuration,
+            marker.LayoutTo(new Rectangle(marker.X, marker.Y, marker.CircleDiameter, expandTo + marker.CircleDiameter), length: AnimationDuration,
                              easing: Easing.SpringOut);
         }
 
@@ -357,8 +355,7 @@ namespace MagnuM.Controls.Accordion
             var stackLayout = ((StackLayout)cell.Content);
             var insideStackLayout = ((StackLayout)stackLayout.Children[1]);
             var grid = (Grid)insideStackLayout.Children[0];
-            var marker = (RoundedBoxView)grid.Children[0];
-            return marker;
+            return (RoundedBoxView)grid.Children[0];
         }
     }
 }

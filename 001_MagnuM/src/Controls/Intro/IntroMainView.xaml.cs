@@ -34,7 +34,7 @@ namespace MagnuM.Controls.Intro
         /// exactly 0. While it is set, each page mirrors its percent and swaps which branch slides
         /// elements in or out.
         /// </summary>
-        private bool flagTwo;
+        private bool _isPageChanged;
 
         /// <summary>
         /// All off-screen offsets use the screen width rather than this view's Width, so they
@@ -74,7 +74,7 @@ namespace MagnuM.Controls.Intro
         /// Makes the first CompleteAnimation call capture start positions, since they are only
         /// valid once the layout has run.
         /// </summary>
-        private bool flag = true;
+        private bool _needInitStartPositions = true;
         #endregion
 
         #region --Constructors--
@@ -263,10 +263,10 @@ namespace MagnuM.Controls.Intro
             CarMain.TranslationX = 0 - ((CarMain.Width / 100) * Math.Abs(percent));
             CarLineMain.TranslationX = 0 - ((CarLineMain.Width / 100) * Math.Abs(percent));
 
-            // The result is offsetX = percent% of the screen width, negated while flagTwo is set.
-            // On a 400-wide screen, percent -30 gives -120, or +120 under flagTwo.
+            // The result is offsetX = percent% of the screen width, negated while _isPageChanged is set.
+            // On a 400-wide screen, percent -30 gives -120, or +120 under _isPageChanged.
             percent += 100;
-            if (flagTwo)
+            if (_isPageChanged)
             {
                 percent = 200 - percent;
             }
@@ -290,7 +290,7 @@ namespace MagnuM.Controls.Intro
             {
                 //Concept of animating
 
-                if (!flagTwo)
+                if (!_isPageChanged)
                 {
                     // Maps |percent| 50..100 to 0..100, giving X = start + width * sc_percent /
                     // 100. At 50 the group sits at its start X; at 100 it is one screen width to
@@ -312,7 +312,7 @@ namespace MagnuM.Controls.Intro
             }
             else if (percent < -50)
             {
-                if (flagTwo)
+                if (_isPageChanged)
                 {
                     double sc_percent = (2 * (Math.Abs(percent) - TOPBAR_OPACITY_LEVEL));
                     SideMenuLeft.Layout(new Rectangle(_screen_width + SideMenuLeftStartPositionX - (_screen_width / 100 * (100 - sc_percent)), SideMenuLeft.Y, SideMenuLeft.Width, SideMenuLeft.Height));
@@ -348,9 +348,9 @@ namespace MagnuM.Controls.Intro
             }
             else
             {
-                // Only the direction matching flagTwo moves the bar and car. The slide menu below
+                // Only the direction matching _isPageChanged moves the bar and car. The slide menu below
                 // moves in both directions.
-                if ((percent > 0 && !flagTwo) || (flagTwo && percent < 1))
+                if ((percent > 0 && !_isPageChanged) || (_isPageChanged && percent < 1))
                 {
                     // At percent 0 the bar sits one bar height below its start Y and reaches its
                     // start at |percent| 50. The pedal stays directly under the bar.
@@ -376,7 +376,7 @@ namespace MagnuM.Controls.Intro
             }
 
             percent += 100;
-            if (flagTwo)
+            if (_isPageChanged)
             {
                 percent = 200 - percent;
             }
@@ -394,7 +394,7 @@ namespace MagnuM.Controls.Intro
         {
             if (percent <= -50)
             {
-                if (flagTwo)
+                if (_isPageChanged)
                 {
                     double sc_percent = (2 * (Math.Abs(percent) - TOPBAR_OPACITY_LEVEL));
                     // This is sc_percent / 100: 0 at |percent| 50 and 1 at 100. Percent -75 gives
@@ -407,7 +407,7 @@ namespace MagnuM.Controls.Intro
             }
             else if (percent > TOPBAR_OPACITY_LEVEL)
             {
-                if (!flagTwo)
+                if (!_isPageChanged)
                 {
                     double sc_percent = (2 * (Math.Abs(percent) - TOPBAR_OPACITY_LEVEL));
                     double opacity = (1 - (1 * (100 - sc_percent) / 100));
@@ -421,7 +421,7 @@ namespace MagnuM.Controls.Intro
                     SideMenuLeft.Layout(new Rectangle(SideMenuLeftStartPositionX, SideMenuLeft.Y, SideMenuLeft.Width, SideMenuLeft.Height));
                 }
             }
-            else if ((percent > 0 && !flagTwo) || (flagTwo && percent < 1))
+            else if ((percent > 0 && !_isPageChanged) || (_isPageChanged && percent < 1))
             {
                 double value = percent * 2;
                 // One full menu width right of start at percent 0, back at start by |percent| 50.
@@ -432,7 +432,7 @@ namespace MagnuM.Controls.Intro
             }
 
             percent += 100;
-            if (flagTwo)
+            if (_isPageChanged)
             {
                 percent = 200 - percent;
             }
@@ -463,7 +463,7 @@ namespace MagnuM.Controls.Intro
             {
                 // 0 at |percent| 50 and 100 at |percent| 100.
                 double sc_percent = 100 - Math.Abs(Math.Abs(percent) - 100) * 2;
-                if ((flagTwo && percent < 0) || (!flagTwo && percent > 0))
+                if ((_isPageChanged && percent < 0) || (!_isPageChanged && percent > 0))
                 {
                     double offsetXsmallMenuLeft = SideMenuLeftStartPositionX + (SideMenuLeftEndPositionX - SideMenuLeftStartPositionX) * sc_percent / 100;
                     SideMenuLeft.Layout(new Rectangle(offsetXsmallMenuLeft, SideMenuLeft.Y, SideMenuLeft.Width, SideMenuLeft.Height));
@@ -483,7 +483,7 @@ namespace MagnuM.Controls.Intro
             }
 
             percent += 100;
-            if (flagTwo)
+            if (_isPageChanged)
             {
                 percent = 200 - percent;
             }
@@ -574,7 +574,7 @@ namespace MagnuM.Controls.Intro
             // detected.
             if (index != _viewIndex)
             {
-                flagTwo = true;
+                _isPageChanged = true;
                 _previousViewIndex = _viewIndex;
 
                 if (_previousViewIndex > index)
@@ -590,18 +590,18 @@ namespace MagnuM.Controls.Intro
             _viewIndex = index;
 
             // This runs after the page-change check, so a step that reports a new page at exactly
-            // percent 0 leaves flagTwo cleared.
+            // percent 0 leaves _isPageChanged cleared.
             if (percent == 0)
             {
-                flagTwo = false;
+                _isPageChanged = false;
             }
 
 
             // Must run before the switch below, which reads the captured start positions.
-            if (flag)
+            if (_needInitStartPositions)
             {
                 InitStartPositions();
-                flag = false;
+                _needInitStartPositions = false;
             }
 
             if (isNeedMoveCircle)

@@ -15,7 +15,7 @@ namespace MagnuM.Controls.MainButtons
 		{
 			// InputTransparent keeps taps from stopping at the grid, so they reach the clickable
 			// view.
-			var mainStackLayout = new Grid
+			var mainGrid = new Grid
 			{
 				VerticalOptions = LayoutOptions.CenterAndExpand,
 				RowSpacing = 0,
@@ -74,15 +74,15 @@ namespace MagnuM.Controls.MainButtons
 
 			// Row 0 holds the icon and row 1 the caption, and both rows are sized to fit their
 			// content.
-			mainStackLayout.Children.Add(icon, 0, 0);
-			mainStackLayout.Children.Add(textLabel, 0, 1);
+			mainGrid.Children.Add(icon, 0, 0);
+			mainGrid.Children.Add(textLabel, 0, 1);
 
 			// A corner radius of 50 makes the border round at the button's size.
 			var contentView = new CircleContentView
 			{
 				CornerRadius = 50,
 				BorderColor = StyleManager.GetAppResource<Color>("greenyBlue"),
-				Content = mainStackLayout
+				Content = mainGrid
 			};
 
 			Content = contentView;

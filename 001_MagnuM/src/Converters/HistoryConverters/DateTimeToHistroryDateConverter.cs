@@ -3,7 +3,7 @@ namespace MagnuM.Converters.HistoryConverters
     using System;
     using System.Globalization;
 
-    using Strings = global::MagnuM.Resources.Strings;
+    using Strings = MagnuM.Resources.Strings;
 
     using Xamarin.Forms;
 

@@ -2,7 +2,7 @@ namespace MagnuM.Converters.SideMenus
 {
     using System;
 
-    using global::MagnuM.Enums;
+    using MagnuM.Enums;
 
     /// <summary>
     /// Picks the left menu icon for a command; as in the state bar, an "Off" command is shown while

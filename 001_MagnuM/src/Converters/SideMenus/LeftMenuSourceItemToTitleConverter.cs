@@ -2,8 +2,8 @@ namespace MagnuM.Converters.SideMenus
 {
     using System;
 
-    using global::MagnuM.Enums;
-    using Strings = global::MagnuM.Resources.Strings;
+    using MagnuM.Enums;
+    using Strings = MagnuM.Resources.Strings;
 
     /// <summary>
     /// Gives the left menu title for a command.

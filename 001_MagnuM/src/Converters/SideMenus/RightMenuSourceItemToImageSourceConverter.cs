@@ -2,7 +2,7 @@ namespace MagnuM.Converters.SideMenus
 {
     using System;
 
-    using global::MagnuM.Enums;
+    using MagnuM.Enums;
 
     /// <summary>
     /// Picks the right menu icon for a menu item; the returned names must match image resource

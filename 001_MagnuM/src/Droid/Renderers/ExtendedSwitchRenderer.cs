@@ -33,7 +33,6 @@ namespace MagnuM.Droid.Renderers
         {
             base.OnElementPropertyChanged(sender, e);
 
-            var ourControl = Element as ExtendedSwitch;
             // Only the track filter follows IsToggled changes. The tint lists set in UpdateState
             // pick their colour from the checked state on their own.
             if (e.PropertyName == "IsToggled")
@@ -75,8 +74,8 @@ namespace MagnuM.Droid.Renderers
                 // disabled switch therefore shows the on colour.
                 ColorStateList states = new ColorStateList(new[]
                 {
-                    new[] { global::Android.Resource.Attribute.StateChecked },
-                    new [] {-global::Android.Resource.Attribute.StateEnabled},
+                    new[] { Android.Resource.Attribute.StateChecked },
+                    new [] {-Android.Resource.Attribute.StateEnabled},
                     new int[0]
                 },
 

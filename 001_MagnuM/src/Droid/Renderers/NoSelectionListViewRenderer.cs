@@ -33,11 +33,6 @@ namespace MagnuM.Droid.Renderers
         protected override void OnElementChanged(ElementChangedEventArgs<ListView> e)
         {
             base.OnElementChanged(e);
-            var old = e.OldElement;
-            if (e.NewElement != null)
-            {
-                var control = Control;
-            }
             // Runs on every element change. UpdateListView returns early when the element is not a
             // NoSelectionListView.
             UpdateListView();

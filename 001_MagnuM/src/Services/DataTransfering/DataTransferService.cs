@@ -105,8 +105,7 @@ namespace MagnuM.Services.DataTransfering
                     var messages = message.Remove(message.Length - _incompleteMessage.Length).Split(SEPARATORS, StringSplitOptions.RemoveEmptyEntries);
                     foreach (var mess in messages)
                     {
-                        var messag = mess.Replace("Z:","").Replace("\n","");
-                        MessageRecived?.Invoke(messag);
+                        MessageRecived?.Invoke(mess.Replace("Z:","").Replace("\n",""));
                     }
 
                 }

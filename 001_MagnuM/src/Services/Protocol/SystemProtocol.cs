@@ -112,9 +112,9 @@ namespace MagnuM.Services.Protocol
 
         public event Action<EModelSystem, string> ModelReceived;
         public event Action<double> BalanceUpdated;
-        public event Action<Nullable<double>> CarVoltageUpdated;
-        public event Action<Nullable<double>> EngineTemperatureUpdated;
-        public event Action<Nullable<double>> InCarTemperatureUpdated;
+        public event Action<double?> CarVoltageUpdated;
+        public event Action<double?> EngineTemperatureUpdated;
+        public event Action<double?> InCarTemperatureUpdated;
         public event Action<Position> CarPositionUpdated;
         public event Action<DateTime> LastUpdateCarPositionUpdated;
         public event Action<FuelValueModel> FuelValueUpdated;
@@ -336,7 +336,7 @@ namespace MagnuM.Services.Protocol
                 {
                     var motionSensor = sensors.First(s => ECarSensorType.Motion == s.Type);
 
-                    SendMessage("DISTANCE", (int)Round(motionSensor.MainZoneValue * METERS_IN_KILOMETER), true);
+                    SendMessage("DISTANCE", Round(motionSensor.MainZoneValue * METERS_IN_KILOMETER), true);
                 }
             }
         }
@@ -345,14 +345,14 @@ namespace MagnuM.Services.Protocol
         {
             SendMessage("ENGTIME", string.Join(SETTINGS_SEPARATOR, new object[] { eWorkDuration.EngineWorkDurationOn.ToChar(), eWorkDuration.EngineWorkDurationValue }), true);
 
-            IDictionary<string, EngineRunRangedSetting> d = new Dictionary<string, EngineRunRangedSetting>()
+            IDictionary<string, EngineRunRangedSetting> autorunSettings = new Dictionary<string, EngineRunRangedSetting>()
             {
                 {"AUTOSTART1", eWarmUpAutorunSetting},
                 {"AUTOSTART2", eSalonCoolingAutorunSetting},
                 {"AUTOSTART3", eBatteryChargeAutorunSetting}
             };
 
-            foreach (KeyValuePair<string, EngineRunRangedSetting> autorunPair in d)
+            foreach (KeyValuePair<string, EngineRunRangedSetting> autorunPair in autorunSettings)
             {
                 var eSetting = autorunPair.Value;
 
@@ -948,15 +948,15 @@ namespace MagnuM.Services.Protocol
             InCarTemperatureUpdated?.Invoke(tgsmNullable);
         }
 
-        private void ParseT_InMessage(string tgsm)
+        private void ParseT_InMessage(string temp)
         {
-            if ("n/a" == tgsm)
+            if ("n/a" == temp)
             {
                 InCarTemperatureUpdated?.Invoke(null);
                 return;
             }
 
-            InCarTemperatureUpdated?.Invoke(tgsm.StringsToNullableDouble());
+            InCarTemperatureUpdated?.Invoke(temp.StringsToNullableDouble());
         }
 
         private void ParseFuelMessage(string fuel)
@@ -972,8 +972,6 @@ namespace MagnuM.Services.Protocol
             {
                 return;
             }
-
-            GroupCollection groups = match.Groups;
 
             string val = match.Groups[1].Value;
             string unit = match.Groups[2].Value;
@@ -992,14 +990,14 @@ namespace MagnuM.Services.Protocol
 
         private void ParseVoutMessage(string voutStr)
         {
-            var temp = voutStr.Split(',', StringSplitOptions.RemoveEmptyEntries);
-            double v1 = temp[0].StringsToDouble();
+            var voutParts = voutStr.Split(',', StringSplitOptions.RemoveEmptyEntries);
+            double v1 = voutParts[0].StringsToDouble();
             if (v1 < 0)
             {
                 v1 += 256d;
             }
 
-            double v2 = temp[1].StringsToDouble();
+            double v2 = voutParts[1].StringsToDouble();
             if (v2 < 0)
             {
                 v2 += 256;
@@ -1376,9 +1374,9 @@ namespace MagnuM.Services.Protocol
 
             for (int i = 0; i < stateStr.Length; i++)
             {
-                char a = stateStr[i];
+                char stateSymbol = stateStr[i];
 
-                switch (a)
+                switch (stateSymbol)
                 {
                     case 'F':
                         forceState = EForceState.Forced;

@@ -200,11 +200,11 @@ namespace MagnuM.Services.Rest
 
             var sb = new StringBuilder("?");
 
-            var first = false;
+            var hasPrevious = false;
 
             foreach (var param in parameters)
             {
-                if (first)
+                if (hasPrevious)
                 {
                     sb.Append('&');
                 }
@@ -214,7 +214,7 @@ namespace MagnuM.Services.Rest
 
                 sb.Append(key + "=" + value);
 
-                first = true;
+                hasPrevious = true;
             }
 
             return sb.ToString();

@@ -185,7 +185,7 @@ namespace MagnuM.Services.SystemManager
 
             _protocol.EnginePreheatingStateUpdated += OnEnginePreheatingStateUpdated;
             _protocol.IgnitionStateUpdated += OnIgnitionStateUpdated;
-            _protocol.HoodOpenStateUpdated += HoodOpenStateUpdated;
+            _protocol.HoodOpenStateUpdated += OnHoodOpenStateUpdated;
             _protocol.TrunkOpenStateUpdated += OnTrunkOpenStateUpdated;
             _protocol.ForceStateUpdated += OnForceStateUpdated;
             _protocol.DriverDoorOpenStateChanged += OnDriverDoorOpenStateChanged;
@@ -306,7 +306,7 @@ namespace MagnuM.Services.SystemManager
 
                 _protocol.EnginePreheatingStateUpdated -= OnEnginePreheatingStateUpdated;
                 _protocol.IgnitionStateUpdated -= OnIgnitionStateUpdated;
-                _protocol.HoodOpenStateUpdated -= HoodOpenStateUpdated;
+                _protocol.HoodOpenStateUpdated -= OnHoodOpenStateUpdated;
                 _protocol.TrunkOpenStateUpdated -= OnTrunkOpenStateUpdated;
                 _protocol.ForceStateUpdated -= OnForceStateUpdated;
                 _protocol.DriverDoorOpenStateChanged -= OnDriverDoorOpenStateChanged;
@@ -428,8 +428,7 @@ namespace MagnuM.Services.SystemManager
             // fails, its result is returned and Unforce is never sent.
             if (command == ECarExecuteCommand.Unforce && GetProperty<EEngineState>(nameof(StateEngine)) == EEngineState.Starting)
             {
-                var executeCancelStartEngineResult = await ExecuteCommandAsync(command: ECarExecuteCommand.CancelStartEngine);
-                releaseStartResult = executeCancelStartEngineResult;
+                releaseStartResult = await ExecuteCommandAsync(command: ECarExecuteCommand.CancelStartEngine);
             }
 
             if (releaseStartResult != null && !releaseStartResult.IsSuccess)
@@ -437,7 +436,7 @@ namespace MagnuM.Services.SystemManager
                 return releaseStartResult;
             }
 
-            var result = await SendMessageToServer(() =>
+            return await SendMessageToServer(() =>
             {
                 // The enum name is the completer key. Event handlers complete the same key through
                 // TryCompleteTcs(ECarExecuteCommand).
@@ -491,8 +490,6 @@ namespace MagnuM.Services.SystemManager
                         return tcs.Task;
                 }
             }, nameof(ExecuteCommandAsync), command.ToString());
-
-            return result;
         }
 
         public Task<AOResult<int>> SendSensorsAsync(IEnumerable<Sensor> sensors)
@@ -940,12 +937,12 @@ namespace MagnuM.Services.SystemManager
             foreach (var sensorType in carModel.GetAvailableSensorTypes())
             {
                 var curConfigs = GetProperty<Sensor>(SP.SENSOR_TYPE_NAMES[sensorType]);
-                var curState = sensorLevels[sensorType];
+                var curLevel = sensorLevels[sensorType];
                 var newState = (Sensor)curConfigs.Clone();
 
-                newState.MainZoneValue = curState.MainZoneSensitivity;
-                newState.WarningZoneValue = curState.WarningZoneSensitivity;
-                newState.EngineTurnOnValue = curState.MainZoneWithTheEngineRunningSensitivity;
+                newState.MainZoneValue = curLevel.MainZoneSensitivity;
+                newState.WarningZoneValue = curLevel.WarningZoneSensitivity;
+                newState.EngineTurnOnValue = curLevel.MainZoneWithTheEngineRunningSensitivity;
 
                 SetProperty(SP.SENSOR_TYPE_NAMES[sensorType], newState);
             }
@@ -1044,7 +1041,7 @@ namespace MagnuM.Services.SystemManager
             SetProperty(nameof(IgnitionState), state);
         }
 
-        private void HoodOpenStateUpdated(bool state)
+        private void OnHoodOpenStateUpdated(bool state)
         {
             SetProperty(nameof(IsHoodOpen), state);
         }

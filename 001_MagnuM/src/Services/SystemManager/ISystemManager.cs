@@ -71,15 +71,15 @@ namespace MagnuM.Services.SystemManager
 		MapSpan MapRegion { get; set; }
 
 		/// <summary>
-		/// The demo flag is chosen at connect time; the model and system name are optional and
-		/// default to null.
+		/// The demo flag is chosen at connect time; the model system and model name are optional
+		/// and default to null.
 		/// </summary>
 		Task<AOResult<EServerConnectionResult?>> ConnectAsync(
 		    bool isDemo,
 		    CarInfo carInfo,
 		    string pinCode,
 		    EModelSystem? modelSystem = null,
-		    string systemName = null);
+		    string modelName = null);
 
 		void Disconnect();
 

@@ -109,9 +109,7 @@ namespace MagnuM.Services.SystemSetup
                 _storageService.AppSettings.DeviceId = _deviceInfoProviderService.DeviceId;
             }
 
-            AOResult<ETrackServiceAuthResult> result1 = await _gpsTrackingService.AuthorizeAsync(_storageService.AppSettings.DeviceId);
-
-            return result1;
+            return await _gpsTrackingService.AuthorizeAsync(_storageService.AppSettings.DeviceId);
         }
 
         public async Task<ECarChangesResult> AddSystemAsync(CarInfo carInfo)

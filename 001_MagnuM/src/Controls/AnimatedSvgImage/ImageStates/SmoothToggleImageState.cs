@@ -20,7 +20,7 @@ namespace MagnuM.Controls.AnimatedSvgImage.ImageStates
 		private int _mainTime;
 		private Frame _curFrame;
 		private bool _isVisible;
-		private bool _isOffComand;
+		private bool _isActive;
 
 		public SmoothToggleImageState(IList<Frame> frames, uint animationCount, uint animationDuration)
 		{
@@ -63,18 +63,18 @@ namespace MagnuM.Controls.AnimatedSvgImage.ImageStates
 
 		public bool IsActive
 		{
-			get { return _isOffComand; }
+			get { return _isActive; }
 			set
 			{
-				if (_isOffComand == value)
+				if (_isActive == value)
 				{
 					return;
 				}
 
-				_isOffComand = value;
+				_isActive = value;
 				_mainTime = 0;
 
-				if (_isOffComand)
+				if (_isActive)
 				{
 					// Visibility only turns on here, so Update does nothing until IsActive has
 					// been set true at least once.
